@@ -309,13 +309,13 @@ namespace Caldelix {
                                     sbPerformance.Append(tText.field(global.percentToString(dbPosReturnSinceInception)));
 
                                     sbPerformance.Append(tText.field("Versus portfolio", true));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = r(dbPosReturn90days, dbPositionPerformance90days);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = diversificationPerformanceMessage(dbPosReturn90days, dbPositionPerformance90days);
 
                                     sbPerformance.Append(tText.field(tText.textColored(x.textAlignedValue, x.textColor)));
 
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y = r(dbPosReturnYTD, dbPositionPerformanceYTD);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y = diversificationPerformanceMessage(dbPosReturnYTD, dbPositionPerformanceYTD);
                                     sbPerformance.Append(tText.field(tText.textColored(y.textAlignedValue, y.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = r(dbPosReturnSinceInception, dbPositionPerformanceSinceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = diversificationPerformanceMessage(dbPosReturnSinceInception, dbPositionPerformanceSinceInception);
                                     sbPerformance.Append(tText.field(tText.textColored(z.textAlignedValue, z.textColor)));
 
                                     if ((strAssetSector != null) && (strAssetSector != "")) {
@@ -329,11 +329,11 @@ namespace Caldelix {
                                     }
 
 
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x2 = r(dbPosReturn90days, riskPortfolioPerformance90days);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x2 = diversificationPerformanceMessage(dbPosReturn90days, riskPortfolioPerformance90days);
                                     sbPerformance.Append(tText.field(tText.textColored(x2.textAlignedValue, x2.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y2 = r(dbPosReturnYTD, riskPortfolioPerformanceYTD);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y2 = diversificationPerformanceMessage(dbPosReturnYTD, riskPortfolioPerformanceYTD);
                                     sbPerformance.Append(tText.field(tText.textColored(y2.textAlignedValue, y2.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z2 = r(dbPosReturnSinceInception, riskPortfolioPerformanceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z2 = diversificationPerformanceMessage(dbPosReturnSinceInception, riskPortfolioPerformanceInception);
 
                                     sbPerformance.Append(tText.field(tText.textColored(z2.textAlignedValue, z2.textColor)));
                                     bPerfRow = false;
@@ -350,9 +350,9 @@ namespace Caldelix {
                                     sbPerformance.Append(tText.field(global.percentToString(dbPosReturnSinceInception)));
 
                                     sbPerformance.Append(tText.field("vs.portfolio", true));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = r(dbPosReturnYTD, dbPositionPerformanceYTD);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = diversificationPerformanceMessage(dbPosReturnYTD, dbPositionPerformanceYTD);
                                     sbPerformance.Append(tText.field(tText.textColored(x.textAlignedValue, x.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = r(dbPosReturnSinceInception, dbPositionPerformanceSinceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = diversificationPerformanceMessage(dbPosReturnSinceInception, dbPositionPerformanceSinceInception);
                                     sbPerformance.Append(tText.field(tText.textColored(z.textAlignedValue, z.textColor)));
 
                                     if ((strAssetSector != null) && (strAssetSector != "")) {
@@ -363,9 +363,9 @@ namespace Caldelix {
                                         sbPerformance.Append(tText.field(strHeader, true));
                                     }
 
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y2 = r(dbPosReturnYTD, riskPortfolioPerformanceYTD);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y2 = diversificationPerformanceMessage(dbPosReturnYTD, riskPortfolioPerformanceYTD);
                                     sbPerformance.Append(tText.field(tText.textColored(y2.textAlignedValue, y2.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z2 = r(dbPosReturnSinceInception, riskPortfolioPerformanceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z2 = diversificationPerformanceMessage(dbPosReturnSinceInception, riskPortfolioPerformanceInception);
                                     sbPerformance.Append(tText.field(tText.textColored(z2.textAlignedValue, z2.textColor)));
                                     bPerfRow = false;
                                 }
@@ -378,7 +378,7 @@ namespace Caldelix {
                                     sbPerformance.Append(tText.field(global.percentToString(dbPosReturnSinceInception)));
                                     sbPerformance.Append(tText.field("vs.portfolio", true));
 
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = r(dbPosReturnSinceInception, dbPositionPerformanceSinceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = diversificationPerformanceMessage(dbPosReturnSinceInception, dbPositionPerformanceSinceInception);
                                     sbPerformance.Append(tText.field(tText.textColored(z.textAlignedValue, z.textColor)));
 
                                     if ((strAssetSector != null) && (strAssetSector != "")) {
@@ -388,7 +388,7 @@ namespace Caldelix {
                                         string strHeader = "Versus " + strAssetClass.ToLower();
                                         sbPerformance.Append(tText.field(strHeader, true));
                                     }
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z2 = r(dbPosReturnSinceInception, riskPortfolioPerformanceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z2 = diversificationPerformanceMessage(dbPosReturnSinceInception, riskPortfolioPerformanceInception);
                                     sbPerformance.Append(tText.field(tText.textColored(z2.textAlignedValue, z2.textColor)));
                                 }
 
@@ -412,20 +412,20 @@ namespace Caldelix {
                                     sbBehavior.Append(tText.field("Position Inception", false, true));
 
                                     sbBehavior.Append(tText.field("Risk", true));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = t(riskResult90days, riskValue90days);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = diversificationStatisticMessage(riskResult90days, riskValue90days);
                                     sbBehavior.Append(tText.field(tText.textColored(x.textAlignedValue, x.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y = t(riskResultYTD, riskValueYTD);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y = diversificationStatisticMessage(riskResultYTD, riskValueYTD);
                                     sbBehavior.Append(tText.field(tText.textColored(y.textAlignedValue, y.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = t(riskResultSinceInception, riskValueSinceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = diversificationStatisticMessage(riskResultSinceInception, riskValueSinceInception);
                                     sbBehavior.Append(tText.field(tText.textColored(z.textAlignedValue, z.textColor)));
 
 
                                     sbBehavior.Append(tText.field("Diversification", true));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) a = u(diversification90days);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) a = diversificationCorrelationMessage(diversification90days);
                                     sbBehavior.Append(tText.field(tText.textColored(a.textAlignedValue, a.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) b = u(diversificationYTD);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) b = diversificationCorrelationMessage(diversificationYTD);
                                     sbBehavior.Append(tText.field(tText.textColored(b.textAlignedValue, b.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) c = u(diversificationSinceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) c = diversificationCorrelationMessage(diversificationSinceInception);
                                     sbBehavior.Append(tText.field(tText.textColored(c.textAlignedValue, c.textColor)));
 
                                 }
@@ -435,15 +435,15 @@ namespace Caldelix {
                                     sbBehavior.Append(tText.field("Position Inception", false, true));
 
                                     sbBehavior.Append(tText.field("Risk", true));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = t(riskResultYTD, riskValueYTD);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = diversificationStatisticMessage(riskResultYTD, riskValueYTD);
                                     sbBehavior.Append(tText.field(tText.textColored(x.textAlignedValue, x.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y = t(riskResultSinceInception, riskValueSinceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y = diversificationStatisticMessage(riskResultSinceInception, riskValueSinceInception);
                                     sbBehavior.Append(tText.field(tText.textColored(y.textAlignedValue, y.textColor)));
 
                                     sbBehavior.Append(tText.field("Diversification", true));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) a = u(diversificationYTD);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) a = diversificationCorrelationMessage(diversificationYTD);
                                     sbBehavior.Append(tText.field(tText.textColored(a.textAlignedValue, a.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) b = u(diversificationSinceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) b = diversificationCorrelationMessage(diversificationSinceInception);
                                     sbBehavior.Append(tText.field(tText.textColored(b.textAlignedValue, b.textColor)));
                                 }
                                 // bPerfRow was set while building the performance table, and it is
@@ -453,11 +453,11 @@ namespace Caldelix {
                                     sbBehavior.Append(tText.field("Position Inception", false, true));
 
                                     sbBehavior.Append(tText.field("Risk", true));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = t(riskResultSinceInception, riskValueSinceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = diversificationStatisticMessage(riskResultSinceInception, riskValueSinceInception);
                                     sbBehavior.Append(tText.field(tText.textColored(x.textAlignedValue, x.textColor)));
 
                                     sbBehavior.Append(tText.field("Diversification", true));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y = u(diversificationSinceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y = diversificationCorrelationMessage(diversificationSinceInception);
                                     sbBehavior.Append(tText.field(tText.textColored(y.textAlignedValue, y.textColor)));
                                 }
                                 sbBehavior.Append(tText.endText());

@@ -81,7 +81,7 @@ namespace Caldelix
     create temporary table sectorTbl(tradeDate text, sector text, amountTrade real
     , positionDate text, amountSector real, amountPortfolio real, pctOld real, pctNew real)
     ";
-                sqlResultBool = cn.executeUpdate(strSQL);
+                sqlResultBool = globalHelper.executeUpdate(cn, strSQL);
                 if (!sqlResultBool)
                 {
                     global.logError("buildComparisonGraphDescription:Unable to create sectorTbl temp table:" + strSQL);
@@ -100,7 +100,7 @@ namespace Caldelix
     and trim(act.typeDescription) in ('Purchase', 'Sale', 'Redemption')
     group by act.tradeDate ,a.sector;
   ";
-                sqlResultBool = cn.executeUpdate(strSQL);
+                sqlResultBool = globalHelper.executeUpdate(cn, strSQL);
                 if (!sqlResultBool)
                 {
                     global.logError("buildComparisonGraphDescription:Unable to insert trade info into sectorTbl: " + strSQL);
@@ -117,7 +117,7 @@ namespace Caldelix
     where sectorTbl.tradeDate >= pos.priorValueDate
     and sectorTbl.tradeDate < pos.positionDate);
   ";
-                sqlResultBool = cn.executeUpdate(strSQL);
+                sqlResultBool = globalHelper.executeUpdate(cn, strSQL);
                 if (!sqlResultBool)
                 {
                     global.logError("buildComparisonGraphDescription:Unable to update the positionDate in sectorTbl: " + strSQL);
@@ -134,7 +134,7 @@ namespace Caldelix
     and sectorTbl.sector = a.sector
     group by pos.positionDate,a.sector);
   ";
-                sqlResultBool = cn.executeUpdate(strSQL);
+                sqlResultBool = globalHelper.executeUpdate(cn, strSQL);
                 if (!sqlResultBool)
                 {
                     global.logError("buildComparisonGraphDescription:Unable to update the amountSector in sectorTbl:" + strSQL);
@@ -152,7 +152,7 @@ namespace Caldelix
     and atype.positionCategory = 'Equity'
     group by pos.positionDate );
   ";
-                sqlResultBool = cn.executeUpdate(strSQL);
+                sqlResultBool = globalHelper.executeUpdate(cn, strSQL);
                 if (!sqlResultBool)
                 {
                     global.logError("buildComparisonGraphDescription:Unable to update the amountPortfolio in sectorTbl: " + strSQL + " ");
@@ -167,7 +167,7 @@ namespace Caldelix
     set pctOld = amountSector / amountPortfolio * 100.0
     , pctNew = (amountSector + amountTrade) / amountPortfolio * 100.0;
   ";
-                sqlResultBool = cn.executeUpdate(strSQL);
+                sqlResultBool = globalHelper.executeUpdate(cn, strSQL);
                 if (!sqlResultBool)
                 {
                     global.logError("buildComparisonGraphDescription:Unable to update pctOld and pctNew in sectorTbl: " + strSQL);
@@ -176,7 +176,7 @@ namespace Caldelix
                 strSQL = @"
     create temporary table sectorTradeData(sector text, change real)
     ";
-                sqlResultBool = cn.executeUpdate(strSQL);
+                sqlResultBool = globalHelper.executeUpdate(cn, strSQL);
                 if (!sqlResultBool)
                 {
                     global.logError("buildComparisonGraphDescription:Unable to create temp table sectorTradeData: " + strSQL);
@@ -199,7 +199,7 @@ namespace Caldelix
     from sectorTbl
     group by sector
     ";
-                sqlResultBool = cn.executeUpdate(strSQL);
+                sqlResultBool = globalHelper.executeUpdate(cn, strSQL);
                 if (!sqlResultBool)
                 {
                     global.logError("buildComparisonGraphDescription:Unable to create temp table sectorTradeData: " + strSQL);

@@ -123,7 +123,7 @@ namespace Caldelix
         switch (lngBrokerID)
         {
           // merrill fund transfers
-          case ((long)connectInfo.brokerIDEnum.merrill):
+          case ((long)brokerEnum.Merrill):
           {
             //money in indicated by increase in cash, isPending - yes
             strSQL = @"insert into performCalc(positionDate, currentValue ,priorValue ,priorPositionDate) select p.positionDate "
@@ -506,7 +506,7 @@ namespace Caldelix
     /// Unlike calcLinkedRateOfReturn, these inputs are fractions, with 0.05 meaning 5%. The outputs
     /// are still in percent. Example: 0.1 then 0.1 gives (1.21 - 1) * 100 = 21.
     /// </summary>
-    public (double, double) calcLinkedRateOfReturnInvestmentAndBenchmark(List<(double dblInvestiment, double dblBenchmark)> perfData)
+    public (double inv, double benchmark) calcLinkedRateOfReturnInvestmentAndBenchmark(List<(double dblInvestiment, double dblBenchmark)> perfData)
     {
       if (perfData.Count < 1)
       {
@@ -581,7 +581,7 @@ namespace Caldelix
     /// as a series.
     /// </summary>
     public (riskResultEnum riskResult, double riskResultMultiple, double downsideRisk)
-      calcRiskAgainstBenchmark(chartSeriesData invPerfData, chartSeriesData benchPerfData, double? invDrawdown, double? invDownDev)
+      calcRiskAgainstBenchmark(chartSeriesData invPerfData, chartSeriesData benchPerfData, double? invDrawdown = null, double? invDownDev = null)
     {
       // Without a series, both values are needed because neither could be computed.
       if ((invPerfData == null) && (invDrawdown == null || invDownDev == null))
@@ -600,7 +600,7 @@ namespace Caldelix
         dblInvestmentDrawdown = calcMaxDrawdown(invPerfData);
       }
       double dblBenchmarkDrawdown = calcMaxDrawdown(benchPerfData);
-      double dblDrawDownRiskLevel = higherDrawDown(dblInvestmentDrawdown, dblBenchmarkDrawdown);
+      double dblDrawDownRiskLevel = performanceRiskMultiple(dblInvestmentDrawdown, dblBenchmarkDrawdown);
 
       double dblInvestmentDownsideDeviation = 0;
       if (invDownDev != null)
@@ -613,7 +613,7 @@ namespace Caldelix
 
       }
       double dblBenchmarkDownsideDeviation = calcDownsideDeviation(benchPerfData);
-      double dblDownsideDeviationRiskLevel = higherDrawDown(dblInvestmentDownsideDeviation, dblBenchmarkDownsideDeviation);
+      double dblDownsideDeviationRiskLevel = performanceRiskMultiple(dblInvestmentDownsideDeviation, dblBenchmarkDownsideDeviation);
 
       // No drawdown and no downside deviation on either side leaves nothing to compare, so the
       // result is notApplicable.
