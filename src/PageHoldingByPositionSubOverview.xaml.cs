@@ -17,9 +17,9 @@ namespace Caldelix {
         public void positionChanged(string newAssetID) {
             assetID = newAssetID;
             var aht = @global.appDB.retrievePositionOverview(assetID);
-            string htmlIncome = aht.htmlSummaryIncome;
-            string htmlPerformance = aht.htmlSummaryPerformance;
-            string htmlBehavior = aht.htmlSummaryBehavior;
+            string htmlIncome = aht.positionOverview;
+            string htmlPerformance = aht.performance;
+            string htmlBehavior = aht.behavior;
 
             WebViewIncome.NavigateToString(htmlIncome);
             WebViewPerformance.NavigateToString(htmlPerformance);

@@ -22,7 +22,7 @@ namespace Caldelix {
             InitializeComponent();
             // Investments are loaded before the grids so the picker is populated when the window
             // opens.
-            List<(string ID, string symbolCusip, string name, string sector, string assetTypeID, string assetTypeDesc, string assetClass, string countryID)> aryInvestmentValues = global.appDB.getSettingInvestment();
+            List<(string ID, string symbolCusip, string name, string sector, string assetTypeID, string assetTypeDesc, string assetClass, string countryID)> aryInvestmentValues = global.appDB.getSettingInvestment(null);
             foreach((string ID, string symbolCusip, string name, string sector, string assetTypeID, string assetTypeDesc, string assetClass, string countryID) a in aryInvestmentValues) {
                 aryInvestment.Add(new investmentInfoSettingClass() {
                     ID = a.ID,
@@ -52,7 +52,7 @@ namespace Caldelix {
         /// when it has rows, and sets the recalculation panel from the stored flag.
         /// </summary>
         private void reloadTableValues() {
-            List<(string id, string dateCost, string accountName, string symbolCusip, string assetName, string costAmount, string accountID, string assetID, string dateDB)> aryCostOverrides = global.appDB.getSettingCostOverride();
+            List<(string id, string dateCost, string accountName, string symbolCusip, string assetName, string costAmount, string accountID, string assetID, string dateDB)> aryCostOverrides = global.appDB.getSettingCostOverride(null).Select(x => (x.id, x.theDate, x.account, x.symbol, x.securityName, x.amount, x.accountID, x.Item8.assetID, x.Item8.dateCost)).ToList();
             gridViewModel.ColCostEntry.Clear();
             foreach ((string id, string dateCost, string accountName, string symbolCusip, string assetName, string costAmount, string accountID, string assetID, string dateDB) a in aryCostOverrides) {
                 gridViewModel.ColCostEntry.Add(new costValueSettingClass() {
@@ -70,7 +70,7 @@ namespace Caldelix {
             // The missing-cost query gives unnamed tuples; only items 8, 9, 2 and 3 are used, as
             // date, account, symbol and name, so a change to that column order would move the
             // shown values.
-            List<(string, string, string, string, string, string, string, string, string)> aryCostMissing = global.appDB.getSettingCostMissing();
+            List<(string, string, string, string, string, string, string, string, string)> aryCostMissing = global.appDB.getSettingCostMissing().Select(x => (x.id, x.symbolCusip, x.name, x.sector, x.assetTypeID, x.type, x.asset_class, x.Item8.positionDate, x.Item8.accountNumber)).ToList();
             gridViewModelMissing.ColCostEntry.Clear();
             foreach ((string, string, string, string, string, string, string, string, string) a in aryCostMissing) {
                 gridViewModelMissing.ColCostEntry.Add(new costValueSettingClass() {

@@ -596,7 +596,7 @@ namespace Caldelix
     /// onward, skipping the separator character after the date. Entries are returned newest ID
     /// first.
     /// </summary>
-    public List<errorLogClass> getSettingLogEntries(string dbDate, bool isOnlyError)
+    public List<errorLogClass> getSettingLogEntries(string dbDate, bool isOnlyInternal)
     {
       //
       // return a list of log entries for the date requested
@@ -612,14 +612,14 @@ namespace Caldelix
           return aryReturn;
         }
 
-        if (isOnlyError)
+        if (isOnlyInternal)
         {
           strSQL = @"
       select substr(errorDate,1,10) as theDate,substr(errorDate, 12, length(errorDate) - 11) as theTime,*
           from errorLog
     
           where substr(errorDate, 1, 10) = @dbErrorDate
-        and isError = 1
+        and isInternal = 1
       order by ID desc
       ";
         }

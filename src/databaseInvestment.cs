@@ -164,10 +164,10 @@ namespace Caldelix
     /// Builds the pick list of assets ordered by name. It returns null when the database cannot be
     /// opened, so callers must check for null as well as for an empty list.
     /// </summary>
-    public  List<(string id, string symbolCusip, string name)> getInvestmentSelection(bool onlyCurrentPosition = false)
+    public  List<(string intID, string strSymbolCusip, string strName)> getInvestmentSelection(bool onlyCurrentPosition = false)
     {
 
-      List<(string id, string symbolCusip, string name)> lstInvestSelection = new List<(string id, string symbolCusip, string name)>();
+      List<(string intID, string strSymbolCusip, string strName)> lstInvestSelection = new List<(string intID, string strSymbolCusip, string strName)>();
 
       using (SQLiteConnection theDB = globalHelper.getConnection(getDatabaseNameAndPath(false)))
       {
@@ -229,7 +229,7 @@ namespace Caldelix
     /// Gathers everything for the position header in one connection. Any part that finds no rows
     /// leaves its field at the initial empty or null value.
     /// </summary>
-    public positionInfoHeadingStruct? getPositionInfoHeading(string strAssetID, bool isGraphBasedOnPrice)
+    public positionInfoHeadingStruct? getPositionInfoHeading(string strAssetID, bool isGraphBasedOnPrice = true)
     {
 
       string cusipSymbol = "";
@@ -410,7 +410,7 @@ namespace Caldelix
     /// reference line. When dbConn is passed in, it is used and left open; when it is null, a
     /// connection is opened here and closed in the finally block.
     /// </summary>
-    public List<chartSeriesData> getPositionInfoHeadingGraph(string strAssetID, bool isGraphBasedOnPrice, SQLiteConnection dbConn)
+    public List<chartSeriesData> getPositionInfoHeadingGraph(string strAssetID, bool isGraphBasedOnPrice = true, SQLiteConnection dbConn = null)
     {
 
       var lstChartSeriesData = new List<chartSeriesData>();

@@ -59,19 +59,19 @@ namespace Caldelix
             var aryData = @global.appDB.getAssetType();
             foreach (var row in aryData)
             {
-                aryAssetType.Add(new assetTypeInfoSettingClass() { ID = row.assetTypeID, code = row.code, name = row.name, assetClass = row.assetClass });
+                aryAssetType.Add(new assetTypeInfoSettingClass() { ID = row.ValueMember, code = row.Code, name = row.DisplayMember, assetClass = row.assetClass });
             }
             cboType.ItemsSource = aryAssetType;
             var aryData2 = @global.appDB.getSector();
             foreach (var row2 in aryData2)
             {
-                arySector.Add(new sectorInfoSettingClass() { ID = row2.sectorID, name = row2.name });
+                arySector.Add(new sectorInfoSettingClass() { ID = row2.ValueMember, name = row2.DisplayMember });
             }
             cboSector.ItemsSource = arySector;
             var aryData3 = @global.appDB.getCountry();
             foreach (var row3 in aryData3)
             {
-                aryCountry.Add(new countryInfoSettingClass() { ID = row3.countryID, code = row3.code, name = row3.name });
+                aryCountry.Add(new countryInfoSettingClass() { ID = row3.ValueMember, code = row3.Code, name = row3.DisplayMember });
             }
             cboCountry.ItemsSource = aryCountry;
         }
@@ -380,12 +380,12 @@ namespace Caldelix
                 {
                     cboInvestmentViewModel.ColInvestmentInfo.Add(new investmentInfoSettingClass()
                     {
-                        ID = row.ID,
-                        symbolCusip = row.symbolCusip,
+                        ID = row.id,
+                        symbolCusip = row.SymbolCusip,
                         name = row.name,
                         sector = row.sector,
                         assetTypeID = row.assetTypeID,
-                        assetType = row.assetType,
+                        assetType = row.type,
                         assetClass = row.assetClass,
                         countryID = row.countryID
                     });

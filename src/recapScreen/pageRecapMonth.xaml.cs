@@ -17,7 +17,7 @@ namespace Caldelix.recapScreen
     public partial class PageRecapMonth :  mainWindowPageClass
     {
         /// <summary>
-        /// Index 0 of aryTimeFrameSummary is the ALL entry and index 1 the most recent month.
+        /// Index 0 of aryTimeFrameSummary is the ALL entry and index 1 the most recent year.
         /// </summary>
         public PageRecapMonth()
         {
@@ -25,7 +25,7 @@ namespace Caldelix.recapScreen
 
             cboMonth.ItemsSource = @global.aryTimeFrameSummary;
             if (@global.aryTimeFrameSummary.Count > 1)
-                cboMonth.SelectedIndex = 1;     // choose the most recent month
+                cboMonth.SelectedIndex = 1;     // choose the most recent year
             else
                 cboMonth.SelectedIndex = 0;     // choose <ALL>
 
@@ -65,23 +65,23 @@ namespace Caldelix.recapScreen
         }
 
         /// <summary>
-        /// Rebuilds g_listRecapMonth from the summary records for the chosen month, or for all
-        /// months when ALL is chosen, then selects the first entry.
+        /// Rebuilds g_listRecapMonth from the summary records for the chosen year, or for all
+        /// years when ALL is chosen, then selects the first entry.
         /// </summary>
         public override void reloadControllerData(bool isInitialization=false)
         {
            try
             {
-                // An empty string asks getSummaryRecords for every month; the ALL check ignores
+                // The combo holds years; an empty string asks getSummaryRecords for every year; the ALL check ignores
                 // case.
-                string month = (string)cboMonth.SelectedValue;
-                if (month.ToUpper()=="ALL")
+                string strYear = (string)cboMonth.SelectedValue;
+                if (strYear.ToUpper()=="ALL")
                 {
-                    month = "";
+                    strYear = "";
                 }
 
                 //Get all of the summary records for this time frame
-                List<databaseInvestment.summaryTableData> recs = @global.appDB.getSummaryRecords(month);
+                List<databaseInvestment.summaryTableData> recs = @global.appDB.getSummaryRecords(strYear);
 
                 //clear the collection
                 @global.g_listRecapMonth.Clear();
@@ -99,7 +99,7 @@ namespace Caldelix.recapScreen
                     string theClass = "up";
                     string img = "";
                     string html = buildMonthHTML(theMonth);
-                    if (month != "")
+                    if (strYear != "")
                     {
                         //If the user is not viewing all of the years then leave the year blank
                         //they don't find it helpful to have it duplicated.
