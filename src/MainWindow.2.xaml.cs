@@ -5,9 +5,9 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Caldelix.Database;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
+using Telerik.Windows;
 using Microsoft.Win32;
 using MessageBox = System.Windows.MessageBox;
 

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using databaseInvestment;
+using static Caldelix.databaseInvestment;
 using System.Security.Cryptography;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using types;
 using System.Windows.Controls;
 using System.Windows;
 using Point = System.Windows.Point;
@@ -66,6 +65,18 @@ namespace Caldelix {
             }
         }
 
+
+        /// <summary>
+        /// Colours exported records by the day's change: gains green, losses red.
+        /// </summary>
+        private void theGrid_ElementExporting(object sender, GridViewElementExportingToDocumentEventArgs e) {
+            if (e.Element == ExportElement.Record && e.Context.Current is HoldingPositionClass item) {
+                if (item.diffAmount > 0)
+                    e.Cell.Background = global.g_color_green;
+                else if (item.diffAmount < 0)
+                    e.Cell.Background = global.g_color_red;
+            }
+        }
 
         /// <summary>
         /// Selection opens security details

@@ -1,4 +1,3 @@
-using databaseInvestment;
 using System;
 using System.Collections.Generic;
 using System.Web;
@@ -6,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Point = System.Windows.Point;
 using Telerik.Windows.Controls;
-using types;
 
 namespace Caldelix {
     /// <summary>

@@ -1,4 +1,4 @@
-using databaseInvestment;
+using static Caldelix.databaseInvestment;
 using System;
 using System.Collections.Generic;
 using System.Web;
@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Point = System.Windows.Point;
 using Telerik.Windows.Controls;
-using types;
 
 namespace Caldelix {
     /// <summary>

@@ -179,7 +179,7 @@ namespace Caldelix
                     {
                         // Class names come from data, so they are escaped before they go into the
                         // HTML.
-                        sbHTML.Append(hb.field(hb.htmlSafeString(Utils.UppercaseFirstLetter(pair.Key)), true));
+                        sbHTML.Append(hb.field(hb.htmlSafeString(global.mixedCaseString(pair.Key)), true));
                         htmlBuilder.textColorENUM classColor = getCorrelationColor(pair.Value);
                         sbHTML.Append(hb.field(hb.textColored(global.amountToString(pair.Value), classColor), false));
                         sbHTML.Append(hb.field(hb.textColored(getCorrelationRange(pair.Value), classColor), false));

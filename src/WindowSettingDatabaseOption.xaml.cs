@@ -95,7 +95,7 @@ namespace Caldelix
                 global.appDB.resetCoachmark();
                 // Clearing the in-memory list lets coachmarks show again on screens already
                 // visited in this session; resetting only the database would wait for a restart.
-                global.aryCoachmarkScreenChecked.RemoveAll();
+                global.aryCoachmarkScreenChecked.Clear();
                 global.logActivity("reset tutorial for all screens");
             } 
             catch (Exception exc) { global.logError("btnResetTutorial", exc); }

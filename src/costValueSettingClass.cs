@@ -2,6 +2,9 @@ namespace Caldelix {
     /// <summary>
     /// Grid row used for both saved cost overrides and missing-cost positions; missing-cost rows
     /// fill only the date, account, symbol and name, and the rest stay "".
+    /// Every field is held as a string and starts as empty text rather than null, so a row that
+    /// never gets a value still binds and compares as "". Amounts and dates are not parsed here;
+    /// callers convert them.
     /// </summary>
     public class costValueSettingClass {
         private string _id = "";

@@ -1,4 +1,3 @@
-using static globalResxTextProvider;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
@@ -6,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Media;
 using System.Windows;
-using static Caldelix.globalClass;
 using System;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Diagrams.Core;
@@ -14,10 +12,9 @@ using System.Data.Common;
 using System.Globalization;
 using static Caldelix.databaseInvestment;
 using Telerik.Windows.Controls.ScheduleView;
-using static Caldelix.htmlBuilder;
+using static htmlBuilder;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using static Caldelix.databaseMaintainance;
 
 namespace Caldelix
 {

@@ -10,8 +10,6 @@ using Telerik.Windows;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Controls.GridView;
-using sqliteWrapper.queryResult;
-using ChilkatAPIWrapper;
 
 namespace Caldelix
 {
@@ -427,6 +425,17 @@ namespace Caldelix
             TdAmeritrade = 4,
             Schwab = 5
 
+        }
+        /// <summary>
+        /// Category of an activity row, used to colour exported activity records.
+        /// </summary>
+        [Flags]
+        public enum TransactionCategory
+        {
+            None = 0,
+            DividendOrInterest = 1,
+            DepWitFee = 2,
+            Trade = 4
         }
         /// <summary>
         /// Only updates the existing importSetting row whose importType matches; no row is inserted

@@ -148,6 +148,12 @@ namespace Caldelix
         public static System.Drawing.Color g_color_sectionBackground = System.Drawing.Color.White;
         public static System.Drawing.Color g_color_screenBackground = System.Drawing.Color.FromArgb(237, 230, 220);
         public static System.Drawing.Color g_color_text = System.Drawing.Color.FromArgb(81, 74, 64);
+        /// <summary>
+        /// background of exported activity records, by transaction category
+        /// </summary>
+        public static System.Drawing.Color g_color_TransactionDividendOrInterest = System.Drawing.Color.FromArgb(226, 244, 228);
+        public static System.Drawing.Color g_color_TransactionDepWitFee = System.Drawing.Color.FromArgb(255, 243, 214);
+        public static System.Drawing.Color g_color_TransactionTrade = System.Drawing.Color.FromArgb(225, 233, 250);
 
         public static System.Drawing.Color coachmarkButtonBackgroundColor = System.Drawing.Color.FromArgb(54, 116, 225);
 

@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Data.SQLite;
 using System.Web;
+using Caldelix;
 
 /// <summary>
 /// Builds an HTML page as a series of returned strings; the caller concatenates them in call order.

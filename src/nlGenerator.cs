@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
+using Caldelix;
 
 /// <summary>
 /// Builds varied sentences by picking random linking words and synonyms; the same inputs can give

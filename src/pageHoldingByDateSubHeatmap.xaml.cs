@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using databaseInvestment;
+using static Caldelix.databaseInvestment;
 using System.Security.Cryptography;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls.TreeMap;
-using types;
 using System.Windows.Controls;
 using System.Windows;
 using Point = System.Windows.Point;

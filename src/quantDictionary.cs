@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
+using Caldelix;
 
 /// <summary>
 /// Maps a numeric change onto a descriptive word by threshold, and supplies random synonyms.

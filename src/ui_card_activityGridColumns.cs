@@ -68,6 +68,20 @@ namespace Caldelix
         public long anaEntirePortfolio { get => _anaEntirePortfolio; set => _anaEntirePortfolio = value; }
         public double price { get => _price; set => _price = value; }
         public string assetID { get => _assetID; set => _assetID = value; }
+        public databaseInvestment.TransactionCategory transactionCategory
+        {
+            get
+            {
+                databaseInvestment.TransactionCategory category = databaseInvestment.TransactionCategory.None;
+                if (_transactionType.Contains("Dividend") || _transactionType.Contains("Interest"))
+                    category |= databaseInvestment.TransactionCategory.DividendOrInterest;
+                if (_transactionType.Contains("Contribution") || _transactionType.Contains("Withdrawal") || _transactionType.Contains("Fee"))
+                    category |= databaseInvestment.TransactionCategory.DepWitFee;
+                if (_anaIsTrade == 1)
+                    category |= databaseInvestment.TransactionCategory.Trade;
+                return category;
+            }
+        }
         #endregion
 
     }

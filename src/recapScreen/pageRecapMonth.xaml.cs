@@ -166,19 +166,19 @@ namespace Caldelix.recapScreen
                 labels.Add(new htmlBuilder.segmentLabel("By Percent", "showHide('pct',true);showHide('amt',false);"));
 
                 sb.Append(hb.segmentControl(
-                    id: null,
-                    leaveWordLabel: "Below are the top and bottom performers:&nbsp;&nbsp;",
-                    labels: labels
+                    controlFunction: null,
+                    leftLabel: "Below are the top and bottom performers:&nbsp;&nbsp;",
+                    arySegment: labels
                     )
                 );
 
                 sb.Append("<br/>\n");
-                sb.Append(hb.div("amt"));
+                sb.Append(hb.div("amt", null));
 
                 sb.Append("<br/>\n" + theMonth.textPerformAmt);
 
                 // The percent table starts hidden, so "By Amount" is the view shown by default.
-                sb.Append(hb.div("pct", div_style: "display:none"));
+                sb.Append(hb.div("pct", style: "display:none"));
 
                 sb.Append("<br/>\n" + theMonth.textPerformPct);
 
