@@ -62,6 +62,115 @@ namespace Caldelix
         internal Telerik.Windows.Controls.Label labelChartWarningComparison;
         internal RadCartesianChart chartComparison;
 
+        public PageGraph()
+        {
+            InitializeComponent();
+
+            try
+            {
+                theTimer = new System.Windows.Threading.DispatcherTimer() { Interval = TimeSpan.FromSeconds(1) };
+                theTimer.Tick += theTimer_Tick;
+
+                lblHeader.Content = "Composition by";
+                cboGraphType.ItemsSource = new List<string>() { "Sector", "Asset Type" };
+                cboGraphType.SelectedIndex = 0;
+                lblFor.Content = "for";
+                cboTimespan.ItemsSource = global.g_aryTimeFrame;
+                cboTimespan.SelectedValue = global.g_appSetting.graphTimeFrame;
+                labelChartWarningTimeline.Content = "Not enough data to chart.";
+                labelChartWarningComparison.Content = "Not enough data to chart.";
+                chartTimeline.HorizontalAxis = new CategoricalAxis();
+                chartComparison.HorizontalAxis = new CategoricalAxis();
+                buttonPlayText.Text = @global.GetGlyph(GLYPH_PLAY);
+                theSlider.Minimum = 0;
+                theSlider.SmallChange = 1;
+                theSlider.IsSnapToTickEnabled = true;
+                theSlider.TickFrequency = 1;
+                lblType.Content = "Compare";
+                cboDateStart.DisplayMemberPath = "presentationDate";
+                cboDateEnd.DisplayMemberPath = "presentationDate";
+                tabControlComparison.Items.Add(new RadTabItem() { Header = "Change" });
+                tabControlComparison.Items.Add(new RadTabItem() { Header = "Start" });
+                tabControlComparison.Items.Add(new RadTabItem() { Header = "End" });
+                tabControlComparison.SelectedIndex = 0;
+                textComparison.TextWrapping = TextWrapping.Wrap;
+
+                // Loads before the handlers are attached, so the initial selections do not reload.
+                reloadControllerData(true);
+
+                cboGraphType.SelectionChanged += cboChart_selectionChanged;
+                cboTimespan.SelectionChanged += cboChart_selectionChanged;
+                theSlider.AddHandler(UIElement.MouseLeftButtonUpEvent, new System.Windows.Input.MouseButtonEventHandler(slider_MouseUp), true);
+                cboDateStart.SelectionChanged += cboDate_selectionChanged;
+                cboDateEnd.SelectionChanged += cboDate_selectionChanged;
+                tabControlComparison.SelectionChanged += tabControlComparison_selectionChanged;
+            }
+            catch (Exception ex)
+            {
+                @global.logError("PageGraph:initialize", ex);
+            }
+        }
+
+        // graph type or timespan changed - reload both charts
+        private void cboChart_selectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            reloadControllerData(false);
+        }
+
+        public override void reloadControllerData(bool isInitialization = false)
+        {
+            try
+            {
+                isReloadingControllerData = true;
+                theTimer.Stop();
+                bIsPlaying = false;
+                buttonPlayText.Text = @global.GetGlyph(GLYPH_PLAY);
+
+                // top chart: one series per position date in the timespan, the newest shown first
+                string strDayRange = @global.timeframePickerToJulianAmount((string)cboTimespan.SelectedValue);
+                aryChartSeries = @global.appDB.retrieveTimeframeGraphData(strDayRange, (string)cboGraphType.SelectedValue);
+                bool hasTimeline = aryChartSeries.Count > 0;
+                labelChartWarningTimeline.Visibility = hasTimeline ? Visibility.Hidden : Visibility.Visible;
+                chartTimeline.Visibility = hasTimeline ? Visibility.Visible : Visibility.Hidden;
+                intChartIndex = Math.Max(aryChartSeries.Count - 1, 0);
+                theSlider.Maximum = intChartIndex;
+                theSlider.Value = intChartIndex;
+                if (hasTimeline)
+                    updateTopChart();
+
+                // bottom chart: the first and the last position dates of the timespan
+                aryDate = @global.g_aryPositionDate;
+                cboDateStart.ItemsSource = aryDate;
+                cboDateEnd.ItemsSource = aryDate;
+                cboDateStart.SelectedIndex = hasTimeline ? aryDate.FindIndex(d => d.dbDate == aryChartSeries[0].dbDate) : -1;
+                cboDateEnd.SelectedIndex = aryDate.Count - 1;
+                strDateStart = cboDateStart.SelectedIndex >= 0 ? aryDate[cboDateStart.SelectedIndex].dbDate : "";
+                strDateEnd = cboDateEnd.SelectedIndex >= 0 ? aryDate[cboDateEnd.SelectedIndex].dbDate : "";
+                updateBottomChart();
+            }
+            catch (Exception ex)
+            {
+                @global.logError("PageGraph:reloadControllerData", ex);
+            }
+            finally
+            {
+                isReloadingControllerData = false;
+            }
+        }
+
+        // reload the comparison data for the two chosen dates, then show the selected tab
+        public void updateBottomChart()
+        {
+            string strType = (string)cboGraphType.SelectedValue;
+            bool hasDates = strDateStart != "" && strDateEnd != "" && strDateStart != strDateEnd;
+            aryComparisonGraphData = hasDates ? @global.appDB.retrieveComparisonGraphData(strDateStart, strDateEnd, strType) : new List<databaseInvestment.chartSeriesData>();
+            tradingData = hasDates ? @global.appDB.buildComparisonGraphDescription(strDateStart, strDateEnd, "SECTOR", textComparison) : new databaseInvestment.chartSeriesData();
+            bool hasComparison = aryComparisonGraphData.Count == 3;
+            labelChartWarningComparison.Visibility = hasComparison ? Visibility.Hidden : Visibility.Visible;
+            chartComparison.Visibility = hasComparison ? Visibility.Visible : Visibility.Hidden;
+            changeBottomChart();
+        }
+
         // build the page layout
         public void InitializeComponent()
         {
