@@ -115,7 +115,9 @@ namespace Caldelix.Tests
       Assert.All(list, x => Assert.InRange(x.correlationPortfolio, -1, 1));
       Assert.Contains("portfolio", summary.Keys);
       Assert.Contains("Equity", summary.Keys);
-      Assert.Null(global.appDB.calcCorrelation("", "2023-06-30").correlationList);
+      // a start without an end is refused: logged, and the error window cannot open here
+      Assert.ThrowsAny<Exception>(() => global.appDB.calcCorrelation("", "2023-06-30"));
+      Assert.Contains(global.g_aryLog, x => x.errorDescription.StartsWith("calcCorrelation:start date and end date"));
     }
   }
 }
