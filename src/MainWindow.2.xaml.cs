@@ -51,7 +51,7 @@ namespace Caldelix
 			{
 				@global.appDB.isDemo = true;
 				@global.g_useDemoWhenDbEmpty = true;
-				@global.processDatabaseSwitchToFromDemo(forceToSwitch: true);
+				@global.processDatabaseSwitchToFromDemo(isCalledFromMainWindowInitialize: true);
 			}
 
 			@global.setApplicationTitle();

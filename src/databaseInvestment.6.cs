@@ -1187,12 +1187,12 @@ namespace Caldelix
         int i = 1;
         var dbFileNameIterator = "investmentAppDB";
         var dbFileNameOnly = String.Format("{0}{1}.sqlite", dbFileNameIterator, i);
-        var dbFileNameAndPath = dbDirectoryPath + dbFileNameOnly;
+        var dbFileNameAndPath = Path.Combine(dbDirectoryPath, dbFileNameOnly);
         while (File.Exists(dbFileNameAndPath))
         {
           i += 1;
           dbFileNameOnly = String.Format("{0}{1}.sqlite", dbFileNameIterator, i);
-          dbFileNameAndPath = dbDirectoryPath + dbFileNameOnly;
+          dbFileNameAndPath = Path.Combine(dbDirectoryPath, dbFileNameOnly);
         }
         // File.Copy without overwrite throws if the target appeared between the existence check
         // and the copy; the catch below turns that into a false return.

@@ -437,14 +437,15 @@ namespace Caldelix
             try
             {
                 // The connection is opened on the path from global.appDB rather than this
-                // instance's own path, so saving goes to the application's active database.
-                using (SQLiteConnection con = globalHelper.getConnection(global.appDB.getDatabaseNameAndPath()))
+                // instance's own path, so saving goes to the application's real file, where
+                // importSettingRetrieve reads it.
+                using (SQLiteConnection con = globalHelper.getConnection(global.appDB.getDatabaseNameAndPath(true)))
                 {
                     // A null connection is logged and reported as a failed save before any SQL is
                     // built.
                     if (con == null)
                     {
-                        @global.logError("importSettingSave:Unable to open db to " + getDatabaseNameAndPath());
+                        @global.logError("importSettingSave:Unable to open db to " + getDatabaseNameAndPath(true));
                         return false;
                     }
                     // sqlArg is a shared instance field, so it is cleared first to drop parameters
