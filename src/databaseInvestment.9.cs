@@ -62,14 +62,15 @@ namespace Caldelix
       {
         Directory.CreateDirectory(dbDirectoryPath);
 
+        //
+        // the template and the sample file are (re)made when missing or older than their script
         string scriptPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dbScriptFolder);
         string templatePath = dbApplicationPath + dbFileNameOriginal;
-        if (!File.Exists(templatePath) && !createDBFromScript(templatePath, Path.Combine(scriptPath, dbScriptSchema)))
+        if (!createDBFromScript(templatePath, Path.Combine(scriptPath, dbScriptSchema)))
         {
           return false;
         }
-        string demoPath = Path.Combine(dbDirectoryPath, dbFileNameDemo);
-        if (!File.Exists(demoPath) && !createDBFromScript(demoPath, Path.Combine(scriptPath, dbScriptDemo)))
+        if (!createDBFromScript(Path.Combine(dbDirectoryPath, dbFileNameDemo), Path.Combine(scriptPath, dbScriptDemo)))
         {
           return false;
         }
@@ -124,11 +125,16 @@ namespace Caldelix
 
 
     /// <summary>
-    /// Runs a shipped SQL script into a new file, written under a temporary name first so a
-    /// failed script leaves no half-made database behind.
+    /// Runs a shipped SQL script into a new file when the file is missing or older than the
+    /// script. The file is written under a temporary name first so a failed script leaves no
+    /// half-made database behind.
     /// </summary>
     private bool createDBFromScript(string dbPath, string scriptPath)
     {
+      if (File.Exists(dbPath) && File.GetLastWriteTimeUtc(dbPath) >= File.GetLastWriteTimeUtc(scriptPath))
+      {
+        return true;
+      }
       string tempPath = dbPath + ".new";
       if (File.Exists(tempPath)) { File.Delete(tempPath); }
       using (SQLiteConnection myDB = globalHelper.getConnection(tempPath))
@@ -146,7 +152,7 @@ namespace Caldelix
         @global.logError("createDBFromScript:Unable to run " + scriptPath, false);
         return false;
       }
-      File.Move(tempPath, dbPath);
+      File.Move(tempPath, dbPath, true);
       @global.logActivity("Created " + Path.GetFileName(dbPath) + " from " + Path.GetFileName(scriptPath));
       return true;
     }
