@@ -342,7 +342,7 @@ class htmlBuilder
     /// Only one div is tracked: opening a new one first closes the previous div, so divs never
     /// nest.
     /// </summary>
-    public string div(string id, string style)
+    public string div(string id, string style = null)
     {
         StringBuilder strResult = new StringBuilder("");
         strResult.Append(divClose());
@@ -582,9 +582,10 @@ class htmlBuilder
         }
         return strResult;
     }
-    public string field(string theText, bool newRecord = false, bool hasBorder = false, int? intColumnParam = null)
+    public string field(string theText, bool newRecord = false, bool hasBorder = false, int? intColumnParam = null, bool bold = false)
     {
         string strResult = "";
+        if (bold) theText = this.bold(theText);
         if (bTableOpen == false)
         {
             global.logError("HTMLBuilder.field:the field method was called for value " + theText + " before the table was created.", true);

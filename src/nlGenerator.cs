@@ -23,7 +23,8 @@ class nlGenerator
         NONE,
         ANALYSIS,
         ADDITION,
-        ADDITION_WITH_SENTIMENT
+        ADDITION_WITH_SENTIMENT,
+        OBSERVATION
     }
     public quantDictionary qDict = new quantDictionary();
     /// <summary>
@@ -149,6 +150,11 @@ class nlGenerator
                     aryStrings.Add("what's more, bad news,");
                     aryStrings.Add("also disappointingly");
                 }
+                break;
+            case transitionEnum.OBSERVATION:
+                aryStrings.Add("looking at the results,");
+                aryStrings.Add("it can be observed that");
+                aryStrings.Add("notably,");
                 break;
         }
         // A new Random on each call is seeded from the clock on .NET Core, so each call picks

@@ -173,7 +173,7 @@ namespace Caldelix.recapScreen
                 );
 
                 sb.Append("<br/>\n");
-                sb.Append(hb.div("amt", null));
+                sb.Append(hb.div("amt"));
 
                 sb.Append("<br/>\n" + theMonth.textPerformAmt);
 
