@@ -913,16 +913,6 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
           return false;
         }
 
-        strSQL = @"
-                 delete from plIncome;
-               ";
-        sqlResultBool = globalHelper.executeUpdate(theDB, strSQL);
-        if (!sqlResultBool)
-        {
-          global.logError("updatePositionPL:Unable to remove old records from plIncome(realized):" + strSQL, true);
-          return false;
-        }
-
         // Realized P&L is (average sale price - prior price, or cost per share when no prior) *
         // total shares sold. Example: 10 shares sold at an average of 55 against a prior price of
         // 50 gives 50.
@@ -968,6 +958,16 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
         //'===========================================
         //'-------- Dividend
         //'===========================================
+
+        strSQL = @"
+                 delete from plIncome;
+               ";
+        sqlResultBool = globalHelper.executeUpdate(theDB, strSQL);
+        if (!sqlResultBool)
+        {
+          global.logError("updatePositionPL:Unable to remove old records from plIncome(dividend):" + strSQL, true);
+          return false;
+        }
 
         strSQL = @"
                 insert into plIncome(positionID, income)
@@ -1852,7 +1852,7 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
                 }
                 else
                 {
-                  strEndDate = string.Format("{0}-{1}-01", year, long.Parse(month) + 1);
+                  strEndDate = string.Format("{0}-{1:00}-01", year, long.Parse(month) + 1);
                 }
 
                 List<databaseInvestment.chartSeriesData> portliosPerformance = theAppDB.getPortfolioPerformance("", strStartDate, strEndDate);
@@ -2401,6 +2401,9 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
           importDone();
           return;
         }
+        // The importers write to the real file, getDatabaseNameAndPath(true); leaving demo mode
+        // here makes every stage, the analysis included, work on that same file.
+        global.appDB.isDemo = false;
 
         // Each tick runs one stage on the UI thread, which keeps the window responsive between
         // stages.
@@ -2455,6 +2458,7 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
         {
           global.logActivity("user terminated import.");
           importDone();
+          return;
         }
 
         // A true result means all stages are finished.

@@ -17,6 +17,16 @@ namespace Caldelix
             activity ,
             none
         }
+        public enum importStageEnum
+        {
+            import_position,
+            import_position_complete,
+            import_activity,
+            import_activity_complete,
+            analyze,
+            analyze_complete,
+            completed
+        }
 
         const string filePrefix_holding = "Holdings";
         const string filePrefix_activity = "PendingA";
@@ -98,8 +108,8 @@ namespace Caldelix
                     break;
 
                 case (int)importStageEnum.completed:
-                    // These flags are set only after every earlier stage has succeeded.
-                    global.appDB.isDemo = false;
+                    // Set only after every earlier stage has succeeded (demo mode ended when the
+                    // import started).
                     global.appDB.refreshDateTime = DateTime.Now;
 
                     strStageDescription = "Import completed successfully.";
@@ -729,9 +739,8 @@ namespace Caldelix
                         if (lineCounter > 1)
                         {
                             string tradeDate = getDateStringFromFileData(fileFields[tradeDateCol]);
-                            // A settlement date with no slashes falls back to the raw trade-date
-                            // cell. That cell is passed through as given, not reformatted.
-                            string settlementDate = getDateStringFromFileData(fileFields[settlementDateCol], fileFields[tradeDateCol]);
+                            // A settlement date with no slashes falls back to the converted trade date.
+                            string settlementDate = getDateStringFromFileData(fileFields[settlementDateCol], tradeDate);
                             string strIsPending = getStringFromFileData(fileFields[isPendingCol]).ToLower();
                             int isPending;
                             if (strIsPending == "pending")

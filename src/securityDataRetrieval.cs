@@ -4,6 +4,11 @@ using System.Collections.Generic;
 namespace Caldelix {
     class securityDataRetrieval {
         const string m_iexAPIS_TOKEN = "YOUR_IEX_API_TOKEN";
+        // The service address comes from the app settings (App.config); the defaults are the
+        // service's own host on 443 with TLS.
+        static string m_host => globalHelper.ReadAppSetting("securityDataHost") ?? "cloud.iexapis.com";
+        static int m_port => int.Parse(globalHelper.ReadAppSetting("securityDataPort") ?? "443");
+        static bool m_tls => bool.Parse(globalHelper.ReadAppSetting("securityDataTls") ?? "true");
 
 
         /// <summary>
@@ -26,9 +31,9 @@ namespace Caldelix {
             try {
                 Chilkat.Rest theRest = new Chilkat.Rest();
                 bool bAutoReconnect = true;
-                int port = 443;
-                bool ssl = true;
-                bool bSuccess = theRest.Connect("cloud.iexapis.com", port, bAutoReconnect, ssl);
+                int port = m_port;
+                bool ssl = m_tls;
+                bool bSuccess = theRest.Connect(m_host, port, ssl, bAutoReconnect);
                 if (bSuccess != true) {
                     throw new Exception("trying to connect:" + theRest.LastErrorText);
                 }
@@ -168,9 +173,9 @@ namespace Caldelix {
                 string bestAssetDate = "";
                 Chilkat.Rest theRest = new Chilkat.Rest();
                 bool bAutoReconnect = true;
-                int port = 443;
-                bool ssl = true;
-                bool bSuccess = theRest.Connect("cloud.iexapis.com", port, bAutoReconnect, ssl);
+                int port = m_port;
+                bool ssl = m_tls;
+                bool bSuccess = theRest.Connect(m_host, port, ssl, bAutoReconnect);
                 if (bSuccess != true) {
                     throw new Exception("trying to connect:" + theRest.LastErrorText);
                 }

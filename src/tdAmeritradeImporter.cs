@@ -12,6 +12,11 @@ namespace Caldelix {
         const string m_IMPORT_TYPE = "tdameritrade";
         const databaseInvestment.brokerEnum m_broker = databaseInvestment.brokerEnum.TdAmeritrade;
         string m_accessToken = "";
+        // The broker API address comes from the app settings (App.config); the defaults are the
+        // broker's own host on 443 with TLS.
+        static string m_apiHost => globalHelper.ReadAppSetting("brokerApiHost") ?? "api.tdameritrade.com";
+        static int m_apiPort => int.Parse(globalHelper.ReadAppSetting("brokerApiPort") ?? "443");
+        static bool m_apiTls => bool.Parse(globalHelper.ReadAppSetting("brokerApiTls") ?? "true");
 
 
         Dictionary<string, tdAccount> m_colAccount = new Dictionary<string, tdAccount>();
@@ -127,10 +132,8 @@ namespace Caldelix {
                         return (true);
                     }
                     break;
-                // Only a run that gets through every stage clears the demo flag and records the
-                // refresh time.
+                // Only a run that gets through every stage records the refresh time.
                 case 18://data import is done
-                    global.appDB.isDemo = false;
                     global.appDB.refreshDateTime = DateTime.Now;
                     strStageDescription = "Import completed successfully.";
                     return (true);
@@ -151,10 +154,10 @@ namespace Caldelix {
                 Chilkat.Rest rest = new Chilkat.Rest();
 
                 // Connect to the REST server.
-                bool bTls = true;
-                int port = 443;
+                bool bTls = m_apiTls;
+                int port = m_apiPort;
                 bool bAutoReconnect = false;
-                bool success = rest.Connect("api.tdameritrade.com", port, bTls, bAutoReconnect);
+                bool success = rest.Connect(m_apiHost, port, bTls, bAutoReconnect);
                 if (success != true) {
                     throw new Exception("ConnectFailReason: " + Convert.ToString(rest.ConnectFailReason) + ":" + rest.LastErrorText);
                 }
@@ -262,10 +265,10 @@ namespace Caldelix {
                 Chilkat.Rest rest = new Chilkat.Rest();
 
                 // Connect to the REST server.
-                bool bTls = true;
-                int port = 443;
+                bool bTls = m_apiTls;
+                int port = m_apiPort;
                 bool bAutoReconnect = true;
-                bool success = rest.Connect("api.tdameritrade.com", port, bTls, bAutoReconnect);
+                bool success = rest.Connect(m_apiHost, port, bTls, bAutoReconnect);
                 if (success != true) {
                     throw new Exception("ConnectFailReason: " + Convert.ToString(rest.ConnectFailReason) + ":" + rest.LastErrorText);
                 }
@@ -401,10 +404,10 @@ namespace Caldelix {
                     Chilkat.Rest rest = new Chilkat.Rest();
 
                     // Connect to the REST server.
-                    bool bTls = true;
-                    int port = 443;
+                    bool bTls = m_apiTls;
+                    int port = m_apiPort;
                     bool bAutoReconnect = true;
-                    bool success = rest.Connect("api.tdameritrade.com", port, bTls, bAutoReconnect);
+                    bool success = rest.Connect(m_apiHost, port, bTls, bAutoReconnect);
                     if (success != true) {
                         throw new Exception("ConnectFailReason: " + Convert.ToString(rest.ConnectFailReason) + ":" + rest.LastErrorText);
                     }
@@ -412,9 +415,9 @@ namespace Caldelix {
 
                     rest.AddHeader("Authorization", "Bearer " + m_accessToken);
                     DateTime currentDate = DateTime.Today;
-                    // The API reads startDate and endDate as request headers here, and both are
-                    // sent on every per-account request made with this Rest object.
-                    rest.AddHeader("endDate", global.DateToDBDate(currentDate));
+                    // startDate and endDate are query parameters, sent on every per-account request
+                    // made with this Rest object.
+                    rest.AddQueryParam("endDate", global.DateToDBDate(currentDate));
                     // Going back 364 days keeps the window under the 365-day maximum. For example,
                     // if today is a given date, the start is the same day one year earlier plus
                     // one day.
@@ -435,10 +438,10 @@ namespace Caldelix {
                                 strStartDate = lastDate;
                             }
                         }
-                        // The header is added once, before the loop, so every account uses the
+                        // The parameter is added once, before the loop, so every account uses the
                         // same start date. That date comes from the newest activity across all of
                         // this broker's accounts.
-                        rest.AddHeader("startDate", strStartDate);
+                        rest.AddQueryParam("startDate", strStartDate);
 
                         foreach (string accountnumber in m_colAccount.Keys) {
                             string strJSON = rest.FullRequestNoBody("GET", "/v1/accounts/" + accountnumber + "/transactions");

@@ -11,7 +11,7 @@ namespace Caldelix
     public partial class WindowTDAmeritradeLogin : RadWindow
     {
         /// <summary>
-        /// Stays empty unless a failed navigation yields a URI of at least 29 characters.
+        /// Stays empty unless a failed navigation yields a URI with a code parameter.
         /// </summary>
         public string tdAmeritradeRefreshCode = "";
         public WindowTDAmeritradeLogin()
@@ -19,8 +19,8 @@ namespace Caldelix
             InitializeComponent();
 
             // The redirect URI is local port 3017, so the page returned after sign-in ends as a
-            // failed navigation.
-            this.theWebView.Source = new System.Uri(@"https://auth.tdameritrade.com/auth?response_type=code&redirect_uri=http%3a%2f%2flocalhost%3a3017&client_id=YOUR_CLIENT_ID%40AMER.OAUTHAP");
+            // failed navigation. The sign-in address comes from the app settings (App.config).
+            this.theWebView.Source = new System.Uri((globalHelper.ReadAppSetting("brokerSignInUrl") ?? "https://auth.tdameritrade.com/auth") + @"?response_type=code&redirect_uri=http%3a%2f%2flocalhost%3a3017&client_id=YOUR_CLIENT_ID%40AMER.OAUTHAP");
         }
 
         private void theWebView_NavigationCompleted(object sender, WebViewControlNavigationCompletedEventArgs e)
@@ -31,15 +31,8 @@ namespace Caldelix
                 // flow are ignored.
                 if (!e.IsSuccess)
                 {
-                    string strUnescaped = e.Uri.ToString();
-                    if (strUnescaped.Length < 29)
-                    {
-                        throw new Exception(string.Format("TD Ameritrade returned a uri that is less than 30 characters:{0}", e.Uri));
-                    }
-                    // The first 29 characters are dropped and the remainder is URL-decoded as the
-                    // code.
-                    strUnescaped = strUnescaped.Substring(29);
-                    tdAmeritradeRefreshCode = System.Web.HttpUtility.UrlDecode(strUnescaped);
+                    // The code query parameter, URL-decoded, is the code.
+                    tdAmeritradeRefreshCode = System.Web.HttpUtility.ParseQueryString(e.Uri.Query)["code"] ?? "";
                     this.Close();
                 }
             }

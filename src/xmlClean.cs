@@ -67,7 +67,7 @@ namespace Caldelix
         /// Elements listed here can contain children and are kept open when a new tag starts. Any
         /// other element is treated as a leaf and closed by the next opening tag.
         /// </summary>
-        string[] aryParent = { "BUYSTOCK","DEBTINFO","FI","FIMASSETCLASS","INCOME","INVBAL","INVBUY","INVEXPENSE","INVSTMTTRNRS","INVTRANLIST","INVTRAN",
+        string[] aryParent = { "BUYMF","BUYSTOCK","DEBTINFO","FI","FIMASSETCLASS","INCOME","INVBAL","INVBUY","INVEXPENSE","INVSTMTTRNRS","INVTRANLIST","INVTRAN",
                     "INVACCTFROM","INVSELL","INVBANKTRAN","INVPOS","INVPOSLIST","INVSTMTRS","INVSTMTMSGSRSV1","MFINFO","MFASSETCLASS","MSGSETCORE","OFX","OTHERINFO","OPTINFO","POSDEBT",
                     "POSMF","POSOTHER","POSSTOCK","SECID","SECINFO","SECLIST","SIGNONMSGSRSV1","SONRS","STATUS","SELLMF","STMTTRN","SELLSTOCK","STOCKINFO","SECLISTMSGSRSV1","TRANSFER" };
         bool isProcessingElement = false;

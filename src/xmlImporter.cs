@@ -263,8 +263,6 @@ namespace Caldelix
                         @global.logError("The xml file could not be deleted", false);
                     }
 
-                    //turn off demo data mode (in case demo data was imported by accident)
-                    theAppDB.isDemo = false;
                     theAppDB.refreshDateTime = DateTime.Now;
                     strStageDescription = "Import completed successfully.";
                     return true;
