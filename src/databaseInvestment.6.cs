@@ -596,7 +596,7 @@ namespace Caldelix
     /// onward, skipping the separator character after the date. Entries are returned newest ID
     /// first.
     /// </summary>
-    public List<errorLogClass> getSettingLogEntries(string dbDate, bool isOnlyError)
+    public List<errorLogClass> getSettingLogEntries(string dbDate, bool isOnlyInternal)
     {
       //
       // return a list of log entries for the date requested
@@ -612,14 +612,14 @@ namespace Caldelix
           return aryReturn;
         }
 
-        if (isOnlyError)
+        if (isOnlyInternal)
         {
           strSQL = @"
       select substr(errorDate,1,10) as theDate,substr(errorDate, 12, length(errorDate) - 11) as theTime,*
           from errorLog
     
           where substr(errorDate, 1, 10) = @dbErrorDate
-        and isError = 1
+        and isInternal = 1
       order by ID desc
       ";
         }
@@ -1187,12 +1187,12 @@ namespace Caldelix
         int i = 1;
         var dbFileNameIterator = "investmentAppDB";
         var dbFileNameOnly = String.Format("{0}{1}.sqlite", dbFileNameIterator, i);
-        var dbFileNameAndPath = dbDirectoryPath + dbFileNameOnly;
+        var dbFileNameAndPath = Path.Combine(dbDirectoryPath, dbFileNameOnly);
         while (File.Exists(dbFileNameAndPath))
         {
           i += 1;
           dbFileNameOnly = String.Format("{0}{1}.sqlite", dbFileNameIterator, i);
-          dbFileNameAndPath = dbDirectoryPath + dbFileNameOnly;
+          dbFileNameAndPath = Path.Combine(dbDirectoryPath, dbFileNameOnly);
         }
         // File.Copy without overwrite throws if the target appeared between the existence check
         // and the copy; the catch below turns that into a false return.
