@@ -320,11 +320,20 @@ namespace Caldelix
             g_errorLog.Append(string.Format("{0:MMM dd hh:mm t}:{1}", timeLogged, messageUpdated) + "\n");
             if (isError)
             {
+                showErrorWindow(messageUpdated);
+            }
+                
+        }
+
+        /// <summary>
+        /// Kept apart from logProcess so that logging an activity never has to load the window types.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void showErrorWindow(string messageUpdated)
+        {
                 Global.errorWindow errorWindow = new Global.errorWindow();
                 errorWindow.theMessage = messageUpdated;
                 errorWindow.Show();
-            }
-                
         }
 
 

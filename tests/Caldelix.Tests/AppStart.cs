@@ -50,7 +50,9 @@ namespace Caldelix.Tests
       {
         global.appDB.isDemo = true;
         global.g_useDemoWhenDbEmpty = true;
-        global.processDatabaseSwitchToFromDemo(isCalledFromMainWindowInitialize: true);
+        // processDatabaseSwitchToFromDemo(true) runs these two; its other branch needs the main window
+        global.initializeAppSettings();
+        global.loadDataFromDatabase();
       }
     }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -14,12 +13,8 @@ namespace Caldelix.Tests
   {
     public ReportTests()
     {
-      string path = global.appDB.getDatabaseNameAndPath(false);
-      if (File.Exists(path)) return;
-      using var conn = new SQLiteConnection("Data Source=" + path);
-      conn.Open();
-      using var cmd = new SQLiteCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Database", "demo.sql")), conn);
-      cmd.ExecuteNonQuery();
+      AppStart.Fresh();
+      AppStart.ShowDemoWhenEmpty();
     }
 
     [Fact]
