@@ -70,7 +70,7 @@ namespace Caldelix
         {
           return false;
         }
-        if (!createDBFromScript(Path.Combine(dbDirectoryPath, dbFileNameDemo), Path.Combine(scriptPath, dbScriptDemo)))
+        if (!createDBFromScript(Path.Combine(dbDirectoryPath, dbFileNameDemo), Path.Combine(scriptPath, dbScriptSchema), Path.Combine(scriptPath, dbScriptDemo)))
         {
           return false;
         }
@@ -129,9 +129,10 @@ namespace Caldelix
     /// script. The file is written under a temporary name first so a failed script leaves no
     /// half-made database behind.
     /// </summary>
-    private bool createDBFromScript(string dbPath, string scriptPath)
+    private bool createDBFromScript(string dbPath, params string[] scriptPaths)
     {
-      if (File.Exists(dbPath) && File.GetLastWriteTimeUtc(dbPath) >= File.GetLastWriteTimeUtc(scriptPath))
+      string scriptPath = scriptPaths[scriptPaths.Length - 1];
+      if (File.Exists(dbPath) && scriptPaths.All(x => File.GetLastWriteTimeUtc(dbPath) >= File.GetLastWriteTimeUtc(x)))
       {
         return true;
       }
@@ -144,7 +145,7 @@ namespace Caldelix
           @global.logError("createDBFromScript:Unable to open db to " + tempPath, true);
           return false;
         }
-        sqlResultBool = globalHelper.executeUpdate(myDB, File.ReadAllText(scriptPath));
+        sqlResultBool = globalHelper.executeUpdate(myDB, string.Join("\n", scriptPaths.Select(File.ReadAllText)));
       }
       if (!sqlResultBool)
       {
