@@ -164,7 +164,8 @@ namespace Caldelix
             string strType = (string)cboGraphType.SelectedValue;
             bool hasDates = strDateStart != "" && strDateEnd != "" && strDateStart != strDateEnd;
             aryComparisonGraphData = hasDates ? @global.appDB.retrieveComparisonGraphData(strDateStart, strDateEnd, strType) : new List<databaseInvestment.chartSeriesData>();
-            tradingData = hasDates ? @global.appDB.buildComparisonGraphDescription(strDateStart, strDateEnd, "SECTOR", textComparison) : new databaseInvestment.chartSeriesData();
+            textComparison.Inlines.Clear();
+            tradingData = hasDates ? @global.appDB.buildComparisonGraphDescription(strDateStart, strDateEnd, strType, textComparison) : new databaseInvestment.chartSeriesData();
             bool hasComparison = aryComparisonGraphData.Count == 3;
             labelChartWarningComparison.Visibility = hasComparison ? Visibility.Hidden : Visibility.Visible;
             chartComparison.Visibility = hasComparison ? Visibility.Visible : Visibility.Hidden;
