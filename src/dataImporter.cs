@@ -2461,12 +2461,15 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
           return;
         }
 
-        // A true result means all stages are finished.
+        // A true result means all stages are finished. The timer pauses while a stage runs, so a
+        // stage that shows a modal window (the broker login) is not entered again meanwhile.
+        timerImport.Stop();
         if (processNextImportStage())
         {
           importDone();
           return;
         }
+        timerImport.Start();
 
       }
       catch (Exception error)
