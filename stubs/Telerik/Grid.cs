@@ -49,7 +49,7 @@ namespace Telerik.Windows.Controls
     protected override void OnSelectionChanged(SelectionChangedEventArgs e)
     {
       base.OnSelectionChanged(e);
-      SelectionChanged?.Invoke(this, new SelectionChangeEventArgs(e.AddedItems, e.RemovedItems));
+      SelectionChanged?.Invoke(this, new SelectionChangeEventArgs(e.AddedItems));
     }
 
     protected override void OnSelectedCellsChanged(SelectedCellsChangedEventArgs e)
@@ -128,9 +128,8 @@ namespace Telerik.Windows.Controls
 
   public class SelectionChangeEventArgs : EventArgs
   {
-    public SelectionChangeEventArgs(IList addedItems, IList removedItems) { AddedItems = addedItems; RemovedItems = removedItems; }
+    public SelectionChangeEventArgs(IList addedItems) { AddedItems = addedItems; }
     public IList AddedItems { get; }
-    public IList RemovedItems { get; }
   }
 
   public class GridViewDocumentExportOptions

@@ -41,12 +41,9 @@ namespace Microsoft.Toolkit.Wpf.UI.Controls
       }
     }
 
-    public string DocumentHtml { get; private set; }
-
     public void NavigateToString(string text)
     {
       _navigation++;
-      DocumentHtml = text;
       showLinks(text);
       NavigationStarting?.Invoke(this, new WebViewControlNavigationStartingEventArgs(new Uri("about:blank")));
       NavigationCompleted?.Invoke(this, new WebViewControlNavigationCompletedEventArgs(new Uri("about:blank"), true));
@@ -75,7 +72,6 @@ namespace Microsoft.Toolkit.Wpf.UI.Controls
       NavigationStarting?.Invoke(this, starting);
       if (starting.Cancel) return;
       _navigation++;
-      DocumentHtml = null;
       Content = null;
       NavigationCompleted?.Invoke(this, new WebViewControlNavigationCompletedEventArgs(starting.Uri, false));
     }
@@ -102,7 +98,7 @@ namespace Microsoft.Toolkit.Wpf.UI.Controls
         }
         catch (Exception)
         {
-          complete(navigation, address, false, null);
+          complete(navigation, address, false);
           return;
         }
         using (response)
@@ -113,19 +109,17 @@ namespace Microsoft.Toolkit.Wpf.UI.Controls
             address = new Uri(address, response.Headers.Location);
             continue;
           }
-          string html = await response.Content.ReadAsStringAsync();
-          complete(navigation, address, response.IsSuccessStatusCode, html);
+          complete(navigation, address, response.IsSuccessStatusCode);
           return;
         }
       }
-      complete(navigation, address, false, null);
+      complete(navigation, address, false);
     }
 
-    private void complete(int navigation, Uri address, bool isSuccess, string html)
+    private void complete(int navigation, Uri address, bool isSuccess)
     {
       onUiThread(navigation, () =>
       {
-        DocumentHtml = html;
         Content = new TextBlock { Text = address.ToString(), TextWrapping = System.Windows.TextWrapping.Wrap };
         NavigationCompleted?.Invoke(this, new WebViewControlNavigationCompletedEventArgs(address, isSuccess));
       });
