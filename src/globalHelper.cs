@@ -108,6 +108,8 @@ namespace Caldelix
                 // null, so callers must check for null before use.
                 SQLiteConnection db = new SQLiteConnection("Data Source=" + strDBLocation);
                 db.Open();
+                // The given SQL writes some string literals in double quotes.
+                db.SetConfigurationOption(SQLiteConfigDbOpsEnum.SQLITE_DBCONFIG_DQS_DML, true);
                 if (db.State != ConnectionState.Open)
                 {
                     @global.logError(string.Format("{0}could not open db connection.Connection has state of {1}", "globalHelper:getConnection:", db.State), false);

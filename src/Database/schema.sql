@@ -69,8 +69,9 @@ CREATE TABLE account (
   brokerID INTEGER
 );
 
+-- imported securities are numbered from 1: the app reads an asset ID of 0 as no security
 CREATE TABLE asset (
-  ID INTEGER PRIMARY KEY,
+  ID INTEGER PRIMARY KEY AUTOINCREMENT,
   symbol TEXT,
   cusip TEXT,
   name TEXT,

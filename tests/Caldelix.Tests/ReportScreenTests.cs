@@ -21,7 +21,7 @@ namespace Caldelix.Tests
     }
 
     /// <summary>The HTML's text with the tags taken out and the spaces collapsed.</summary>
-    static string Text(string html) => Regex.Replace(Regex.Replace(html, "<[^>]+>|&nbsp;?", " "), @"\s+", " ");
+    internal static string Text(string html) => Regex.Replace(Regex.Replace(html, "<[^>]+>|&nbsp;?", " "), @"\s+", " ");
 
     [Fact]
     public void HoldingsByPosition()

@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+namespace Caldelix.Tests
+{
+  /// <summary>
+  /// Each import's own stages on a new data file, with input of the test's own and the service
+  /// stand-in for security data and closing prices.
+  /// </summary>
+  public class ImportTests : IClassFixture<StandInFixture>
+  {
+    static readonly string AllDays = global.timeframePickerToJulianAmount("ALL DAYS");
+
+    public ImportTests(StandInFixture fixture)
+    {
+      AppStart.Fresh();
+    }
+
+    /// <summary>
+    /// The importer without its window and timer, which the test host cannot make: the other
+    /// fields get what their initializers set.
+    /// </summary>
+    static T Importer<T>(params string[] files) where T : dataImporter
+    {
+      var importer = (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
+      for (Type t = typeof(T); t != typeof(object); t = t.BaseType)
+      {
+        foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+        {
+          if (f.FieldType == typeof(string)) f.SetValue(importer, "");
+          else if (f.Name != "winImport" && f.Name != "timerImport" && f.FieldType.GetConstructor(Type.EmptyTypes) != null) f.SetValue(importer, Activator.CreateInstance(f.FieldType));
+        }
+      }
+      typeof(dataImporter).GetField("theAppDB", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(importer, global.appDB);
+      importer.aryFileName = files.Select(x => Path.Combine(TestHome.Home, x)).ToArray();
+      return importer;
+    }
+
+    /// <summary>
+    /// Runs the stages as the import timer does, up to the given one. The even stages only set the
+    /// window's status text; where that throws here, the stage is stepped past.
+    /// </summary>
+    static void RunStages(dataImporter importer, int lastStage)
+    {
+      while (importer.intStage < lastStage)
+      {
+        try
+        {
+          Assert.False(importer.processNextImportStage());
+        }
+        catch (TypeInitializationException) when (importer.intStage % 2 == 0)
+        {
+          importer.intStage++;
+        }
+      }
+    }
+
+    static string Input(string name, params string[] lines)
+    {
+      System.IO.File.WriteAllLines(Path.Combine(TestHome.Home, name), lines);
+      return name;
+    }
+
+    /// <summary>The activity summaries' text, newest first.</summary>
+    static string SummaryText() => ReportScreenTests.Text(string.Join(" ", global.appDB.getSummaryActivity(AllDays).Select(x => x.theText)));
+
+    [Fact]
+    public void MerrillFilesImport()
+    {
+      string header = string.Join("\t", Enumerable.Range(1, 16).Select(x => "col" + x));
+      string holdings = Input("Holdings0315.dnl", header,
+        "3/15/24\t1\tAAPL\t037833100\tAPPLE INC\t--\tIndividual\t123-45678\t10\t172.62\t1,726.20\t226.20\t--\t--\t--\t0",
+        "3/15/24\t2\tMSFT\t594918104\tMICROSOFT CORP\t--\tIndividual\t123-45678\t5\t416.42\t2,082.10\t(17.90)\t--\t--\t--\t0");
+      string activity = Input("PendingActivity0315.dnl", string.Join("\t", Enumerable.Range(1, 13).Select(x => "col" + x)),
+        "3/13/24\t3/13/24\t\t\tIndividual\t123-45678\tFundReceipts\tDeposit\tACH DEPOSIT\t--\t0\t0\t5,000.00",
+        "3/14/24\t3/18/24\t\t\tIndividual\t123-45678\tSecurityTransactions\tPurchase\tBOUGHT APPLE INC\tAAPL\t10\t150.00\t(1,500.00)",
+        "3/14/24\t3/18/24\t\t\tIndividual\t123-45678\tSecurityTransactions\tPurchase\tBOUGHT MICROSOFT CORP\tMSFT\t5\t420.00\t(2,100.00)");
+
+      var importer = Importer<fileImporter>(holdings, activity);
+      RunStages(importer, (int)fileImporter.importStageEnum.completed);
+
+      // the file's first security is numbered 1 and listed; both buys are new positions
+      Assert.Equal(("1", "AAPL"), global.appDB.getInvestmentSelection(true).Select(x => (x.intID, x.strSymbolCusip)).First());
+      Assert.StartsWith(" Mar 14, 2024 Cash # Trades Trading &#9679; Purchase -3,600 2 New Positions &#9679; AAPL : APPLE INC (Information Technology) &#9679; MSFT : MICROSOFT CORP", SummaryText());
+    }
+
+    [Fact]
+    public void QuickenFileImports()
+    {
+      string qfx = Input("statement.qfx", @"OFXHEADER:100
+DATA:OFXSGML
+VERSION:102
+
+<OFX>
+<INVSTMTMSGSRSV1><INVSTMTTRNRS><TRNUID>1<STATUS><CODE>0<SEVERITY>INFO</STATUS>
+<INVSTMTRS><DTASOF>20240315160000.000[-5:EST]<CURDEF>USD
+<INVACCTFROM><BROKERID>ml.com<ACCTID>87654321</INVACCTFROM>
+<INVTRANLIST><DTSTART>20240301<DTEND>20240315
+<INVBANKTRAN><STMTTRN><TRNTYPE>DEP<DTPOSTED>20240311<TRNAMT>5000.00<FITID>Q1<MEMO>ACH DEPOSIT</STMTTRN><SUBACCTFUND>CASH</INVBANKTRAN>
+<BUYSTOCK><INVBUY><INVTRAN><FITID>Q2<DTTRADE>20240313<DTSETTLE>20240315<MEMO>BUY MICROSOFT CORP</INVTRAN>
+<SECID><UNIQUEID>594918104<UNIQUEIDTYPE>CUSIP</SECID><UNITS>4<UNITPRICE>415.10<COMMISSION>0<TOTAL>-1660.40<SUBACCTSEC>CASH<SUBACCTFUND>CASH</INVBUY><BUYTYPE>BUY</BUYSTOCK>
+</INVTRANLIST>
+<INVPOSLIST>
+<POSSTOCK><INVPOS><SECID><UNIQUEID>594918104<UNIQUEIDTYPE>CUSIP</SECID><HELDINACCT>CASH<POSTYPE>LONG<UNITS>4<UNITPRICE>416.42<MKTVAL>1665.68<DTPRICEASOF>20240315</INVPOS></POSSTOCK>
+</INVPOSLIST>
+</INVSTMTRS></INVSTMTTRNRS></INVSTMTMSGSRSV1>
+<SECLISTMSGSRSV1><SECLIST>
+<STOCKINFO><SECINFO><SECID><UNIQUEID>594918104<UNIQUEIDTYPE>CUSIP</SECID><SECNAME>MICROSOFT CORP<TICKER>MSFT</SECINFO></STOCKINFO>
+</SECLIST></SECLISTMSGSRSV1>
+</OFX>");
+
+      var importer = Importer<xmlImporter>(qfx);
+      typeof(xmlImporter).GetField("m_strOrig", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(importer, System.IO.File.ReadAllText(importer.aryFileName[0]));
+      RunStages(importer, 24);
+
+      Assert.Equal(("1", "MSFT"), global.appDB.getInvestmentSelection(true).Select(x => (x.intID, x.strSymbolCusip)).Single());
+      Assert.StartsWith(" Mar 13, 2024 Cash # Trades Trading &#9679; Purchase -1,660 1 New Positions &#9679; 594918104 : MICROSOFT CORP", SummaryText());
+    }
+  }
+}
