@@ -205,10 +205,10 @@ namespace Caldelix
             }
             public chartSeriesDataWinDate(String strDate,double _theValue)
             {
-                // A label that does not match "MMM dd, yyyy" leaves the date at DateTime.MinValue
+                // A label that does not match "MMM d, yyyy" leaves the date at DateTime.MinValue
                 // without raising an error. Parsing uses the current culture, because the provider
                 // is null.
-                DateTime.TryParseExact(strDate, "MMM dd, yyyy", null, System.Globalization.DateTimeStyles.None, out _theDateValue);
+                DateTime.TryParseExact(strDate, "MMM d, yyyy", null, System.Globalization.DateTimeStyles.None, out _theDateValue);
                 theValue = _theValue;
             }
             public DateTime theDateValue {get => _theDateValue; set => _theDateValue = value; }
@@ -535,7 +535,7 @@ namespace Caldelix
                 var rdp = new Telerik.Charting.RangeDataPoint();
                 string s = "MMM dd ";
                 // The tick format drops the year when the first and last labels end in the same
-                // four characters, i.e. the same year for "MMM dd, yyyy" labels. For "Jan 05,
+                // four characters, i.e. the same year for "MMM d, yyyy" labels. For "Jan 5,
                 // 2020" through "Dec 28, 2020" the ticks read "Jan 05 ". If the last label ends in
                 // "2021", every tick shows the full date. A label shorter than four characters
                 // makes Substring throw, and the catch below logs it.
@@ -547,7 +547,7 @@ namespace Caldelix
                     string theDate =  i.ToString();
                     DateTime d;
                     
-                    if (!DateTime.TryParseExact(aryLabel[i], "MMM dd, yyyy", null, System.Globalization.DateTimeStyles.None, out d))
+                    if (!DateTime.TryParseExact(aryLabel[i], "MMM d, yyyy", null, System.Globalization.DateTimeStyles.None, out d))
                     {
                         @global.logError("chartPriceInitialize:unable to parse chart label:" + aryLabel[i] + " as a date", true);
                     }
@@ -660,7 +660,7 @@ namespace Caldelix
                     string theDate = i.ToString();
                     DateTime d;
 
-                    if (!DateTime.TryParseExact(aryLabel[i], "MMM dd, yyyy", null, System.Globalization.DateTimeStyles.None, out d))
+                    if (!DateTime.TryParseExact(aryLabel[i], "MMM d, yyyy", null, System.Globalization.DateTimeStyles.None, out d))
                     {
                         @global.logError("chartPriceRefresh:unable to parse chart label:" + aryLabel[i] + " as a date", true);
                     }
@@ -758,7 +758,7 @@ namespace Caldelix
                     DateTime d;
                     string theDate =i.ToString();
                 
-                    if (!DateTime.TryParseExact(aryLabel[i], "MMM dd, yyyy", null, System.Globalization.DateTimeStyles.None, out d))
+                    if (!DateTime.TryParseExact(aryLabel[i], "MMM d, yyyy", null, System.Globalization.DateTimeStyles.None, out d))
                     {
                         @global.logError("chartPerformanceInitialize:unable to parse chart label:" + aryLabel[i] + " as a date", true);
                     }
@@ -885,7 +885,7 @@ namespace Caldelix
                     DateTime d;
                     string theDate = i.ToString();
 
-                    if (!DateTime.TryParseExact(aryLabel[i], "MMM dd, yyyy", null, System.Globalization.DateTimeStyles.None, out d))
+                    if (!DateTime.TryParseExact(aryLabel[i], "MMM d, yyyy", null, System.Globalization.DateTimeStyles.None, out d))
                     {
                         @global.logError("chartPerformanceRefresh:unable to parse chart label:" + aryLabel[i] + " as a date", true);
                     }

@@ -82,6 +82,13 @@ namespace Caldelix.Tests
     }
 
     [Fact]
+    public void ChartDatesOnTheFirstToTheNinthAreRead()
+    {
+      // the charts' category labels are presentation dates, which write such days with one digit
+      Assert.Equal(new DateTime(2025, 3, 5), new globalHelper.chartSeriesDataWinDate(global.dbDateToPresentation("2025-03-05"), 0).theDateValue);
+    }
+
+    [Fact]
     public void YearRecapRefusesAnythingButAFourDigitYear()
     {
       Assert.ThrowsAny<Exception>(() => global.appDB.calcOverallSummary("24"));
