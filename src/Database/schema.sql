@@ -210,7 +210,8 @@ CREATE TABLE importSetting (
 );
 
 -- ---------------------------------------------------------------- seed rows
-INSERT INTO version(versionNumber, dbTitle, isPrimary) VALUES (11, 'My portfolio', 1);
+-- not primary: only the environment picked from the list is, so a copy of the template is not
+INSERT INTO version(versionNumber, dbTitle, isPrimary) VALUES (11, 'My portfolio', null);
 
 -- 1-4 are the user's default benchmarks; 5-15 are the sector benchmarks
 INSERT INTO benchmark(ID, name, pricingSymbol, information) VALUES

@@ -13,7 +13,7 @@ namespace Caldelix.Tests
       Assert.True(AppStart.Fresh());
       string realFile = global.appDB.getDatabaseNameAndPath(true);
       Assert.Equal(Path.Combine(AppStart.DataFolder, "investmentAppDB.sqlite"), realFile);
-      Assert.Equal(11L, AppStart.Scalar(realFile, "select versionNumber from version where isPrimary = 1"));
+      Assert.Equal(11L, AppStart.Scalar(realFile, "select versionNumber from version"));
       Assert.Equal("My portfolio", global.appDB.dbTitle);
       Assert.Equal(new[] { "Alternative", "Bond", "Equity" }, global.aryAssetClass);
       Assert.Equal("S&P 500", global.g_userSetting.benchmarkEquity);
@@ -51,18 +51,19 @@ namespace Caldelix.Tests
       global.appDB.dbTitle = "Retirement";
       global.appDB.saveDBTitle();
       Assert.True(global.appDB.createNewDB("College"));
-      Assert.True(File.Exists(Path.Combine(AppStart.DataFolder, "investmentAppDB1.sqlite")));
+      Assert.True(global.appDB.createNewDB("Work"));
+      Assert.True(File.Exists(Path.Combine(AppStart.DataFolder, "investmentAppDB2.sqlite")));
 
-      // as the environment list does when College is picked
+      // as the environment list does when Work is picked
       global.appDB.saveDBIsPrimary(false);
-      global.appDB.dbTitle = "College";
-      global.appDB.dbFileName = "investmentAppDB1.sqlite";
+      global.appDB.dbTitle = "Work";
+      global.appDB.dbFileName = "investmentAppDB2.sqlite";
       global.appDB.saveDBIsPrimary(true);
 
       Assert.True(AppStart.Restart());
-      Assert.Equal("investmentAppDB1.sqlite", global.appDB.dbFileName);
-      Assert.Equal("College", global.appDB.dbTitle);
-      Assert.Equal(new[] { "Retirement", "College" }, global.appDB.aryDatabases.Select(x => x.title));
+      Assert.Equal("investmentAppDB2.sqlite", global.appDB.dbFileName);
+      Assert.Equal("Work", global.appDB.dbTitle);
+      Assert.Equal(new[] { "Retirement", "College", "Work" }, global.appDB.aryDatabases.Select(x => x.title));
     }
 
     [Fact]
