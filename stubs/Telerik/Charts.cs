@@ -88,11 +88,8 @@ namespace Telerik.Windows.Controls.ChartView
 
   public class RangeSeries : CartesianSeries
   {
-    public static readonly DependencyProperty FillProperty = DependencyProperty.Register(nameof(Fill), typeof(Brush), typeof(RangeSeries));
-    public static readonly DependencyProperty StrokeProperty = DependencyProperty.Register(nameof(Stroke), typeof(Brush), typeof(RangeSeries));
-
-    public Brush Fill { get => (Brush)GetValue(FillProperty); set => SetValue(FillProperty, value); }
-    public Brush Stroke { get => (Brush)GetValue(StrokeProperty); set => SetValue(StrokeProperty, value); }
+    public Brush Fill { get; set; }
+    public Brush Stroke { get; set; }
     public double StrokeThickness { get; set; } = 1;
     public double PointOpacity { get; set; } = 1;
     public Collection<Telerik.Charting.RangeDataPoint> DataPoints { get; } = new Collection<Telerik.Charting.RangeDataPoint>();
@@ -122,7 +119,10 @@ namespace Telerik.Windows.Controls.TreeMap
     public string LabelPath { get; set; }
   }
 
-  public class SelectionChangedRoutedEventArgs : RoutedEventArgs { }
+  public class SelectionChangedRoutedEventArgs : RoutedEventArgs
+  {
+    internal SelectionChangedRoutedEventArgs() { }
+  }
 }
 
 namespace Telerik.Windows.Controls

@@ -17,12 +17,16 @@ using Telerik.Windows.Controls.GridView;
 
 namespace Telerik.Windows.Documents.Model
 {
-  public enum PageOrientation { Portrait, Landscape }
+  // Left unset (0), a page is portrait.
+  public enum PageOrientation { Landscape = 1 }
 }
 
 namespace Telerik.Windows.Controls.GridView
 {
-  public class GridViewSelectedCellsChangedEventArgs : EventArgs { }
+  public class GridViewSelectedCellsChangedEventArgs : EventArgs
+  {
+    internal GridViewSelectedCellsChangedEventArgs() { }
+  }
 }
 
 namespace Telerik.Windows.Controls
@@ -128,7 +132,7 @@ namespace Telerik.Windows.Controls
 
   public class SelectionChangeEventArgs : EventArgs
   {
-    public SelectionChangeEventArgs(IList addedItems) { AddedItems = addedItems; }
+    internal SelectionChangeEventArgs(IList addedItems) { AddedItems = addedItems; }
     public IList AddedItems { get; }
   }
 
@@ -150,7 +154,7 @@ namespace Telerik.Windows.Controls
 
   public class GridViewElementExportingToDocumentEventArgs : EventArgs
   {
-    public GridViewElementExportingToDocumentEventArgs(ExportElement element, object item)
+    internal GridViewElementExportingToDocumentEventArgs(ExportElement element, object item)
     {
       Element = element;
       Context = new GridViewExportContext { Current = item };

@@ -33,11 +33,8 @@ namespace Telerik.Windows.Controls
 
   public class RadWatermarkTextBox : TextBox
   {
-    public static readonly DependencyProperty WatermarkContentProperty = DependencyProperty.Register(nameof(WatermarkContent), typeof(object), typeof(RadWatermarkTextBox));
-    public static readonly DependencyProperty WatermarkTemplateProperty = DependencyProperty.Register(nameof(WatermarkTemplate), typeof(ControlTemplate), typeof(RadWatermarkTextBox));
-
-    public object WatermarkContent { get => GetValue(WatermarkContentProperty); set => SetValue(WatermarkContentProperty, value); }
-    public ControlTemplate WatermarkTemplate { get => (ControlTemplate)GetValue(WatermarkTemplateProperty); set => SetValue(WatermarkTemplateProperty, value); }
+    public object WatermarkContent { get; set; }
+    public ControlTemplate WatermarkTemplate { get; set; }
   }
 
   public class RadComboBox : ComboBox { }
@@ -73,7 +70,7 @@ namespace Telerik.Windows.Controls
 
   public class RadSelectionChangedEventArgs : SelectionChangedEventArgs
   {
-    public RadSelectionChangedEventArgs(SelectionChangedEventArgs e) : base(e.RoutedEvent, e.RemovedItems, e.AddedItems) { }
+    internal RadSelectionChangedEventArgs(SelectionChangedEventArgs e) : base(e.RoutedEvent, e.RemovedItems, e.AddedItems) { }
   }
 
   public class RadTabControl : TabControl
@@ -89,12 +86,8 @@ namespace Telerik.Windows.Controls
 
   public class RadTabItem : TabItem
   {
-    public static readonly DependencyProperty HeaderTextAlignmentProperty = DependencyProperty.Register(nameof(HeaderTextAlignment), typeof(TextAlignment), typeof(RadTabItem));
-    public static readonly DependencyProperty HeaderFontSizeProperty = DependencyProperty.Register(
-      nameof(HeaderFontSize), typeof(double), typeof(RadTabItem), new PropertyMetadata(12d));
-
-    public TextAlignment HeaderTextAlignment { get => (TextAlignment)GetValue(HeaderTextAlignmentProperty); set => SetValue(HeaderTextAlignmentProperty, value); }
-    public double HeaderFontSize { get => (double)GetValue(HeaderFontSizeProperty); set => SetValue(HeaderFontSizeProperty, value); }
+    public TextAlignment HeaderTextAlignment { get; set; }
+    public double HeaderFontSize { get; set; } = 12d;
   }
 
   public class ViewModelBase : INotifyPropertyChanged

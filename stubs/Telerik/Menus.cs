@@ -11,7 +11,7 @@ namespace Telerik.Windows
 
   public class RadRoutedEventArgs : RoutedEventArgs
   {
-    public RadRoutedEventArgs(RoutedEvent routedEvent, object source) : base(routedEvent, source) { }
+    internal RadRoutedEventArgs(RoutedEvent routedEvent, object source) : base(routedEvent, source) { }
   }
 }
 

@@ -64,13 +64,12 @@ namespace Microsoft.Toolkit.Wpf.UI.Controls
       Content = new ScrollViewer { Content = list, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
     }
 
-    // A relative href resolves against the about:blank page to "about:" + href. Unless a handler cancels,
-    // the control leaves the page for that address, which has nothing to show.
+    // A relative href resolves against the about:blank page to "about:" + href. The control then
+    // leaves the page for that address, which has nothing to show.
     private void followLink(string href)
     {
       var starting = new WebViewControlNavigationStartingEventArgs(new Uri("about:" + href));
       NavigationStarting?.Invoke(this, starting);
-      if (starting.Cancel) return;
       _navigation++;
       Content = null;
       NavigationCompleted?.Invoke(this, new WebViewControlNavigationCompletedEventArgs(starting.Uri, false));
@@ -83,14 +82,13 @@ namespace Microsoft.Toolkit.Wpf.UI.Controls
     {
       for (int step = 0; step <= maxRedirects; step++)
       {
-        bool cancelled = true;
+        bool superseded = true;
         onUiThread(navigation, () =>
         {
-          var starting = new WebViewControlNavigationStartingEventArgs(address);
-          NavigationStarting?.Invoke(this, starting);
-          cancelled = starting.Cancel;
+          superseded = false;
+          NavigationStarting?.Invoke(this, new WebViewControlNavigationStartingEventArgs(address));
         });
-        if (cancelled) return;
+        if (superseded) return;
         HttpResponseMessage response;
         try
         {
@@ -140,14 +138,13 @@ namespace Microsoft.Toolkit.Win32.UI.Controls.Interop.WinRT
 {
   public class WebViewControlNavigationStartingEventArgs : EventArgs
   {
-    public WebViewControlNavigationStartingEventArgs(Uri uri) { Uri = uri; }
+    internal WebViewControlNavigationStartingEventArgs(Uri uri) { Uri = uri; }
     public Uri Uri { get; }
-    public bool Cancel { get; set; }
   }
 
   public class WebViewControlNavigationCompletedEventArgs : EventArgs
   {
-    public WebViewControlNavigationCompletedEventArgs(Uri uri, bool isSuccess) { Uri = uri; IsSuccess = isSuccess; }
+    internal WebViewControlNavigationCompletedEventArgs(Uri uri, bool isSuccess) { Uri = uri; IsSuccess = isSuccess; }
     public Uri Uri { get; }
     public bool IsSuccess { get; }
   }
