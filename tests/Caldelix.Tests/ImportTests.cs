@@ -61,7 +61,7 @@ namespace Caldelix.Tests
 
     static string Input(string name, params string[] lines)
     {
-      System.IO.File.WriteAllLines(Path.Combine(TestHome.Home, name), lines);
+      File.WriteAllLines(Path.Combine(TestHome.Home, name), lines);
       return name;
     }
 
@@ -114,7 +114,7 @@ VERSION:102
 </OFX>");
 
       var importer = Importer<xmlImporter>(qfx);
-      typeof(xmlImporter).GetField("m_strOrig", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(importer, System.IO.File.ReadAllText(importer.aryFileName[0]));
+      typeof(xmlImporter).GetField("m_strOrig", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(importer, File.ReadAllText(importer.aryFileName[0]));
       RunStages(importer, 24);
 
       Assert.Equal(("1", "MSFT"), global.appDB.getInvestmentSelection(true).Select(x => (x.intID, x.strSymbolCusip)).Single());
