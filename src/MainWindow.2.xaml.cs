@@ -211,7 +211,7 @@ namespace Caldelix
 
                     }
 					
-					Mouse.OverrideCursor = Cursors.Arrow;
+					Mouse.OverrideCursor = null;
 
 				}
 			}
@@ -375,7 +375,7 @@ namespace Caldelix
 								Header = "Error and Activity Log",
 								WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner
 							};
-							Mouse.OverrideCursor = Cursors.Arrow;
+							Mouse.OverrideCursor = null;
 
 							theWindow_setting_log.Show();
 

@@ -114,7 +114,7 @@ namespace Caldelix {
                 } else {
                     // With no date selected, the screen keeps its old content and only the cursor
                     // is restored.
-                    Mouse.OverrideCursor = Cursors.Arrow;
+                    Mouse.OverrideCursor = null;
                     return;
                 }
 
@@ -173,7 +173,7 @@ namespace Caldelix {
                 // update bottom page
                 refreshBottomPage();
 
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
 
         } catch (Exception ex) {
                 global.logError("PageHoldingByDate:reloadControllerData", ex);
@@ -266,7 +266,7 @@ namespace Caldelix {
                 // This also resets the cursor when the refresh is called from the tab switch
                 // rather than from the reload.
                 if (Mouse.OverrideCursor == Cursors.Wait) {
-                    Mouse.OverrideCursor = Cursors.Arrow;
+                    Mouse.OverrideCursor = null;
                 }
 
             } catch (Exception ex) {

@@ -132,7 +132,7 @@ namespace Caldelix
             }
             finally
             {
-                Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+                Mouse.OverrideCursor = null;
             }
         }
         #endregion // overrides

@@ -255,7 +255,7 @@ namespace Caldelix {
                     // strSymbol is null for municipal lookups, so the header then reads just "
                     // Lookup".
                     lookupWindow.Header = strSymbol + " Lookup";
-                    Mouse.OverrideCursor = Cursors.Arrow;
+                    Mouse.OverrideCursor = null;
                     lookupWindow.Show();
                     @global.theWindowMenuManager.addWindow(lookupWindow);
                 }
@@ -353,7 +353,7 @@ namespace Caldelix {
                         break;
                 }
                 if (Mouse.OverrideCursor == Cursors.Wait)
-                    Mouse.OverrideCursor = Cursors.Arrow;
+                    Mouse.OverrideCursor = null;
             } catch (Exception eMain) {
                 @global.logError("refreshBottomPage", eMain);
             }

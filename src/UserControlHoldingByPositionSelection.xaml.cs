@@ -57,7 +57,7 @@ namespace Caldelix {
                 // The cursor reset is not protected by a finally block, so an exception from
                 // refreshPositionInfo would leave the wait cursor showing.
                 parentCtrl.refreshPositionInfo(itemSelected.ID);
-                Mouse.OverrideCursor = Cursors.Arrow;
+                Mouse.OverrideCursor = null;
             }
 
             Window parentWindow = Window.GetWindow(this);

@@ -125,7 +125,7 @@ namespace Caldelix {
                 global.logError("btnRecalc_Click", theError);
             }
             finally {
-                Mouse.OverrideCursor = Cursors.Arrow;
+                Mouse.OverrideCursor = null;
             }
         }
         private void btnAdd_Click(object sender, RoutedEventArgs e) {

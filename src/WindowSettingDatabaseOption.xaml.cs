@@ -190,7 +190,7 @@ namespace Caldelix
             }
 
             catch (Exception exc) { global.logError("btnExport_Click", exc); }
-            finally { Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow; }
+            finally { Mouse.OverrideCursor = null; }
         }
 
         private void btnRestore_Click(object sender, RoutedEventArgs e)
@@ -224,7 +224,7 @@ namespace Caldelix
             }
 
             catch (Exception exc) { global.logError("btnRestore_Click", exc); }
-            finally { Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow; }
+            finally { Mouse.OverrideCursor = null; }
         }
 
         private void btnCreate_Click(object sender, RoutedEventArgs e)
@@ -254,7 +254,7 @@ namespace Caldelix
                 }
             }
             catch (Exception exc) { global.logError("btnRecreateSummary_Click", exc); }
-            finally { Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow; }
+            finally { Mouse.OverrideCursor = null; }
         }
 
         private void datePickerRemove_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -2413,7 +2413,7 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
       }
       catch (Exception e)
       {
-        Mouse.OverrideCursor = Cursors.Arrow;
+        Mouse.OverrideCursor = null;
         global.logError(nameof(startImport), e);
       }
     }
@@ -2446,7 +2446,7 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
       }
       finally
       {
-        Mouse.OverrideCursor = Cursors.Arrow;
+        Mouse.OverrideCursor = null;
       }
     }
 

@@ -915,7 +915,7 @@ namespace Caldelix
 
             } finally
             {
-                Mouse.OverrideCursor = Cursors.Arrow;
+                Mouse.OverrideCursor = null;
             }
 
         }
@@ -971,7 +971,7 @@ namespace Caldelix
             }
             finally
             {
-                Mouse.OverrideCursor = Cursors.Arrow;
+                Mouse.OverrideCursor = null;
             }
 
         }

@@ -84,7 +84,7 @@ namespace Caldelix
             window.Content = tm;
             window.Header = global.dbDateToPresentation(theTradeDate) + " Activity Details";
             window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
             window.Show();
             // Registering the window lets the window menu track each detail window that has been
             // opened.

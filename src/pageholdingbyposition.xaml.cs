@@ -39,7 +39,7 @@ namespace Caldelix
 
             // Reset before ShowDialog, which blocks until the dialog closes; otherwise the wait
             // cursor would stay over the dialog while it is open.
-            Mouse.OverrideCursor = System.Windows.Input.Cursors.Arrow;
+            Mouse.OverrideCursor = null;
             
             childwindow.ShowDialog();            
         }
