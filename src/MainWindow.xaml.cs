@@ -92,7 +92,7 @@ namespace Caldelix
                         }
                         // A valuation with no prior date gets the epoch as its prior date. Its
                         // cash-flow window then reaches back over all earlier activity; a null
-                        // prior date would fail the <= comparison in the cash-flow update and
+                        // prior date would fail the < comparison in the cash-flow update and
                         // leave that row with no flow.
                         strSQL = @"
            update tmpOverviewPosition
@@ -154,13 +154,13 @@ namespace Caldelix
                         //populate cashflow between valuations
                         strSQL = @"
            UPDATE tmpOverviewPosition
-           SET cashInOut = (SELECT cash
+           SET cashInOut = (SELECT sum(cash)
                          FROM(select tradeDate, sum(cashActivity) as cash from tmpOverviewActivity group by tradeDate) as act
-                         WHERE(tmpOverviewPosition.priorValueDate <= act.tradeDate)
+                         WHERE(tmpOverviewPosition.priorValueDate < act.tradeDate)
                            AND(tmpOverviewPosition.positionDate >= act.tradeDate))
             WHERE EXISTS(SELECT*
                           FROM (select tradeDate, sum(cashActivity) as cash from tmpOverviewActivity group by tradeDate) as act
-                                 WHERE(tmpOverviewPosition.priorValueDate <= act.tradeDate)
+                                 WHERE(tmpOverviewPosition.priorValueDate < act.tradeDate)
                                    AND(tmpOverviewPosition.positionDate >= act.tradeDate));
           ";
                         sqlResultBool = globalHelper.executeUpdate(con, strSQL);
@@ -366,9 +366,8 @@ namespace Caldelix
                                                             theResults.Append("Finally changes in the market resulted in a ");
                                                             if (netChange < 0)
                                                             {
-                                                                // The loss branch passes netChange with its sign,
-                                                                // while the gain branch applies Math.Abs.
-                                                                theResults.Append("loss of $" + global.amountToString(netChange) + "  for your portfolio.  ");
+                                                                // Both branches apply Math.Abs; the word carries the sign.
+                                                                theResults.Append("loss of $" + global.amountToString(Math.Abs(netChange)) + "  for your portfolio.  ");
                                                             }
                                                             else
                                                             {

@@ -79,6 +79,13 @@ namespace Caldelix.Tests
       text = Text(text);
       Assert.Contains("On " + global.dbDateToPresentation("2023-06-30") + " you started with $34,800.", text);
       Assert.Contains("gain of $6,625 for your portfolio.", text);
+
+      // two more contributions: 1000 in March beside the 5000, 1000 on the June valuation date,
+      // which belongs to June's period only
+      AppStart.Scalar(global.appDB.getDatabaseNameAndPath(), @"insert into activity(tradeDate, isPending, transactionType, typeDescription, cash)
+        values ('2024-03-20', 0, 'FundTransfers', 'Contribution', 1000), ('2024-06-30', 0, 'FundTransfers', 'Contribution', 1000)");
+      (_, series) = global.appDB.calcOverallSummary("2024");
+      Assert.Equal(new[] { 6.0, 4, 0, -2 }, series.Select(x => x.Item3));
     }
 
     [Fact]
