@@ -8,10 +8,10 @@ namespace Caldelix
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The input must be the empty string or an entity of the form "&#x" plus four hex
-            // digits plus ";". Characters 3 to 6 are the hex digits; for example "&#xe017;" gives
-            // 0xE017.
-            if ((string)value == "")
+            // The input must be null, the empty string or an entity of the form "&#x" plus four
+            // hex digits plus ";". Characters 3 to 6 are the hex digits; for example "&#xe017;"
+            // gives 0xE017.
+            if (string.IsNullOrEmpty((string)value))
             {
                 return null;
             }

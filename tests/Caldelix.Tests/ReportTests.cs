@@ -76,6 +76,12 @@ namespace Caldelix.Tests
       // 49410 in September is the year's high, 43450 in March its low
       Assert.Equal(new[] { 0, 1, 0, -1 }, months.Select(x => x.highLowIndicator));
       Assert.Equal(7, global.appDB.getSummaryRecords("").Count);
+
+      // the month list's high and low glyphs; none for an empty or absent one
+      var glyph = new StringToGlyphConverter();
+      Assert.Equal('\ue017', glyph.Convert("&#xe017;", typeof(object), null, null));
+      Assert.Null(glyph.Convert("", typeof(object), null, null));
+      Assert.Null(glyph.Convert(null, typeof(object), null, null));
     }
 
     [Fact]
