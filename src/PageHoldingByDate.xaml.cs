@@ -38,8 +38,8 @@ namespace Caldelix {
         // pages on bottom tab
         private PageHoldingByDateSubGrid subPageGrid = new PageHoldingByDateSubGrid();
         /// <summary>
-        /// Each sub-page is loaded only on first display after a tab switch; later date changes
-        /// refresh only the active page.
+        /// A date change refreshes only the active page; the other is loaded for that date when its
+        /// tab is next shown.
         /// </summary>
         private Boolean isGridPageInitialized = false;
 
@@ -98,8 +98,7 @@ namespace Caldelix {
 
         /// <summary>
         /// Refreshes the header figures and the active bottom page for the selected date. The wait
-        /// cursor is cleared on the normal paths; after an exception it is cleared only if the
-        /// bottom refresh already ran.
+        /// cursor is cleared on every path.
         /// </summary>
         public override void reloadControllerData(Boolean isInitialization = false) {
 
@@ -170,12 +169,15 @@ namespace Caldelix {
 
                 }
 
-                // update bottom page
+                // update bottom page; the other one is loaded for this date when it is shown
+                isGridPageInitialized = false;
+                isHeatmapPageInitialized = false;
                 refreshBottomPage();
 
             Mouse.OverrideCursor = null;
 
         } catch (Exception ex) {
+                Mouse.OverrideCursor = null;
                 global.logError("PageHoldingByDate:reloadControllerData", ex);
             }
 }
@@ -201,7 +203,7 @@ namespace Caldelix {
 
         /// <summary>
         /// Swaps the frame between the grid and heatmap pages. A page is only loaded if it has
-        /// never been filled; otherwise it keeps the data of the date it last showed.
+        /// not been filled for the selected date.
         /// </summary>
         private void tabControlBottom_selectionChanged(object sender, RadSelectionChangedEventArgs e) {
             try {
