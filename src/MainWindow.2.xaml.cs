@@ -77,7 +77,7 @@ namespace Caldelix
 					this.menuItem_exportExcel.IsEnabled = false;
 
                     // The wait cursor covers page construction, which can be slow the first time.
-                    // It is reset to the arrow after the switch.
+                    // It is reset after the switch, or when the switch fails.
                     Mouse.OverrideCursor = Cursors.Wait;
 
 					// Tags with no matching case leave the frame and currentPage unchanged.
@@ -217,6 +217,7 @@ namespace Caldelix
 			}
 			catch (Exception ex)
             {
+                Mouse.OverrideCursor = null;
                 @global.logError("navigationMenu_selectionChanged:" + ex.Message, true);
             }
         }
@@ -363,7 +364,7 @@ namespace Caldelix
 							@global.appDB.saveErrorLog();
 
 							// The wait cursor covers only the construction of the log control. It
-							// is reset before the window is shown.
+							// is reset before the window is shown, or when the construction fails.
 							Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
 
 							UserControlLog theUCLog = new UserControlLog();
@@ -414,6 +415,7 @@ namespace Caldelix
 			}
 			catch (Exception ex)
 			{
+				Mouse.OverrideCursor = null;
 				@global.logError(nameof(menu_itemClick), ex);
 			}
 		}
