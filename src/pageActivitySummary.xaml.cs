@@ -71,6 +71,8 @@ namespace Caldelix
           if (url.StartsWith("about:") && url != "about:blank")
           {
             string theTradeDate = url.Substring(6, url.Length - 6);
+            // the summary stays on show while the detail window opens
+            e.Cancel = true;
 
             // The wait cursor covers the database query in refreshPositionInfo and is reset before
             // the window is shown.

@@ -64,12 +64,13 @@ namespace Microsoft.Toolkit.Wpf.UI.Controls
       Content = new ScrollViewer { Content = list, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
     }
 
-    // A relative href resolves against the about:blank page to "about:" + href. The control then
-    // leaves the page for that address, which has nothing to show.
+    // A relative href resolves against the about:blank page to "about:" + href. Unless a handler
+    // cancels it, the control then leaves the page for that address, which has nothing to show.
     private void followLink(string href)
     {
       var starting = new WebViewControlNavigationStartingEventArgs(new Uri("about:" + href));
       NavigationStarting?.Invoke(this, starting);
+      if (starting.Cancel) return;
       _navigation++;
       Content = null;
       NavigationCompleted?.Invoke(this, new WebViewControlNavigationCompletedEventArgs(starting.Uri, false));
@@ -140,6 +141,7 @@ namespace Microsoft.Toolkit.Win32.UI.Controls.Interop.WinRT
   {
     internal WebViewControlNavigationStartingEventArgs(Uri uri) { Uri = uri; }
     public Uri Uri { get; }
+    public bool Cancel { get; set; }
   }
 
   public class WebViewControlNavigationCompletedEventArgs : EventArgs
