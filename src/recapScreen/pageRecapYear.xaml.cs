@@ -161,6 +161,8 @@ namespace Caldelix.recapScreen
             //  onclick="window.external.notify('G-UGI')"
             //We should be able to catch it here and act on it.
             @global.handleAssetReferenceClick(e.Uri);
+            // a link opens its window; the year stays on show
+            e.Cancel = e.Uri != null && e.Uri.ToString().StartsWith("about:") && e.Uri.ToString() != "about:blank";
         }
     }
 }
