@@ -530,8 +530,8 @@ namespace Caldelix
                 var theSeries = (RangeSeries)theChart.Series[0];
                 var theSeries2 = (RangeSeries)theChart.Series[1];
                
-                double dblMinY = aryValue[0];
-                double dblMaxY = aryValue[0];
+                double dblMinY = dblInitialValue;
+                double dblMaxY = dblInitialValue;
                 var rdp = new Telerik.Charting.RangeDataPoint();
                 string s = "MMM dd ";
                 // The tick format drops the year when the first and last labels end in the same
@@ -596,12 +596,11 @@ namespace Caldelix
                 var verticalAxisLabelStyle = (Style)theLinearAxis.FindResource("styleAxisLabelGrey");
                 theLinearAxis.LabelStyle = verticalAxisLabelStyle;
                 theLinearAxis.SmartLabelsMode = Telerik.Charting.AxisSmartLabelsMode.TryMaximumLabels;
-                // The axis limits scale the extremes by 10% instead of adding a fixed margin. This
-                // widens the range only when the minimum is negative. With a minimum of 50 and a
-                // maximum of 120, the axis runs from 55 to 132, so a minimum above zero sits below
-                // the bottom of the axis.
-                theLinearAxis.Minimum = dblMinY * 1.1;
-                theLinearAxis.Maximum = dblMaxY * 1.1;
+                // The axis limits pad the extremes, which include the initial value, outward by 10%
+                // of their size instead of by a fixed margin. With a minimum of 50 and a maximum of
+                // 120, the axis runs from 45 to 132.
+                theLinearAxis.Minimum = dblMinY - Math.Abs(dblMinY) * 0.1;
+                theLinearAxis.Maximum = dblMaxY + Math.Abs(dblMaxY) * 0.1;
 
                 theChart.VerticalAxis = theLinearAxis;
                 theChart.VerticalAxis.LabelFormat = "#,###  ";
@@ -648,8 +647,8 @@ namespace Caldelix
                 theSeries2.DataPoints.Clear();
 
 
-                double dblMinY = aryValue[0];
-                double dblMaxY = aryValue[0];
+                double dblMinY = dblInitialValue;
+                double dblMaxY = dblInitialValue;
                 var rdp = new Telerik.Charting.RangeDataPoint();
                 string s = "MMM dd ";
                 if (aryLabel[0].Substring(aryLabel[0].Length - 4, 4) != aryLabel[aryLabel.Count - 1].Substring(aryLabel[aryLabel.Count - 1].Length - 4, 4)) s = "MMM dd, yyyy";
@@ -700,8 +699,8 @@ namespace Caldelix
 
                 }
                 var theLinearAxis = (LinearAxis)theChart.VerticalAxis;
-                theLinearAxis.Minimum = dblMinY * 1.1;
-                theLinearAxis.Maximum = dblMaxY * 1.1;
+                theLinearAxis.Minimum = dblMinY - Math.Abs(dblMinY) * 0.1;
+                theLinearAxis.Maximum = dblMaxY + Math.Abs(dblMaxY) * 0.1;
 
             }
             catch (Exception ex)
@@ -820,10 +819,10 @@ namespace Caldelix
                 var verticalAxisLabelStyle = (Style)theLinearAxis.FindResource("styleAxisLabel");
                 theLinearAxis.LabelStyle = verticalAxisLabelStyle;
                 theLinearAxis.SmartLabelsMode = Telerik.Charting.AxisSmartLabelsMode.TryMaximumLabels;
-                // Scaling by 1.1 pads only outward from zero. With percentages from -5 to 12, the
-                // axis runs from -5.5 to 13.2.
-                theLinearAxis.Minimum = dblMinY * 1.1;
-                theLinearAxis.Maximum = dblMaxY * 1.1;
+                // Each limit is padded outward by 10% of its size. With percentages from -5 to 12,
+                // the axis runs from -5.5 to 13.2; from 2 to 12, it runs from 1.8 to 13.2.
+                theLinearAxis.Minimum = dblMinY - Math.Abs(dblMinY) * 0.1;
+                theLinearAxis.Maximum = dblMaxY + Math.Abs(dblMaxY) * 0.1;
                 theLinearAxis.Title = "%";
                 theChart.VerticalAxis = theLinearAxis;
                 theChart.VerticalAxis.LabelFormat = "#,###  ";
@@ -936,8 +935,8 @@ namespace Caldelix
 
                 }
                 var theLinearAxis = (LinearAxis)theChart.VerticalAxis;
-                theLinearAxis.Minimum = dblMinY * 1.1;
-                theLinearAxis.Maximum = dblMaxY * 1.1;
+                theLinearAxis.Minimum = dblMinY - Math.Abs(dblMinY) * 0.1;
+                theLinearAxis.Maximum = dblMaxY + Math.Abs(dblMaxY) * 0.1;
                 theLinearAxis.Title = "%";
                 // Reassigning the same axis leaves it in place. Setting the format here keeps it
                 // the same as at initialization.
