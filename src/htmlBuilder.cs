@@ -394,7 +394,7 @@ class htmlBuilder
         string strResult = "";
         if (bTableOpen == true)
         {
-            strResult += "</table>";
+            strResult += tableClose();
         }
         strResult  += "<table style=\"" + style_font + ";border-collapse: collapse;\">\n";
         bTableOpen = true;
@@ -622,6 +622,7 @@ class htmlBuilder
         if(bRowOpen == true)
         {
             bRowOpen = false;
+            bTableHeaderOpen = false;
             strResult += "</tr>\n";
         }
         if(bTableOpen == true)

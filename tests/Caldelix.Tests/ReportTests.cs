@@ -103,6 +103,20 @@ namespace Caldelix.Tests
     }
 
     [Fact]
+    public void ATableOpenedWhileARowIsOpenClosesTheRow()
+    {
+      var h = new htmlBuilder();
+      var columns = new System.Collections.Generic.List<htmlBuilder.column> { new htmlBuilder.column(100), new htmlBuilder.column(100, htmlBuilder.textAlignment.right) };
+      string html = h.startText() + h.table(columns) + h.field("a") + h.table(columns) + h.field("b") + h.tableClose();
+      // the second table's first cell starts its own row in the first column
+      Assert.Contains("<td  class=\"leftColumn\">a</td></tr>\n</table>", html);
+      Assert.Contains("</colgroup>\n<tr><td  class=\"leftColumn\">b</td></tr>\n</table>", html);
+      // after a table left at its header row, the next table's cells share one row
+      html = h.table(columns) + h.tableHeader("x") + h.table(columns) + h.field("a") + h.field("b");
+      Assert.EndsWith("<tr><td  class=\"leftColumn\">a</td><td  class=\"rightColumn\">b</td>", html);
+    }
+
+    [Fact]
     public void CorrelationBothForms()
     {
       var (list, summary) = global.appDB.calcCorrelation("", "2023-06-30", "2025-04-01");
