@@ -605,9 +605,8 @@ class htmlBuilder
             // the header row.
             if (newRecord == true || bTableHeaderOpen == true)
             {
-                // newRow already writes the closing tr for an open row, so this produces an extra
-                // closing tag.
-                strResult = "</tr>\n" + newRow(null);
+                // newRow writes the closing tr for the open row.
+                strResult = newRow(null);
                 bRowOpen = true;
                 bTableHeaderOpen = false;
                 columnNumber = 0;
