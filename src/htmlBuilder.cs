@@ -394,7 +394,7 @@ class htmlBuilder
         string strResult = "";
         if (bTableOpen == true)
         {
-            strResult += "</table>";
+            strResult += tableClose();
         }
         strResult  += "<table style=\"" + style_font + ";border-collapse: collapse;\">\n";
         bTableOpen = true;
@@ -605,9 +605,8 @@ class htmlBuilder
             // the header row.
             if (newRecord == true || bTableHeaderOpen == true)
             {
-                // newRow already writes the closing tr for an open row, so this produces an extra
-                // closing tag.
-                strResult = "</tr>\n" + newRow(null);
+                // newRow writes the closing tr for the open row.
+                strResult = newRow(null);
                 bRowOpen = true;
                 bTableHeaderOpen = false;
                 columnNumber = 0;
@@ -622,6 +621,7 @@ class htmlBuilder
         if(bRowOpen == true)
         {
             bRowOpen = false;
+            bTableHeaderOpen = false;
             strResult += "</tr>\n";
         }
         if(bTableOpen == true)
