@@ -203,9 +203,10 @@ namespace Caldelix {
                             // switches to the second path.
                             System.Net.WebRequest req = System.Net.WebRequest.Create(@"https://www.morningstar.com/stocks/xnas/" + strSymbol + "/quote");
                             try {
-                                System.Net.HttpWebResponse resp = (System.Net.HttpWebResponse)req.GetResponse();
+                                using System.Net.HttpWebResponse resp = (System.Net.HttpWebResponse)req.GetResponse();
                                 Url = @"https://www.morningstar.com/stocks/xnas/" + strSymbol + "/quote";
                             } catch (System.Net.WebException ex) when ((ex.Response as System.Net.HttpWebResponse)?.StatusCode == System.Net.HttpStatusCode.NotFound) {
+                                ex.Response.Dispose();
                                 Url = @"https://www.morningstar.com/stocks/xnys/" + strSymbol + "/quote";
                             }
                         }
@@ -215,9 +216,10 @@ namespace Caldelix {
                         if (strSymbol != null) {
                             System.Net.WebRequest req = System.Net.WebRequest.Create(@"https://www.morningstar.com/funds/xnas/" + strSymbol + "/quote");
                             try {
-                                System.Net.HttpWebResponse resp = (System.Net.HttpWebResponse)req.GetResponse();
+                                using System.Net.HttpWebResponse resp = (System.Net.HttpWebResponse)req.GetResponse();
                                 Url = @"https://www.morningstar.com/funds/xnas/" + strSymbol + "/quote";
                             } catch (System.Net.WebException ex) when ((ex.Response as System.Net.HttpWebResponse)?.StatusCode == System.Net.HttpStatusCode.NotFound) {
+                                ex.Response.Dispose();
                                 Url = @"https://www.morningstar.com/funds/xnys/" + strSymbol + "/quote";
                             }
                         }
