@@ -191,9 +191,8 @@ namespace Caldelix {
         private void buttonLookup_click(object sender, RoutedEventArgs e) {
             try {
                 string Url = "";
-                // The wait cursor is set back to an arrow only when a URL was built. Otherwise
-                // refreshBottomPage may later turn it back to an arrow, since it resets a leftover
-                // Wait cursor.
+                // The wait cursor is cleared before the lookup window is shown, and in the finally
+                // block when no URL was built or the lookup failed.
                 Mouse.OverrideCursor = Cursors.Wait;
                 switch (assetClass_Lookup) {
                     case assetClass_LookupENUM.EQUITY:
@@ -263,6 +262,8 @@ namespace Caldelix {
                 }
             } catch (Exception eMain) {
                 @global.logError("buttonLookup_click", eMain);
+            } finally {
+                Mouse.OverrideCursor = null;
             }
         }
 
