@@ -180,8 +180,8 @@ namespace Caldelix {
                 globalHelper.chartPriceInitialize(chartPrice, dbReturn.Value.aryPriceData);
                 
                 // Only the bottom page that is currently selected is reloaded here. The other
-                // pages keep their initialized flag and the previous asset's content until they
-                // are refreshed.
+                // pages are marked uninitialized, so they load this asset when next shown.
+                isOverviewPageInitialized = isHistoryPageInitialized = isActivityPageInitialized = false;
                 refreshBottomPage();
             } catch (Exception e) {
                 @global.logError("refreshPositionInfo", e);
@@ -322,8 +322,7 @@ namespace Caldelix {
                 // SelectedIndex and casts activePage, so the index and the page have to match or
                 // the cast yields null.
                 intTabBottomSelection = tabControlBottom.SelectedIndex;
-                // Each page loads its data only the first time it is shown. Coming back to it
-                // later shows whatever was loaded for that earlier asset.
+                // Each page loads its data only the first time it is shown for the current asset.
                 if(pageBottomInitialized == false)
                     refreshBottomPage();
 
