@@ -28,6 +28,7 @@ namespace Caldelix
     {
       try
       {
+        theViewModel.ColActivityDetail.Clear();
         List<activityGridColumnClass> detailList = global.appDB.getTradeDateActivity(theTradeDate);
 
         foreach (var prd in detailList)
