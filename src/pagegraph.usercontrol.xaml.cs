@@ -293,9 +293,8 @@ namespace Caldelix
                 //start the timer
                 if (theSlider.Value == aryChartSeries.Count - 1)
                 {
-                    // intChartIndex is not reset here, so this redraw uses the previous index
-                    // until the first tick updates it.
                     theSlider.Value = 0;
+                    intChartIndex = 0;
                     updateTopChart();
                 }
                 theTimer.Start();
