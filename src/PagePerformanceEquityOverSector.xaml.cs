@@ -19,7 +19,7 @@ namespace Caldelix
         private performanceEquityOverSectorModelView theViewModel = new performanceEquityOverSectorModelView();
         /// <summary>
         /// The asset ID is a string on this page, unlike the int on the diversification page, so ""
-        /// means no asset has been opened yet.
+        /// means no asset has been opened since the selection was last cleared or the grid reloaded.
         /// </summary>
         private string strLastAssetID = "";
 
@@ -63,6 +63,7 @@ namespace Caldelix
             {
                 // On failure the grid stays cleared, because the exception is only logged.
                 theViewModel.ColPerformanceEquityOverSector.Clear();
+                strLastAssetID = "";
 
                 string strStartJulian = global.timeframePickerToJulianAmount((string)cboTimespan.SelectedValue);
                 List<performanceEquityOverSectorClass> theData = global.appDB.getEquityPerformanceOverSector(strStartJulian);
@@ -97,6 +98,8 @@ namespace Caldelix
                         strLastAssetID = item.assetID;
                     }
                 }
+                else
+                    strLastAssetID = "";
             }
             catch (Exception ex)
             {
