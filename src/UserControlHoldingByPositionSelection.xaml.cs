@@ -12,8 +12,9 @@ namespace Caldelix {
         public UserControlHoldingByPositionSelection() {
             InitializeComponent();
 
-            // The list starts filtered to current holdings (true). The toggle is expected to start
-            // unchecked, though, so its first click asks for the same filter again.
+            // The list starts filtered to current holdings (true), and the toggle shows it, so its
+            // first click lists all of them.
+            buttonOnlyCurrent.IsChecked = true;
             var query = @global.appDB.getInvestmentSelection(true);
             foreach (var q in query) {
                 securityList.ColSecurityComplete.Add(new HoldingUserSelectSecurityClass
