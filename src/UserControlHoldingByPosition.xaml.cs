@@ -180,8 +180,8 @@ namespace Caldelix {
                 globalHelper.chartPriceInitialize(chartPrice, dbReturn.Value.aryPriceData);
                 
                 // Only the bottom page that is currently selected is reloaded here. The other
-                // pages keep their initialized flag and the previous asset's content until they
-                // are refreshed.
+                // pages are marked uninitialized, so they load this asset when next shown.
+                isOverviewPageInitialized = isHistoryPageInitialized = isActivityPageInitialized = false;
                 refreshBottomPage();
             } catch (Exception e) {
                 @global.logError("refreshPositionInfo", e);
@@ -191,9 +191,8 @@ namespace Caldelix {
         private void buttonLookup_click(object sender, RoutedEventArgs e) {
             try {
                 string Url = "";
-                // The wait cursor is set back to an arrow only when a URL was built. Otherwise
-                // refreshBottomPage may later turn it back to an arrow, since it resets a leftover
-                // Wait cursor.
+                // The wait cursor is cleared before the lookup window is shown, and in the finally
+                // block when no URL was built or the lookup failed.
                 Mouse.OverrideCursor = Cursors.Wait;
                 switch (assetClass_Lookup) {
                     case assetClass_LookupENUM.EQUITY:
@@ -203,9 +202,10 @@ namespace Caldelix {
                             // switches to the second path.
                             System.Net.WebRequest req = System.Net.WebRequest.Create(@"https://www.morningstar.com/stocks/xnas/" + strSymbol + "/quote");
                             try {
-                                System.Net.HttpWebResponse resp = (System.Net.HttpWebResponse)req.GetResponse();
+                                using System.Net.HttpWebResponse resp = (System.Net.HttpWebResponse)req.GetResponse();
                                 Url = @"https://www.morningstar.com/stocks/xnas/" + strSymbol + "/quote";
                             } catch (System.Net.WebException ex) when ((ex.Response as System.Net.HttpWebResponse)?.StatusCode == System.Net.HttpStatusCode.NotFound) {
+                                ex.Response.Dispose();
                                 Url = @"https://www.morningstar.com/stocks/xnys/" + strSymbol + "/quote";
                             }
                         }
@@ -215,9 +215,10 @@ namespace Caldelix {
                         if (strSymbol != null) {
                             System.Net.WebRequest req = System.Net.WebRequest.Create(@"https://www.morningstar.com/funds/xnas/" + strSymbol + "/quote");
                             try {
-                                System.Net.HttpWebResponse resp = (System.Net.HttpWebResponse)req.GetResponse();
+                                using System.Net.HttpWebResponse resp = (System.Net.HttpWebResponse)req.GetResponse();
                                 Url = @"https://www.morningstar.com/funds/xnas/" + strSymbol + "/quote";
                             } catch (System.Net.WebException ex) when ((ex.Response as System.Net.HttpWebResponse)?.StatusCode == System.Net.HttpStatusCode.NotFound) {
+                                ex.Response.Dispose();
                                 Url = @"https://www.morningstar.com/funds/xnys/" + strSymbol + "/quote";
                             }
                         }
@@ -261,6 +262,8 @@ namespace Caldelix {
                 }
             } catch (Exception eMain) {
                 @global.logError("buttonLookup_click", eMain);
+            } finally {
+                Mouse.OverrideCursor = null;
             }
         }
 
@@ -319,8 +322,7 @@ namespace Caldelix {
                 // SelectedIndex and casts activePage, so the index and the page have to match or
                 // the cast yields null.
                 intTabBottomSelection = tabControlBottom.SelectedIndex;
-                // Each page loads its data only the first time it is shown. Coming back to it
-                // later shows whatever was loaded for that earlier asset.
+                // Each page loads its data only the first time it is shown for the current asset.
                 if(pageBottomInitialized == false)
                     refreshBottomPage();
 
