@@ -59,7 +59,7 @@ namespace Caldelix
 
         /// <summary>
         /// Remembers the last asset opened so that repeated selection events on the same row do not
-        /// open it again.
+        /// open it again; 0 after the selection is cleared or the grid reloaded.
         /// </summary>
         private int intLastAssetID = 0;
 
@@ -106,6 +106,7 @@ namespace Caldelix
                 Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
 
                 theViewModel.ColPerformanceDiversification.Clear();
+                intLastAssetID = 0;
 
                 string strStartJulian = global.timeframePickerToJulianAmount((string)cboTimespan.SelectedValue);
                 List<performanceEquityOverSectorClass> theData = global.appDB.getEquityPerformanceOverSector(strStartJulian);
@@ -260,6 +261,8 @@ namespace Caldelix
                         intLastAssetID = item.assetID;
                     }
                 }
+                else
+                    intLastAssetID = 0;
             }
             catch (Exception ex)
             {
