@@ -180,10 +180,11 @@ namespace Caldelix
                     Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
 
                     string fileExport = saveFileDialogWindow.FileName;
-                    // An existing file is deleted first because File.Copy without overwrite throws
-                    // when the target exists.
-                    if (File.Exists(fileExport)) { File.Delete(fileExport); }
-                    File.Copy(global.appDB.getDatabaseNameAndPath(true), fileExport);
+                    // The copy goes to a temporary file that then replaces the target, so a failed
+                    // copy, or an export onto the current database file itself (the dialog's
+                    // default), leaves the existing file as it was.
+                    File.Copy(global.appDB.getDatabaseNameAndPath(true), fileExport + ".new", true);
+                    File.Move(fileExport + ".new", fileExport, true);
 
                     global.logActivity("exported " + global.appDB.dbTitle + " database to " + fileExport);
                 }
@@ -207,13 +208,14 @@ namespace Caldelix
                 {
                     Mouse.OverrideCursor = System.Windows.Input.Cursors.Wait;
 
-                    //delete and copy
+                    //copy, then replace
                     string fileToCopyFrom = openFileDialogWindow.FileName;
                     // The current database file is replaced in place, so the same path is still
-                    // current and initializeApp reloads from the restored copy. If the copy fails
-                    // after the delete, the current file is already gone.
-                    if (File.Exists(global.appDB.getDatabaseNameAndPath(true))) { File.Delete(global.appDB.getDatabaseNameAndPath(true)); }
-                    File.Copy(fileToCopyFrom, global.appDB.getDatabaseNameAndPath(true));
+                    // current and initializeApp reloads from the restored copy. The copy goes to a
+                    // temporary file first, so a failed copy, or a restore from the current file
+                    // itself, leaves the current file as it was.
+                    File.Copy(fileToCopyFrom, global.appDB.getDatabaseNameAndPath(true) + ".new", true);
+                    File.Move(global.appDB.getDatabaseNameAndPath(true) + ".new", global.appDB.getDatabaseNameAndPath(true), true);
 
                     //reload everything
                     global.initializeApp();
