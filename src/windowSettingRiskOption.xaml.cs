@@ -49,14 +49,16 @@ namespace Caldelix
         {
             try
             {
-                saveRiskOptionData();
+                // A failed save, already shown by the error window, keeps the window open with
+                // the edits.
+                if (!saveRiskOptionData()) return;
 
                 isDataChanged = false;
                 this.Close();
             }
             catch (Exception error) { global.logError("btnSave_Click", error); }
         }
-        private void saveRiskOptionData()
+        private bool saveRiskOptionData()
         {
             try
             {
@@ -73,9 +75,11 @@ namespace Caldelix
                 {
                     global.g_userSetting.dblDrawnDownPct = dblDrawnDownPct;
                     global.g_userSetting.dblPreferredReturnPct = dblPreferredReturnPct;
+                    return true;
                 }
             }
             catch (Exception error) { global.logError("saveRiskOptionData", error); }
+            return false;
         }
         private void txtBox_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -100,13 +104,14 @@ namespace Caldelix
             }
         }
         /// <summary>
-        /// Clearing the flag before Close stops preview-close from prompting again.
+        /// Clearing the flag before Close stops preview-close from prompting again. A failed save
+        /// keeps the window open with the edits.
         /// </summary>
         private void OnWarningDialogWindowClosed(object sender, Telerik.Windows.Controls.WindowClosedEventArgs e)
         {
             if (e.DialogResult == true)
             {
-                saveRiskOptionData();
+                if (!saveRiskOptionData()) return;
             }
 
             isDataChanged = false;
