@@ -95,11 +95,36 @@ namespace Caldelix
         }
         /// <summary>
         /// Refilling the combo drops the selection, and refreshInvestmentCombo discards pending
-        /// edits without prompting.
+        /// edits without prompting, so pending edits are offered for saving first and the refresh
+        /// then runs from the callback.
         /// </summary>
         private void btnOnlyIssue_Click(object sender, RoutedEventArgs e)
         {
+            if (theInvestment_old is object && isDataChanged)
+            {
+                Telerik.Windows.Controls.DialogParameters parms = new Telerik.Windows.Controls.DialogParameters();
+
+                parms.Content = "The settings for " + theInvestment_old.symbolCusip + ":" + theInvestment_old.name + " have changed.\n\rDo you want to save these changes?";
+                parms.DefaultFocusedButton = Telerik.Windows.Controls.ResponseButton.Save;
+                parms.Closed += OnWarningDialogOnlyIssue;
+
+                Telerik.Windows.Controls.RadWindow.Confirm(parms);
+                return;
+            }
             refreshInvestmentCombo();
+        }
+        /// <summary>
+        /// The flag is cleared whatever the answer, so the refresh does not prompt again.
+        /// </summary>
+        private void OnWarningDialogOnlyIssue(object sender, Telerik.Windows.Controls.WindowClosedEventArgs e)
+        {
+            if (e.DialogResult == true)
+            {
+                saveInvestmentInfoData(theInvestment_old);
+            }
+
+            isDataChanged = false;
+            btnOnlyIssue_Click(sender, null);
         }
 
         private void cbo_InvestmentSelectionChanged(object sender, SelectionChangedEventArgs e)

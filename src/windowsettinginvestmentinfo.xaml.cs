@@ -78,6 +78,17 @@ namespace Caldelix
 
         private void btnOnlyIssue_Click(object sender, RoutedEventArgs e)
         {
+            // Pending edits are offered for saving before the refresh, which drops the holding
+            // and clears the combos they belong to. The refresh then runs from the callback.
+            if (theInvestment_old != null && isDataChanged)
+            {
+                DialogParameters dialogParameters = new DialogParameters();
+                dialogParameters.Content = "The settings for " + theInvestment_old.symbolCusip + ":" + theInvestment_old.name + " have changed.\n\rDo you want to save these changes?";
+                dialogParameters.DefaultFocusedButton = ResponseButton.Accept;
+                dialogParameters.Closed = OnWarningDialogOnlyIssue;
+                RadWindow.Confirm(dialogParameters);
+                return;
+            }
             refreshInvestmentCombo();
 
             //*** clear all combos
@@ -131,6 +142,17 @@ namespace Caldelix
                 saveInvestmentInfoData(theInvestment_old);
             }
             updateAttributeCombosForNewInvestmentSelection();
+        }
+
+        private void OnWarningDialogOnlyIssue(object sender, WindowClosedEventArgs e)
+        {
+            if (e.DialogResult == true)
+            {
+                saveInvestmentInfoData(theInvestment_old);
+            }
+            // Cleared whatever the answer, so the refresh does not prompt again.
+            isDataChanged = false;
+            btnOnlyIssue_Click(sender, null);
         }
 
         private void btnSave_Click(object sender, RoutedEventArgs e)
