@@ -215,14 +215,14 @@ namespace Caldelix
             }
         }
         /// <summary>
-        /// Symbol, cost and base are required. Each failure shows an alert and returns without
-        /// saving, leaving the dirty flag set.
+        /// Symbol, cost and base are required. Each failure shows an alert and returns false
+        /// without saving, leaving the dirty flag set; so does a failed database save.
         /// </summary>
-        private void saveInvestmentInfoData(investmentInfoSettingClass? theInvestment)
+        private bool saveInvestmentInfoData(investmentInfoSettingClass? theInvestment)
         {
             try
             {
-                if (theInvestment is null) return;
+                if (theInvestment is null) return false;
 
                 string strPriceSymbol;
                 double dblCost;
@@ -235,7 +235,7 @@ namespace Caldelix
                 else
                 {
                     RadWindow.Alert("A pricing symbol must be entered before saving.");
-                    return;
+                    return false;
                 }
 
                 // A box that is non-empty but does not parse is treated the same as an empty one.
@@ -244,7 +244,7 @@ namespace Caldelix
                 else
                 {
                     RadWindow.Alert("Cost per unit must be entered before saving.");
-                    return;
+                    return false;
                 }
 
                 if (txtBaseValue.Text != "" && global.anyToDouble(txtBaseValue.Text) is not null)
@@ -252,7 +252,7 @@ namespace Caldelix
                 else
                 {
                     RadWindow.Alert("Base value must be entered before saving.");
-                    return;
+                    return false;
                 }
 
                 // Optional fields are saved as null when blank. Text that does not parse is also
@@ -263,12 +263,14 @@ namespace Caldelix
                 if (txtLossLimit.Text != "")
                     dblLossLimit = global.anyToDouble(txtLossLimit.Text);
 
-                global.appDB.saveLinkedPrice(theInvestment.ID, strPriceSymbol, dblCost, dblBase, dblProfitFactor, dblLossLimit);
+                // A failed save has been shown by the error window and keeps the dirty flag.
+                if (!global.appDB.saveLinkedPrice(theInvestment.ID, strPriceSymbol, dblCost, dblBase, dblProfitFactor, dblLossLimit)) return false;
 
-                // Reached only after the database call returns, whatever result it reports.
                 isDataChanged = false;
+                return true;
             }
             catch (Exception error) { global.logError("saveInvestmentInfoData", error); }
+            return false;
         }
 
         /// <summary>
@@ -337,7 +339,8 @@ namespace Caldelix
         }
         /// <summary>
         /// The dirty flag is cleared before Close so that preview-close does not prompt a second
-        /// time. The window closes even if the save was rejected by validation.
+        /// time. A failed save, by validation or in the database, keeps the window open with the
+        /// edits.
         /// </summary>
         private void OnWarningDialogWindowClosed(object sender, Telerik.Windows.Controls.WindowClosedEventArgs e)
         {
@@ -345,8 +348,8 @@ namespace Caldelix
             {
                investmentInfoSettingClass? theCurrentInvestment = cboInvestment.SelectedItem as investmentInfoSettingClass;
 
-                if (theCurrentInvestment is not null)
-                    saveInvestmentInfoData(theCurrentInvestment);
+                if (theCurrentInvestment is not null && !saveInvestmentInfoData(theCurrentInvestment))
+                    return;
             }
 
             isDataChanged = false;

@@ -123,11 +123,12 @@ namespace Caldelix
                 var theInvestment = cboInvestment.SelectedItem as investmentInfoSettingClass;
                 if (theInvestment != null)
                 {
-                    saveInvestmentInfoData(theInvestment);
+                    // A failed save keeps the window open with the edits.
+                    if (!saveInvestmentInfoData(theInvestment)) return;
                 }
             }
-            // Cleared even when the user declines or the save fails. Without this, Close() below
-            // would raise the prompt again in a loop.
+            // Cleared even when the user declines. Without this, Close() below would raise the
+            // prompt again in a loop.
             isDataChanged = false;
             this.Close();
         }
@@ -162,20 +163,20 @@ namespace Caldelix
             saveInvestmentInfoData(theInvestment);
         }
 
-        private void saveInvestmentInfoData(investmentInfoSettingClass theInvestment)
+        private bool saveInvestmentInfoData(investmentInfoSettingClass theInvestment)
         {
             try
             {
                 if (theInvestment == null)
                 {
-                    return;
+                    return false;
                 }
 
                 var theAssetType = cboType.SelectedItem as assetTypeInfoSettingClass;
                 if (theAssetType == null)
                 {
                     RadWindow.Alert("A type must be selected in order to save the investment's information.");
-                    return;
+                    return false;
                 }
 
                 //***Sector
@@ -188,7 +189,7 @@ namespace Caldelix
                     if (theSector == null)
                     {
                         RadWindow.Alert("A sector must be selected before saving.");
-                        return;
+                        return false;
                     }
                     strSector = theSector.name;
                 }
@@ -203,7 +204,7 @@ namespace Caldelix
                     if (theCountry == null)
                     {
                         RadWindow.Alert("A country must be selected before saving.");
-                        return;
+                        return false;
                     }
                     longCountryID = theCountry.lngID;
                 }
@@ -221,11 +222,13 @@ namespace Caldelix
                 // matches only a country whose ID is "0".
                 theInvestment.countryID = longCountryID.GetValueOrDefault().ToString();
                 isDataChanged = false;
+                return true;
             }
             catch (Exception ex)
             {
                 @global.logError("saveInvestmentInfoData", ex);
             }
+            return false;
         }
 
         private void cbo_InvestmentSelectionChanged(object sender, SelectionChangedEventArgs e)
