@@ -189,11 +189,9 @@ namespace Caldelix
                 if (stru.isRecordFound)
                 {
                     txtSymbol.Text = stru.strPriceSymbol;
-                    // Cost and base are shown with thousands separators and at most two decimals.
-                    // For example, 1234.5678 shows as "1,234.57", and a later save stores that
-                    // rounded value.
-                    txtCost.Text = stru.dblCost.ToString("###,##0.##");
-                    txtBaseValue.Text = stru.dblBase.ToString("###,##0.##");
+                    // Cost and base are shown in full, so a later save stores them unchanged.
+                    txtCost.Text = stru.dblCost.ToString();
+                    txtBaseValue.Text = stru.dblBase.ToString();
 
                     // Profit factor and loss limit are optional and stay blank when null.
                     if (stru.dblProfitFactor is not null)
