@@ -95,11 +95,36 @@ namespace Caldelix
         }
         /// <summary>
         /// Refilling the combo drops the selection, and refreshInvestmentCombo discards pending
-        /// edits without prompting.
+        /// edits without prompting, so pending edits are offered for saving first and the refresh
+        /// then runs from the callback.
         /// </summary>
         private void btnOnlyIssue_Click(object sender, RoutedEventArgs e)
         {
+            if (theInvestment_old is object && isDataChanged)
+            {
+                Telerik.Windows.Controls.DialogParameters parms = new Telerik.Windows.Controls.DialogParameters();
+
+                parms.Content = "The settings for " + theInvestment_old.symbolCusip + ":" + theInvestment_old.name + " have changed.\n\rDo you want to save these changes?";
+                parms.DefaultFocusedButton = Telerik.Windows.Controls.ResponseButton.Save;
+                parms.Closed += OnWarningDialogOnlyIssue;
+
+                Telerik.Windows.Controls.RadWindow.Confirm(parms);
+                return;
+            }
             refreshInvestmentCombo();
+        }
+        /// <summary>
+        /// The flag is cleared whatever the answer, so the refresh does not prompt again.
+        /// </summary>
+        private void OnWarningDialogOnlyIssue(object sender, Telerik.Windows.Controls.WindowClosedEventArgs e)
+        {
+            if (e.DialogResult == true)
+            {
+                saveInvestmentInfoData(theInvestment_old);
+            }
+
+            isDataChanged = false;
+            btnOnlyIssue_Click(sender, null);
         }
 
         private void cbo_InvestmentSelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -164,11 +189,9 @@ namespace Caldelix
                 if (stru.isRecordFound)
                 {
                     txtSymbol.Text = stru.strPriceSymbol;
-                    // Cost and base are shown with thousands separators and at most two decimals.
-                    // For example, 1234.5678 shows as "1,234.57", and a later save stores that
-                    // rounded value.
-                    txtCost.Text = stru.dblCost.ToString("###,##0.##");
-                    txtBaseValue.Text = stru.dblBase.ToString("###,##0.##");
+                    // Cost and base are shown in full, so a later save stores them unchanged.
+                    txtCost.Text = stru.dblCost.ToString();
+                    txtBaseValue.Text = stru.dblBase.ToString();
 
                     // Profit factor and loss limit are optional and stay blank when null.
                     if (stru.dblProfitFactor is not null)
@@ -190,14 +213,14 @@ namespace Caldelix
             }
         }
         /// <summary>
-        /// Symbol, cost and base are required. Each failure shows an alert and returns without
-        /// saving, leaving the dirty flag set.
+        /// Symbol, cost and base are required. Each failure shows an alert and returns false
+        /// without saving, leaving the dirty flag set; so does a failed database save.
         /// </summary>
-        private void saveInvestmentInfoData(investmentInfoSettingClass? theInvestment)
+        private bool saveInvestmentInfoData(investmentInfoSettingClass? theInvestment)
         {
             try
             {
-                if (theInvestment is null) return;
+                if (theInvestment is null) return false;
 
                 string strPriceSymbol;
                 double dblCost;
@@ -210,7 +233,7 @@ namespace Caldelix
                 else
                 {
                     RadWindow.Alert("A pricing symbol must be entered before saving.");
-                    return;
+                    return false;
                 }
 
                 // A box that is non-empty but does not parse is treated the same as an empty one.
@@ -219,7 +242,7 @@ namespace Caldelix
                 else
                 {
                     RadWindow.Alert("Cost per unit must be entered before saving.");
-                    return;
+                    return false;
                 }
 
                 if (txtBaseValue.Text != "" && global.anyToDouble(txtBaseValue.Text) is not null)
@@ -227,7 +250,7 @@ namespace Caldelix
                 else
                 {
                     RadWindow.Alert("Base value must be entered before saving.");
-                    return;
+                    return false;
                 }
 
                 // Optional fields are saved as null when blank. Text that does not parse is also
@@ -238,12 +261,14 @@ namespace Caldelix
                 if (txtLossLimit.Text != "")
                     dblLossLimit = global.anyToDouble(txtLossLimit.Text);
 
-                global.appDB.saveLinkedPrice(theInvestment.ID, strPriceSymbol, dblCost, dblBase, dblProfitFactor, dblLossLimit);
+                // A failed save has been shown by the error window and keeps the dirty flag.
+                if (!global.appDB.saveLinkedPrice(theInvestment.ID, strPriceSymbol, dblCost, dblBase, dblProfitFactor, dblLossLimit)) return false;
 
-                // Reached only after the database call returns, whatever result it reports.
                 isDataChanged = false;
+                return true;
             }
             catch (Exception error) { global.logError("saveInvestmentInfoData", error); }
+            return false;
         }
 
         /// <summary>
@@ -312,7 +337,8 @@ namespace Caldelix
         }
         /// <summary>
         /// The dirty flag is cleared before Close so that preview-close does not prompt a second
-        /// time. The window closes even if the save was rejected by validation.
+        /// time. A failed save, by validation or in the database, keeps the window open with the
+        /// edits.
         /// </summary>
         private void OnWarningDialogWindowClosed(object sender, Telerik.Windows.Controls.WindowClosedEventArgs e)
         {
@@ -320,8 +346,8 @@ namespace Caldelix
             {
                investmentInfoSettingClass? theCurrentInvestment = cboInvestment.SelectedItem as investmentInfoSettingClass;
 
-                if (theCurrentInvestment is not null)
-                    saveInvestmentInfoData(theCurrentInvestment);
+                if (theCurrentInvestment is not null && !saveInvestmentInfoData(theCurrentInvestment))
+                    return;
             }
 
             isDataChanged = false;
