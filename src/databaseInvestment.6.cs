@@ -665,9 +665,7 @@ namespace Caldelix
 
 
     /// <summary>
-    /// Amounts are formatted directly into the SQL with the current culture's number format; only
-    /// account ID and date are bound as parameters. One amount fills quantity, cost, value and
-    /// valueReported, with the price fixed at 1.
+    /// One amount fills quantity, cost, value and valueReported, with the price fixed at 1.
     /// </summary>
     public bool saveSettingCashAdj(double dbAmount, string strAccountID, string strDBDate)
     {
@@ -700,15 +698,18 @@ namespace Caldelix
           {
             //
             // save the existing record
-            strSQL = string.Format(@"
+            strSQL = @"
       update position
-      set quantity = {0}
-      ,cost = {1}
-      ,value = {2}
-      ,valueReported = {3}
-      where ID = {4}
-      ", dbAmount, dbAmount, dbAmount, dbAmount, globalHelper.getDBStringValue((myTable.Rows[0]["ID"])));
-            sqlResultBool = globalHelper.executeUpdate(myDB, strSQL);
+      set quantity = @amount
+      ,cost = @amount
+      ,value = @amount
+      ,valueReported = @amount
+      where ID = @ID
+      ";
+            sqlArg.Clear();
+            sqlArg.Add("@amount", dbAmount);
+            sqlArg.Add("@ID", globalHelper.getDBStringValue((myTable.Rows[0]["ID"])));
+            sqlResultBool = globalHelper.executeUpdate(myDB, strSQL, sqlArg);
             if (!sqlResultBool)
             {
               @global.logError("saveSettingCashAdj:Unable to update the existing cash adjustment :" + strSQL, false);
@@ -719,19 +720,20 @@ namespace Caldelix
           {
             //
             // save the new record
-            strSQL = string.Format(@"
+            strSQL = @"
       insert into position(positionDate, quantity, cost, value, valueReported
       , accountNumber, symbol, assetName, accountName, accountID
       , price, unrealized, accruedInterest, cashFlow, isUserAdded, assetID)
-      select @positionDate ,{0} ,{1} ,{2} ,{3}
+      select @positionDate ,@amount ,@amount ,@amount ,@amount
       ,acct.accountNumber ,'CASH' ,'CASH:USER ADJ' ,acct.accountName ,acct.ID
       ,1 ,0 ,0 ,0 ,1 ,-1
       from account acct
       where acct.ID = @accountID
-      ", dbAmount, dbAmount, dbAmount, dbAmount);
+      ";
             sqlArg.Clear();
             sqlArg.Add("@accountID", strAccountID);
             sqlArg.Add("@positionDate", strDBDate);
+            sqlArg.Add("@amount", dbAmount);
             sqlResultBool = globalHelper.executeUpdate(myDB, strSQL, sqlArg);
             if (!sqlResultBool)
             {
@@ -958,33 +960,18 @@ namespace Caldelix
             return false;
           }
 
-          // format the profit and loss factors approrpriately as either NULL or the value
-          var strProfitFactor = "";
-          var strLossLimit = "";
-          if (dblProfitFactor != null)
-          {
-            strProfitFactor = dblProfitFactor.ToString();
-          }
-          else
-          {
-            strProfitFactor = "null";
-          }
-          if (dblLossLimit != null)
-          {
-            strLossLimit = dblLossLimit.ToString();
-          }
-          else
-          {
-            strLossLimit = "null";
-          }
-
-          strSQL = string.Format(@"
+          // the profit and loss factors are saved as either NULL or the value
+          strSQL = @"
     insert into priceRule (assetID , priceSymbol, cost,base , profitFactor, lossLimit)
-    values(@assetID, @priceSymbol,{0},{1},{2},{3})
-    ", dblCost, dblBase, strProfitFactor, strLossLimit);
+    values(@assetID, @priceSymbol, @cost, @base, @profitFactor, @lossLimit)
+    ";
           sqlArg.Clear();
           sqlArg.Add("@assetID", assetID);
           sqlArg.Add("@priceSymbol", strPriceSymbol);
+          sqlArg.Add("@cost", dblCost);
+          sqlArg.Add("@base", dblBase);
+          sqlArg.Add("@profitFactor", dblProfitFactor);
+          sqlArg.Add("@lossLimit", dblLossLimit);
           sqlResultBool = globalHelper.executeUpdate(myDB, strSQL, sqlArg);
           if (!sqlResultBool)
           {

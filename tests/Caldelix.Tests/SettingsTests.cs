@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -73,11 +74,21 @@ namespace Caldelix.Tests
     [Fact]
     public void CashAdjustmentAddReplaceDelete()
     {
-      Assert.True(global.appDB.saveSettingCashAdj(250.5, "1", "2024-09-30"));
-      Assert.True(global.appDB.saveSettingCashAdj(100, "1", "2024-09-30"));
+      // saved under a culture that writes a decimal comma
+      var culture = CultureInfo.CurrentCulture;
+      CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+      try
+      {
+        Assert.True(global.appDB.saveSettingCashAdj(250.5, "1", "2024-09-30"));
+        Assert.True(global.appDB.saveSettingCashAdj(100.25, "1", "2024-09-30"));
+      }
+      finally
+      {
+        CultureInfo.CurrentCulture = culture;
+      }
       var adj = global.appDB.getSettingCashAdjustment().Single();
-      Assert.Equal((global.dbDateToPresentation("2024-09-30"), "DEMO-1001", global.amountToString(100.0)), (adj.positionDate, adj.accountNumber, adj.dblValue));
-      Assert.Equal(100.0, AppStart.Scalar(Demo, $"select valueReported from position where ID = {adj.dbID} and assetID = -1"));
+      Assert.Equal((global.dbDateToPresentation("2024-09-30"), "DEMO-1001", global.amountToString(100.25)), (adj.positionDate, adj.accountNumber, adj.dblValue));
+      Assert.Equal(100.25, AppStart.Scalar(Demo, $"select valueReported from position where ID = {adj.dbID} and assetID = -1"));
 
       global.appDB.deleteSettingCashAdj(adj.dbID);
       Assert.Empty(global.appDB.getSettingCashAdjustment());
@@ -89,9 +100,19 @@ namespace Caldelix.Tests
     [Fact]
     public void LinkedPriceSaveReadClear()
     {
-      Assert.True(global.appDB.saveLinkedPrice("5", "SPY", 100, 2000, 1.5, null));
+      // saved under a culture that writes a decimal comma
+      var culture = CultureInfo.CurrentCulture;
+      CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+      try
+      {
+        Assert.True(global.appDB.saveLinkedPrice("5", "SPY", 100.5, 2000, 1.5, null));
+      }
+      finally
+      {
+        CultureInfo.CurrentCulture = culture;
+      }
       var rule = global.appDB.retrieveLinkedPrice("5");
-      Assert.Equal((true, "SPY", 100.0, 2000.0, (double?)1.5, (double?)null), (rule.isRecordFound, rule.strPriceSymbol, rule.dblCost, rule.dblBase, rule.dblProfitFactor, rule.dblLossLimit));
+      Assert.Equal((true, "SPY", 100.5, 2000.0, (double?)1.5, (double?)null), (rule.isRecordFound, rule.strPriceSymbol, rule.dblCost, rule.dblBase, rule.dblProfitFactor, rule.dblLossLimit));
       // the window's "only linked" filter
       Assert.Equal("BMIX", global.appDB.getSettingInvestment("(a.ID in (select assetID from priceRule))").Single().SymbolCusip);
 
