@@ -696,10 +696,11 @@ namespace Caldelix
               return false;
             }
 
-            // multiply by quantity
+            // multiply the unit costs by quantity; a position with no unit cost keeps its cost
             strSQL = @"
       UPDATE position
-      SET cost =  round(quantity * cost,2)
+      SET cost = case when EXISTS(SELECT * FROM totalUnitCost WHERE (position.assetID = totalUnitCost.assetID) AND (position.accountNumber = totalUnitCost.accountNumber))
+      then round(quantity * cost,2) else cost end
       ,flagCostChange = null
       where assetID not in (select ID from asset where assetTypeID in (select ID from assetType where class= 'Cash'))
       and positionDate = @dbDate

@@ -161,10 +161,11 @@ namespace Caldelix.Tests
       string db = global.appDB.getDatabaseNameAndPath(true);
       AppStart.Scalar(db, @"
 insert into account(ID, accountNumber, accountName, brokerID) values (1, 'A-1', 'Brokerage', 1);
-insert into asset(ID, symbol, cusip, name, sector, assetTypeID) values (1, 'AAA', '', 'Aaa Inc', 'Energy', 1), (2, 'BBB', '', 'Bbb Inc', 'Energy', 1);
+insert into asset(ID, symbol, cusip, name, sector, assetTypeID) values (1, 'AAA', '', 'Aaa Inc', 'Energy', 1), (2, 'BBB', '', 'Bbb Inc', 'Energy', 1), (3, 'CCC', '', 'Ccc Inc', 'Energy', 1);
 insert into position(positionDate, assetID, accountID, accountNumber, quantity, price, cost, value) values
  ('2024-01-31', 1, 1, 'A-1', 10, 100, null, 1000), ('2024-01-31', 2, 1, 'A-1', 10, 50, null, 500), ('2024-01-31', -2, 1, 'A-1', 300, 1, null, 300),
- ('2024-02-29', 1, 1, 'A-1', 15, 130, null, 1950), ('2024-02-29', 2, 1, 'A-1', 6, 60, null, 360), ('2024-02-29', -2, 1, 'A-1', 80, 1, null, 80);
+ ('2024-02-29', 1, 1, 'A-1', 15, 130, null, 1950), ('2024-02-29', 2, 1, 'A-1', 6, 60, null, 360), ('2024-02-29', -2, 1, 'A-1', 80, 1, null, 80),
+ ('2024-02-29', 3, 1, 'A-1', 7, 110, 700, 770);
 insert into activity(tradeDate, accountID, accountNumber, typeDescription, quantity, price, cash, assetID) values
  ('2024-02-10', 1, 'A-1', 'Purchase', 5, 120, -600, 1), ('2024-02-12', 1, 'A-1', 'Sale', -4, 55, 220, 2);");
 
@@ -178,6 +179,8 @@ insert into activity(tradeDate, accountID, accountNumber, typeDescription, quant
         (double)AppStart.Scalar(db, "select unrealized from position where positionDate = '2024-02-29' and assetID = 1")));
       Assert.Equal(300.0, AppStart.Scalar(db, "select cost from position where positionDate = '2024-02-29' and assetID = 2"));
       Assert.Equal(80.0, AppStart.Scalar(db, "select cost from position where positionDate = '2024-02-29' and assetID = -2"));
+      // CCC came in without a purchase or a prior date: its cost as reported
+      Assert.Equal(700.0, AppStart.Scalar(db, "select cost from position where positionDate = '2024-02-29' and assetID = 3"));
     }
   }
 }
