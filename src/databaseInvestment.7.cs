@@ -345,6 +345,7 @@ namespace Caldelix
           return false;
         }
         List<string> positionDates = new();
+        bool isSuccess = true;
         strSQL = "select distinct positionDate from position where flagCostChange = 1 order by positionDate ";
         using (DataTable dataTable = globalHelper.getData(dbconnection, strSQL))
         {
@@ -359,10 +360,10 @@ namespace Caldelix
           globalHelper.closeDatabaseConnection(dbconnection,"recalcPositionCost");
           foreach (var positionDate in positionDates)
           {
-            this.calcPositionCost(positionDate, true);
+            isSuccess = this.calcPositionCost(positionDate, true) && isSuccess;
           }
         }
-        return true;
+        return isSuccess;
       }
     }
 
@@ -828,7 +829,7 @@ namespace Caldelix
       {
         global.logError("importSettingRetrieve", ex);
 
-        return (true, theSetting);
+        return (false, theSetting);
       }
     }
   }

@@ -485,7 +485,7 @@ namespace Caldelix
             catch (Exception ex)
             {
                 @global.logError("importSettingSave", ex);
-                return true;
+                return false;
             }
         }
 
