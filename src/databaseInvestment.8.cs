@@ -654,12 +654,12 @@ namespace Caldelix
             else if (Math.Abs(dblInv) > Math.Abs(dblBench))
             {
                 // Example: 12 against 8 gives 1.5.
-                return (dblInv / dblBench);
+                return Math.Abs(dblInv / dblBench);
             }
             else
             {
                 // Example: 6 against 8 gives -(8 / 6), about -1.33.
-                return -(dblBench / dblInv);
+                return -Math.Abs(dblBench / dblInv);
             }
         }
     }

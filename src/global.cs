@@ -750,7 +750,7 @@ namespace Caldelix
             }
             catch (Exception ex)
             {
-                logError("anyToDouble:Error converting to double from value:" + amount.ToString() + ":" + ex.Message);
+                logError("anyToDouble:Error converting to double from value:" + amount + ":" + ex.Message);
                 return null;
                 
             }

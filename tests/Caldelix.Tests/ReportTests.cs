@@ -114,5 +114,16 @@ namespace Caldelix.Tests
       Assert.ThrowsAny<Exception>(() => global.appDB.calcCorrelation("", "2023-06-30"));
       Assert.Contains(global.g_aryLog, x => x.errorDescription.StartsWith("calcCorrelation:start date and end date"));
     }
+
+    [Fact]
+    public void NarrativeHelpersOnSignedAndMissingFigures()
+    {
+      // the larger figure decides the sign, whatever the signs of the two
+      Assert.Equal(1.5, databaseInvestment.performanceRiskMultiple(-12, 8));
+      Assert.Equal(-8 / 6.0, databaseInvestment.performanceRiskMultiple(6, -8), 6);
+      // an amount with no value is logged: the error window cannot open here
+      Assert.ThrowsAny<Exception>(() => global.amountToString(null));
+      Assert.Contains(global.g_aryLog, x => x.errorDescription.StartsWith("anyToDouble:Error converting to double"));
+    }
   }
 }
