@@ -290,7 +290,7 @@ namespace Caldelix
                         // matches none of them falls to the default text.
                         switch (totalValues)
                         {
-                            case var @case when totalValues >= 0 && totalValues < 0.5:
+                            case var @case when totalValues >= 0 && totalValues < 0.05:
                                 {
                                     includeIndividualTrades = false;
                                     showGraph = false;

@@ -677,7 +677,7 @@ namespace Caldelix
       }
 
       //get the percentage of days the investment did better than it's benchmark
-      double dblPctDaysMoreThanBenchMark = Math.Round((double) intMoreDaysThanBenchmark / perfData.values.Count * 100, 0);
+      double dblPctDaysMoreThanBenchMark = perfData.values.Count == 0 ? 0 : Math.Round((double) intMoreDaysThanBenchmark / perfData.values.Count * 100, 0);
 
       // sentence 1
       if (perfData.theDate.ToUpper() == "PORTFOLIO")

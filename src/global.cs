@@ -886,7 +886,7 @@ namespace Caldelix
                     var dialog = new Microsoft.Win32.SaveFileDialog
                     {
                         DefaultExt = fileExt,
-                        Filter = String.Format("{1} files (.{0})|.{0}|All files (.)|.", fileExt, "Excel"),
+                        Filter = String.Format("{1} files (*.{0})|*.{0}|All files (*.*)|*.*", fileExt, "Excel"),
                         FilterIndex = 1
                     };
 
@@ -936,7 +936,7 @@ namespace Caldelix
                     var dialog = new Microsoft.Win32.SaveFileDialog
                     {
                         DefaultExt = fileExt,
-                        Filter = String.Format("{1} files (.{0})|.{0}|All files (.)|.", fileExt, "Pdf"),
+                        Filter = String.Format("{1} files (*.{0})|*.{0}|All files (*.*)|*.*", fileExt, "Pdf"),
                         FilterIndex = 1
                     };
 
