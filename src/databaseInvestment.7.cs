@@ -345,6 +345,7 @@ namespace Caldelix
           return false;
         }
         List<string> positionDates = new();
+        bool isSuccess = true;
         strSQL = "select distinct positionDate from position where flagCostChange = 1 order by positionDate ";
         using (DataTable dataTable = globalHelper.getData(dbconnection, strSQL))
         {
@@ -359,10 +360,10 @@ namespace Caldelix
           globalHelper.closeDatabaseConnection(dbconnection,"recalcPositionCost");
           foreach (var positionDate in positionDates)
           {
-            this.calcPositionCost(positionDate, true);
+            isSuccess = this.calcPositionCost(positionDate, true) && isSuccess;
           }
         }
-        return true;
+        return isSuccess;
       }
     }
 
@@ -696,10 +697,11 @@ namespace Caldelix
               return false;
             }
 
-            // multiply by quantity
+            // multiply the unit costs by quantity; a position with no unit cost keeps its cost
             strSQL = @"
       UPDATE position
-      SET cost =  round(quantity * cost,2)
+      SET cost = case when EXISTS(SELECT * FROM totalUnitCost WHERE (position.assetID = totalUnitCost.assetID) AND (position.accountNumber = totalUnitCost.accountNumber))
+      then round(quantity * cost,2) else cost end
       ,flagCostChange = null
       where assetID not in (select ID from asset where assetTypeID in (select ID from assetType where class= 'Cash'))
       and positionDate = @dbDate
@@ -827,7 +829,7 @@ namespace Caldelix
       {
         global.logError("importSettingRetrieve", ex);
 
-        return (true, theSetting);
+        return (false, theSetting);
       }
     }
   }

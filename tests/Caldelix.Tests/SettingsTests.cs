@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -73,11 +74,21 @@ namespace Caldelix.Tests
     [Fact]
     public void CashAdjustmentAddReplaceDelete()
     {
-      Assert.True(global.appDB.saveSettingCashAdj(250.5, "1", "2024-09-30"));
-      Assert.True(global.appDB.saveSettingCashAdj(100, "1", "2024-09-30"));
+      // saved under a culture that writes a decimal comma
+      var culture = CultureInfo.CurrentCulture;
+      CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+      try
+      {
+        Assert.True(global.appDB.saveSettingCashAdj(250.5, "1", "2024-09-30"));
+        Assert.True(global.appDB.saveSettingCashAdj(100.25, "1", "2024-09-30"));
+      }
+      finally
+      {
+        CultureInfo.CurrentCulture = culture;
+      }
       var adj = global.appDB.getSettingCashAdjustment().Single();
-      Assert.Equal((global.dbDateToPresentation("2024-09-30"), "DEMO-1001", global.amountToString(100.0)), (adj.positionDate, adj.accountNumber, adj.dblValue));
-      Assert.Equal(100.0, AppStart.Scalar(Demo, $"select valueReported from position where ID = {adj.dbID} and assetID = -1"));
+      Assert.Equal((global.dbDateToPresentation("2024-09-30"), "DEMO-1001", global.amountToString(100.25)), (adj.positionDate, adj.accountNumber, adj.dblValue));
+      Assert.Equal(100.25, AppStart.Scalar(Demo, $"select valueReported from position where ID = {adj.dbID} and assetID = -1"));
 
       global.appDB.deleteSettingCashAdj(adj.dbID);
       Assert.Empty(global.appDB.getSettingCashAdjustment());
@@ -89,9 +100,19 @@ namespace Caldelix.Tests
     [Fact]
     public void LinkedPriceSaveReadClear()
     {
-      Assert.True(global.appDB.saveLinkedPrice("5", "SPY", 100, 2000, 1.5, null));
+      // saved under a culture that writes a decimal comma
+      var culture = CultureInfo.CurrentCulture;
+      CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+      try
+      {
+        Assert.True(global.appDB.saveLinkedPrice("5", "SPY", 100.5, 2000, 1.5, null));
+      }
+      finally
+      {
+        CultureInfo.CurrentCulture = culture;
+      }
       var rule = global.appDB.retrieveLinkedPrice("5");
-      Assert.Equal((true, "SPY", 100.0, 2000.0, (double?)1.5, (double?)null), (rule.isRecordFound, rule.strPriceSymbol, rule.dblCost, rule.dblBase, rule.dblProfitFactor, rule.dblLossLimit));
+      Assert.Equal((true, "SPY", 100.5, 2000.0, (double?)1.5, (double?)null), (rule.isRecordFound, rule.strPriceSymbol, rule.dblCost, rule.dblBase, rule.dblProfitFactor, rule.dblLossLimit));
       // the window's "only linked" filter
       Assert.Equal("BMIX", global.appDB.getSettingInvestment("(a.ID in (select assetID from priceRule))").Single().SymbolCusip);
 
@@ -140,10 +161,11 @@ namespace Caldelix.Tests
       string db = global.appDB.getDatabaseNameAndPath(true);
       AppStart.Scalar(db, @"
 insert into account(ID, accountNumber, accountName, brokerID) values (1, 'A-1', 'Brokerage', 1);
-insert into asset(ID, symbol, cusip, name, sector, assetTypeID) values (1, 'AAA', '', 'Aaa Inc', 'Energy', 1), (2, 'BBB', '', 'Bbb Inc', 'Energy', 1);
+insert into asset(ID, symbol, cusip, name, sector, assetTypeID) values (1, 'AAA', '', 'Aaa Inc', 'Energy', 1), (2, 'BBB', '', 'Bbb Inc', 'Energy', 1), (3, 'CCC', '', 'Ccc Inc', 'Energy', 1);
 insert into position(positionDate, assetID, accountID, accountNumber, quantity, price, cost, value) values
  ('2024-01-31', 1, 1, 'A-1', 10, 100, null, 1000), ('2024-01-31', 2, 1, 'A-1', 10, 50, null, 500), ('2024-01-31', -2, 1, 'A-1', 300, 1, null, 300),
- ('2024-02-29', 1, 1, 'A-1', 15, 130, null, 1950), ('2024-02-29', 2, 1, 'A-1', 6, 60, null, 360), ('2024-02-29', -2, 1, 'A-1', 80, 1, null, 80);
+ ('2024-02-29', 1, 1, 'A-1', 15, 130, null, 1950), ('2024-02-29', 2, 1, 'A-1', 6, 60, null, 360), ('2024-02-29', -2, 1, 'A-1', 80, 1, null, 80),
+ ('2024-02-29', 3, 1, 'A-1', 7, 110, 700, 770);
 insert into activity(tradeDate, accountID, accountNumber, typeDescription, quantity, price, cash, assetID) values
  ('2024-02-10', 1, 'A-1', 'Purchase', 5, 120, -600, 1), ('2024-02-12', 1, 'A-1', 'Sale', -4, 55, 220, 2);");
 
@@ -157,6 +179,8 @@ insert into activity(tradeDate, accountID, accountNumber, typeDescription, quant
         (double)AppStart.Scalar(db, "select unrealized from position where positionDate = '2024-02-29' and assetID = 1")));
       Assert.Equal(300.0, AppStart.Scalar(db, "select cost from position where positionDate = '2024-02-29' and assetID = 2"));
       Assert.Equal(80.0, AppStart.Scalar(db, "select cost from position where positionDate = '2024-02-29' and assetID = -2"));
+      // CCC came in without a purchase or a prior date: its cost as reported
+      Assert.Equal(700.0, AppStart.Scalar(db, "select cost from position where positionDate = '2024-02-29' and assetID = 3"));
     }
   }
 }
