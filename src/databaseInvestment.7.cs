@@ -524,7 +524,7 @@ namespace Caldelix
     }
 
     //  ==================================== update investment info
-    public void updateSettingInvestmentInfo(long investmentID
+    public bool updateSettingInvestmentInfo(long investmentID
                                             , string strAssetName, string strSymbolCusip
                                             , string strSector, long assetTypeID, long? countryID)
     {
@@ -533,7 +533,7 @@ namespace Caldelix
         if (dbconnection is null)
         {
           global.logError("updateSettingInvestmentInfo:Unable to open db to " + getDatabaseNameAndPath(false), true);
-          return;
+          return false;
         }
         strSQL = @"update asset
                  set sector = @sectorParam
@@ -551,9 +551,10 @@ namespace Caldelix
         if (!sqlResultBool)
         {
           global.logError("updateSettingInvestmentInfo:" + "Unable to update the investment :" + strSQL, false);
-          return;
+          return false;
         }
         global.logActivity("updated investment information for " + strSymbolCusip + ":" + strAssetName);
+        return true;
       }
     }
 

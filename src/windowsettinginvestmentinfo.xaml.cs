@@ -211,8 +211,9 @@ namespace Caldelix
 
 
                 //***save
-                @global.appDB.updateSettingInvestmentInfo(theInvestment.lngID, theInvestment.name, theInvestment.symbolCusip,
-                                                          strSector, theAssetType.lngID, longCountryID);
+                // A failed update has been shown by the error window and keeps the edits.
+                if (!@global.appDB.updateSettingInvestmentInfo(theInvestment.lngID, theInvestment.name, theInvestment.symbolCusip,
+                                                          strSector, theAssetType.lngID, longCountryID)) return false;
                 // The cached row is updated in place so that returning to this holding shows the
                 // saved values without reloading the list.
                 theInvestment.sector = strSector == null ? "" : strSector;
