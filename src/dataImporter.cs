@@ -689,7 +689,7 @@ namespace Caldelix
 
                   strSQL = "select sum(quantity) as quantityPortfolio " +
                                   ",sum(case when accountNumber = " + sqlText(accountNum) + " then quantity else 0 end) as quantity " +
-                          String.Format(@"from activity where Date(tradeDate) < Date({0}) and Date(tradeDate) > Date({1}) and  assetID = {2}", sqlText(priorPositionDate), sqlText(tDate), astID);
+                          String.Format(@"from activity where Date(tradeDate) <= Date({0}) and Date(tradeDate) > Date({1}) and  assetID = {2}", sqlText(priorPositionDate), sqlText(tDate), astID);
                   DataTable tblTransActivity = globalHelper.getData(theDB, strSQL);
                   if (globalHelper.tableHasData(tblTransActivity))
                   {

@@ -73,19 +73,22 @@ namespace Caldelix.Tests
     {
       string header = string.Join("\t", Enumerable.Range(1, 16).Select(x => "col" + x));
       string holdings = Input("Holdings0315.dnl", header,
-        "3/15/24\t1\tAAPL\t037833100\tAPPLE INC\t--\tIndividual\t123-45678\t10\t172.62\t1,726.20\t226.20\t--\t--\t--\t0",
+        "3/15/24\t1\tAAPL\t037833100\tAPPLE INC\t--\tIndividual\t123-45678\t15\t172.62\t2,589.30\t229.30\t--\t--\t--\t0",
         "3/15/24\t2\tMSFT\t594918104\tMICROSOFT CORP\t--\tIndividual\t123-45678\t5\t416.42\t2,082.10\t(17.90)\t--\t--\t--\t0");
       string activity = Input("PendingActivity0315.dnl", string.Join("\t", Enumerable.Range(1, 13).Select(x => "col" + x)),
         "3/13/24\t3/13/24\t\t\tIndividual\t123-45678\tFundReceipts\tDeposit\tACH DEPOSIT\t--\t0\t0\t5,000.00",
         "3/14/24\t3/18/24\t\t\tIndividual\t123-45678\tSecurityTransactions\tPurchase\tBOUGHT APPLE INC\tAAPL\t10\t150.00\t(1,500.00)",
-        "3/14/24\t3/18/24\t\t\tIndividual\t123-45678\tSecurityTransactions\tPurchase\tBOUGHT MICROSOFT CORP\tMSFT\t5\t420.00\t(2,100.00)");
+        "3/14/24\t3/18/24\t\t\tIndividual\t123-45678\tSecurityTransactions\tPurchase\tBOUGHT MICROSOFT CORP\tMSFT\t5\t420.00\t(2,100.00)",
+        // on the holdings' date, so already in them when the earlier AAPL buy is weighed
+        "3/15/24\t3/19/24\t\t\tIndividual\t123-45678\tSecurityTransactions\tPurchase\tBOUGHT APPLE INC\tAAPL\t5\t172.00\t(860.00)");
 
       var importer = Importer<fileImporter>(holdings, activity);
       RunStages(importer, (int)fileImporter.importStageEnum.completed);
 
-      // the file's first security is numbered 1 and listed; both buys are new positions
+      // the file's first security is numbered 1 and listed; both buys of Mar 14 are new positions
       Assert.Equal(("1", "AAPL"), global.appDB.getInvestmentSelection(true).Select(x => (x.intID, x.strSymbolCusip)).First());
-      Assert.StartsWith(" Mar 14, 2024 Cash # Trades Trading &#9679; Purchase -3,600 2 New Positions &#9679; AAPL : APPLE INC (Information Technology) &#9679; MSFT : MICROSOFT CORP", SummaryText());
+      Assert.StartsWith(" Mar 15, 2024 Cash # Trades Trading &#9679; Purchase -860 1 Positions Significantly Changed &#9679; AAPL : APPLE INC (Information Technology) 50% View individual transactions >" +
+        " Mar 14, 2024 Cash # Trades Trading &#9679; Purchase -3,600 2 New Positions &#9679; AAPL : APPLE INC (Information Technology) &#9679; MSFT : MICROSOFT CORP", SummaryText());
     }
 
     [Fact]
