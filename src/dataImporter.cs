@@ -2309,7 +2309,7 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
         valueBegin = globalHelper.getDBDoubleValue(dtblYmtd1.Rows[0]["theValue"]);
       }
 
-      if (strStartDate == "0000-00-00")
+      if (strStartDate == "0000-00-00" || strStartDate == "")
       {
         isFirstOfYear = true;
         strSQL = "select sum(valueReported + accruedInterest) theValue,positionDate from position where positionDate = (select min(pos.positionDate) " +

@@ -92,6 +92,27 @@ namespace Caldelix.Tests
     }
 
     [Fact]
+    public void MerrillMonthAfterFebruary()
+    {
+      // February's holdings, priced, are the file's first
+      string db = global.appDB.getDatabaseNameAndPath(true);
+      AppStart.Scalar(db, "insert into position(positionDate, symbol, cusip, assetName, accountName, accountNumber, quantity, price, cost, value, unrealized, accruedInterest) " +
+        "values('2024-02-29', 'AAPL', '037833100', 'APPLE INC', 'Individual', '123-45678', 10, 180, 1500, 1800, 300, 0)");
+      AppStart.Scalar(db, "insert into benchmarkPrice(benchmarkID, positionDate, price) select ID, '2024-02-29', 100 from benchmark");
+      string holdings = Input("Holdings0315.dnl", string.Join("\t", Enumerable.Range(1, 16).Select(x => "col" + x)),
+        "3/15/24\t1\tAAPL\t037833100\tAPPLE INC\t--\tIndividual\t123-45678\t5\t172.62\t863.10\t113.10\t--\t--\t--\t0");
+      string activity = Input("PendingActivity0315.dnl", string.Join("\t", Enumerable.Range(1, 13).Select(x => "col" + x)),
+        "3/8/24\t3/11/24\t\t\tIndividual\t123-45678\tSecurityTransactions\tSale\tSOLD APPLE INC\tAAPL\t-5\t175.00\t875.00",
+        "3/12/24\t3/12/24\t\t\tIndividual\t123-45678\tDividendAndInterest\tDividend\tAPPLE INC DIVIDEND\tAAPL\t0\t0\t2.40");
+      RunStages(Importer<fileImporter>(holdings, activity), (int)fileImporter.importStageEnum.completed);
+
+      // the dividend reaches the March position beside the sale's realized P&L
+      Assert.Equal(2.4, AppStart.Scalar(db, "select plDividend from position where positionDate = '2024-03-15'"));
+      // with no snapshot of the prior year, the year to date runs from February's
+      Assert.Contains("partial year to date", (string)AppStart.Scalar(db, "select textTop from summaryText where month = '03'"));
+    }
+
+    [Fact]
     public void QuickenFileImports()
     {
       string qfx = Input("statement.qfx", @"OFXHEADER:100
