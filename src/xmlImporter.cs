@@ -1112,14 +1112,12 @@ namespace Caldelix
                             switch (activity.typeDescription)
                             {
                                 //all of these are events that happen to cash, not investments
-                                case "DEBIT":
                                 case "INT":
                                 case "DIV":
-                                    // Whether the subtype is dividend or interest depends on the
-                                    // asset class: an equity gives Dividend and anything else
-                                    // gives Interest.
+                                    // A bank entry carries no security, so its type picks the
+                                    // subtype: DIV gives Dividend and INT gives Interest.
                                     strTransType = "DividendAndInterest";
-                                    if (strAssetClass == "EQUITY")
+                                    if (activity.typeDescription == "DIV")
                                     {
                                         strTransSubType = "Dividend";
                                     }
@@ -1135,6 +1133,7 @@ namespace Caldelix
                                     break;
                                 //examples of cash transfers 
                                 case "XFER":
+                                case "DEBIT":
                                 case "ATM":
                                 case "CHECK":
                                 case "PAYMENT":
