@@ -161,6 +161,10 @@ namespace Caldelix
                     // Only trades newer than each account's latest stored trade date come back
                     // from here, so transactions saved in earlier imports are not repeated.
                     m_aryActivity = getXmlTransactions();
+                    if (m_aryActivity == null)
+                    {
+                        return true;
+                    }
                     break;
 
                 case 12:
@@ -720,7 +724,7 @@ namespace Caldelix
         /// <summary>
         /// Reads every trade of every account in the file. It keeps only trades with a readable
         /// trade date that are newer than the account's latest stored trade. An exception is
-        /// logged, and the trades gathered so far are returned.
+        /// logged, and null is returned so that none of the trades are saved.
         /// </summary>
         private List<xmlActivity> getXmlTransactions()
         {
@@ -1018,7 +1022,7 @@ namespace Caldelix
                 {
                     @global.logActivity("no transactions found in xml file");
                 }
-                return aryXmlActivity;
+                return null;
             }
         }
 
