@@ -2075,7 +2075,7 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
             select coalesce(act.categoryHTML, act.category) ,'closed',null
             from activitySummary act join summaryDateID idTbl on act.ID = idTbl.activitySummaryID
             where act.section = 'changed'
-            and act.category not in (select section from summaryTrade)
+            and act.category not in (select category from summaryTrade)
             and act.category in (select actInner.category from activitySummary actInner join summaryDateID idTbl on actInner.ID = idTbl.activitySummaryID
             where actInner.section = 'closed' and actInner.number <= 1)
             group by act.category
