@@ -689,7 +689,7 @@ namespace Caldelix
 
                   strSQL = "select sum(quantity) as quantityPortfolio " +
                                   ",sum(case when accountNumber = " + sqlText(accountNum) + " then quantity else 0 end) as quantity " +
-                          String.Format(@"from activity where Date(tradeDate) < Date({0}) and Date(tradeDate) > Date({1}) and  assetID = {2}", sqlText(priorPositionDate), sqlText(tDate), astID);
+                          String.Format(@"from activity where Date(tradeDate) <= Date({0}) and Date(tradeDate) > Date({1}) and  assetID = {2}", sqlText(priorPositionDate), sqlText(tDate), astID);
                   DataTable tblTransActivity = globalHelper.getData(theDB, strSQL);
                   if (globalHelper.tableHasData(tblTransActivity))
                   {
@@ -2075,7 +2075,7 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
             select coalesce(act.categoryHTML, act.category) ,'closed',null
             from activitySummary act join summaryDateID idTbl on act.ID = idTbl.activitySummaryID
             where act.section = 'changed'
-            and act.category not in (select section from summaryTrade)
+            and act.category not in (select category from summaryTrade)
             and act.category in (select actInner.category from activitySummary actInner join summaryDateID idTbl on actInner.ID = idTbl.activitySummaryID
             where actInner.section = 'closed' and actInner.number <= 1)
             group by act.category
@@ -2309,7 +2309,7 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
         valueBegin = globalHelper.getDBDoubleValue(dtblYmtd1.Rows[0]["theValue"]);
       }
 
-      if (strStartDate == "0000-00-00")
+      if (strStartDate == "0000-00-00" || strStartDate == "")
       {
         isFirstOfYear = true;
         strSQL = "select sum(valueReported + accruedInterest) theValue,positionDate from position where positionDate = (select min(pos.positionDate) " +

@@ -161,6 +161,10 @@ namespace Caldelix
                     // Only trades newer than each account's latest stored trade date come back
                     // from here, so transactions saved in earlier imports are not repeated.
                     m_aryActivity = getXmlTransactions();
+                    if (m_aryActivity == null)
+                    {
+                        return true;
+                    }
                     break;
 
                 case 12:
@@ -720,7 +724,7 @@ namespace Caldelix
         /// <summary>
         /// Reads every trade of every account in the file. It keeps only trades with a readable
         /// trade date that are newer than the account's latest stored trade. An exception is
-        /// logged, and the trades gathered so far are returned.
+        /// logged, and null is returned so that none of the trades are saved.
         /// </summary>
         private List<xmlActivity> getXmlTransactions()
         {
@@ -1018,7 +1022,7 @@ namespace Caldelix
                 {
                     @global.logActivity("no transactions found in xml file");
                 }
-                return aryXmlActivity;
+                return null;
             }
         }
 
@@ -1112,14 +1116,12 @@ namespace Caldelix
                             switch (activity.typeDescription)
                             {
                                 //all of these are events that happen to cash, not investments
-                                case "DEBIT":
                                 case "INT":
                                 case "DIV":
-                                    // Whether the subtype is dividend or interest depends on the
-                                    // asset class: an equity gives Dividend and anything else
-                                    // gives Interest.
+                                    // A bank entry carries no security, so its type picks the
+                                    // subtype: DIV gives Dividend and INT gives Interest.
                                     strTransType = "DividendAndInterest";
-                                    if (strAssetClass == "EQUITY")
+                                    if (activity.typeDescription == "DIV")
                                     {
                                         strTransSubType = "Dividend";
                                     }
@@ -1135,6 +1137,7 @@ namespace Caldelix
                                     break;
                                 //examples of cash transfers 
                                 case "XFER":
+                                case "DEBIT":
                                 case "ATM":
                                 case "CHECK":
                                 case "PAYMENT":

@@ -73,19 +73,43 @@ namespace Caldelix.Tests
     {
       string header = string.Join("\t", Enumerable.Range(1, 16).Select(x => "col" + x));
       string holdings = Input("Holdings0315.dnl", header,
-        "3/15/24\t1\tAAPL\t037833100\tAPPLE INC\t--\tIndividual\t123-45678\t10\t172.62\t1,726.20\t226.20\t--\t--\t--\t0",
+        "3/15/24\t1\tAAPL\t037833100\tAPPLE INC\t--\tIndividual\t123-45678\t15\t172.62\t2,589.30\t229.30\t--\t--\t--\t0",
         "3/15/24\t2\tMSFT\t594918104\tMICROSOFT CORP\t--\tIndividual\t123-45678\t5\t416.42\t2,082.10\t(17.90)\t--\t--\t--\t0");
       string activity = Input("PendingActivity0315.dnl", string.Join("\t", Enumerable.Range(1, 13).Select(x => "col" + x)),
         "3/13/24\t3/13/24\t\t\tIndividual\t123-45678\tFundReceipts\tDeposit\tACH DEPOSIT\t--\t0\t0\t5,000.00",
         "3/14/24\t3/18/24\t\t\tIndividual\t123-45678\tSecurityTransactions\tPurchase\tBOUGHT APPLE INC\tAAPL\t10\t150.00\t(1,500.00)",
-        "3/14/24\t3/18/24\t\t\tIndividual\t123-45678\tSecurityTransactions\tPurchase\tBOUGHT MICROSOFT CORP\tMSFT\t5\t420.00\t(2,100.00)");
+        "3/14/24\t3/18/24\t\t\tIndividual\t123-45678\tSecurityTransactions\tPurchase\tBOUGHT MICROSOFT CORP\tMSFT\t5\t420.00\t(2,100.00)",
+        // on the holdings' date, so already in them when the earlier AAPL buy is weighed
+        "3/15/24\t3/19/24\t\t\tIndividual\t123-45678\tSecurityTransactions\tPurchase\tBOUGHT APPLE INC\tAAPL\t5\t172.00\t(860.00)");
 
       var importer = Importer<fileImporter>(holdings, activity);
       RunStages(importer, (int)fileImporter.importStageEnum.completed);
 
-      // the file's first security is numbered 1 and listed; both buys are new positions
+      // the file's first security is numbered 1 and listed; both buys of Mar 14 are new positions
       Assert.Equal(("1", "AAPL"), global.appDB.getInvestmentSelection(true).Select(x => (x.intID, x.strSymbolCusip)).First());
-      Assert.StartsWith(" Mar 14, 2024 Cash # Trades Trading &#9679; Purchase -3,600 2 New Positions &#9679; AAPL : APPLE INC (Information Technology) &#9679; MSFT : MICROSOFT CORP", SummaryText());
+      Assert.StartsWith(" Mar 15, 2024 Cash # Trades Trading &#9679; Purchase -860 1 Positions Significantly Changed &#9679; AAPL : APPLE INC (Information Technology) 50% View individual transactions >" +
+        " Mar 14, 2024 Cash # Trades Trading &#9679; Purchase -3,600 2 New Positions &#9679; AAPL : APPLE INC (Information Technology) &#9679; MSFT : MICROSOFT CORP", SummaryText());
+    }
+
+    [Fact]
+    public void MerrillMonthAfterFebruary()
+    {
+      // February's holdings, priced, are the file's first
+      string db = global.appDB.getDatabaseNameAndPath(true);
+      AppStart.Scalar(db, "insert into position(positionDate, symbol, cusip, assetName, accountName, accountNumber, quantity, price, cost, value, unrealized, accruedInterest) " +
+        "values('2024-02-29', 'AAPL', '037833100', 'APPLE INC', 'Individual', '123-45678', 10, 180, 1500, 1800, 300, 0)");
+      AppStart.Scalar(db, "insert into benchmarkPrice(benchmarkID, positionDate, price) select ID, '2024-02-29', 100 from benchmark");
+      string holdings = Input("Holdings0315.dnl", string.Join("\t", Enumerable.Range(1, 16).Select(x => "col" + x)),
+        "3/15/24\t1\tAAPL\t037833100\tAPPLE INC\t--\tIndividual\t123-45678\t5\t172.62\t863.10\t113.10\t--\t--\t--\t0");
+      string activity = Input("PendingActivity0315.dnl", string.Join("\t", Enumerable.Range(1, 13).Select(x => "col" + x)),
+        "3/8/24\t3/11/24\t\t\tIndividual\t123-45678\tSecurityTransactions\tSale\tSOLD APPLE INC\tAAPL\t-5\t175.00\t875.00",
+        "3/12/24\t3/12/24\t\t\tIndividual\t123-45678\tDividendAndInterest\tDividend\tAPPLE INC DIVIDEND\tAAPL\t0\t0\t2.40");
+      RunStages(Importer<fileImporter>(holdings, activity), (int)fileImporter.importStageEnum.completed);
+
+      // the dividend reaches the March position beside the sale's realized P&L
+      Assert.Equal(2.4, AppStart.Scalar(db, "select plDividend from position where positionDate = '2024-03-15'"));
+      // with no snapshot of the prior year, the year to date runs from February's
+      Assert.Contains("partial year to date", (string)AppStart.Scalar(db, "select textTop from summaryText where month = '03'"));
     }
 
     [Fact]
@@ -101,6 +125,8 @@ VERSION:102
 <INVACCTFROM><BROKERID>ml.com<ACCTID>87654321</INVACCTFROM>
 <INVTRANLIST><DTSTART>20240301<DTEND>20240315
 <INVBANKTRAN><STMTTRN><TRNTYPE>DEP<DTPOSTED>20240311<TRNAMT>5000.00<FITID>Q1<MEMO>ACH DEPOSIT</STMTTRN><SUBACCTFUND>CASH</INVBANKTRAN>
+<INVBANKTRAN><STMTTRN><TRNTYPE>DEBIT<DTPOSTED>20240312<TRNAMT>-25.00<FITID>Q3<MEMO>WIRE OUT</STMTTRN><SUBACCTFUND>CASH</INVBANKTRAN>
+<INVBANKTRAN><STMTTRN><TRNTYPE>DIV<DTPOSTED>20240312<TRNAMT>3.10<FITID>Q4<MEMO>MONEY FUND DIVIDEND</STMTTRN><SUBACCTFUND>CASH</INVBANKTRAN>
 <BUYSTOCK><INVBUY><INVTRAN><FITID>Q2<DTTRADE>20240313<DTSETTLE>20240315<MEMO>BUY MICROSOFT CORP</INVTRAN>
 <SECID><UNIQUEID>594918104<UNIQUEIDTYPE>CUSIP</SECID><UNITS>4<UNITPRICE>415.10<COMMISSION>0<TOTAL>-1660.40<SUBACCTSEC>CASH<SUBACCTFUND>CASH</INVBUY><BUYTYPE>BUY</BUYSTOCK>
 </INVTRANLIST>
@@ -119,6 +145,9 @@ VERSION:102
 
       Assert.Equal(("1", "MSFT"), global.appDB.getInvestmentSelection(true).Select(x => (x.intID, x.strSymbolCusip)).Single());
       Assert.StartsWith(" Mar 13, 2024 Cash # Trades Trading &#9679; Purchase -1,660 1 New Positions &#9679; 594918104 : MICROSOFT CORP", SummaryText());
+      // a bank debit is money out and a bank dividend a dividend
+      Assert.Equal("FundTransfers:Withdrawal,DividendAndInterest:Dividend", AppStart.Scalar(global.appDB.getDatabaseNameAndPath(true),
+        "select group_concat(transactionType || ':' || typeDescription) from (select * from activity where tradeDate = '2024-03-12' order by ID)"));
     }
   }
 }
