@@ -87,7 +87,7 @@ namespace Caldelix {
                         case "Financial Services":
                             theSec.sector = "Financials";
                             break;
-                        case "Consumer Non-Durables":
+                        case "Consumer Durables":
                         case "Retail Trade":
                         case "Consumer Services":
                             theSec.sector = "Consumer Discretionary";
@@ -102,9 +102,7 @@ namespace Caldelix {
                         case "Information":
                             theSec.sector = "Communication Services";
                             break;
-                        // This maps to Consumer Staples while Consumer Non-Durables above maps to
-                        // Consumer Discretionary; both are kept as written.
-                        case "Consumer Durables":
+                        case "Consumer Non-Durables":
                             theSec.sector = "Consumer Staples";
                             break;
                         // A sector outside the mapped lists clears any previous sector instead of
@@ -195,9 +193,10 @@ namespace Caldelix {
                         string? tDate = jPrice.StringOf("date");
                         string? tClose = jPrice.StringOf("close");
                         if ((tDate != null) && (tClose != null)) {
-                            // double.Parse uses the current culture and throws on text it cannot
-                            // read; the catch below turns that into a logged null.
-                            var mClose = double.Parse(tClose);
+                            // The service writes a decimal point whatever the app's culture; text
+                            // that cannot be read throws, and the catch below turns that into a
+                            // logged null.
+                            var mClose = double.Parse(tClose, System.Globalization.CultureInfo.InvariantCulture);
                             // An exact date match returns at once without looking at the remaining
                             // entries.
                             if (tDate == dbDate) { return mClose; }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
@@ -40,12 +41,31 @@ namespace Caldelix.Tests
       Assert.Equal("Information Technology", sec.sector);
       Assert.Equal(global.assetType.commonStock, sec.type);
       Assert.Equal("Apple Inc", sec.name);
+
+      // durable goods are discretionary spending, non-durables are staples
+      var durable = new global.securityType { symbol = "F" };
+      var nonDurable = new global.securityType { symbol = "PG" };
+      Assert.True(new securityDataRetrieval().getEquitySecurityType(ref durable));
+      Assert.True(new securityDataRetrieval().getEquitySecurityType(ref nonDurable));
+      Assert.Equal(("Consumer Discretionary", "Consumer Staples"), (durable.sector, nonDurable.sector));
     }
 
     [Fact]
     public void ClosingPriceOfADate()
     {
       Assert.Equal(173.00, new securityDataRetrieval().getSecurityClosingPrice("AAPL", "2024-03-14"));
+
+      // the service writes a decimal point, whatever the culture the app runs under
+      CultureInfo culture = CultureInfo.CurrentCulture;
+      CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+      try
+      {
+        Assert.Equal(172.62, new securityDataRetrieval().getSecurityClosingPrice("AAPL", "2024-03-15"));
+      }
+      finally
+      {
+        CultureInfo.CurrentCulture = culture;
+      }
     }
 
     [Fact]
