@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Globalization;
 
 namespace Caldelix {
     /// <summary>
@@ -116,9 +117,9 @@ namespace Caldelix {
                     break;
                 case 15:
                     // All positions share today's date, so the first entry stands for the batch.
-                    // If getPositions returned accounts without holdings, the list is empty and
-                    // indexing it throws here.
-                    if (!processPositions(m_aryPosition[0].positionDate)) {
+                    // Accounts without holdings leave the list empty; today's cash rows are then
+                    // processed under today's date.
+                    if (!processPositions(m_aryPosition.Count > 0 ? m_aryPosition[0].positionDate : global.DateToDBDate(DateTime.Today))) {
                         global.logError("processNextImportStage:error processing new positions", false);
                         return (true);
                     }
@@ -306,7 +307,7 @@ namespace Caldelix {
                             global.logError("positions:unable to find field securitiesAccount.currentBalances.cashBalance:loop count" + i, false);
                             continue;
                         }
-                        double cashBalance = global.anyToDouble(strCashBalance) ?? 0;
+                        double.TryParse(strCashBalance, NumberStyles.Float, CultureInfo.InvariantCulture, out double cashBalance);
                         // Keyed by account number, so a repeated account in the response replaces
                         // the earlier entry. The entry starts with databaseID -1 until
                         // saveAccounts looks it up.
@@ -340,13 +341,13 @@ namespace Caldelix {
                                     global.logError("positions:unable to find field longQuantity:position loop count" + j, false);
                                     continue;
                                 }
-                                double quantity = global.anyToDouble(strQuantity) ?? 0;
+                                double.TryParse(strQuantity, NumberStyles.Float, CultureInfo.InvariantCulture, out double quantity);
                                 string strmarketValue = json2.StringOf("marketValue");
                                 if (strmarketValue == null) {
                                     global.logError("positions:unable to find field marketValue:position loop count" + j, false);
                                     continue;
                                 }
-                                double marketValue = global.anyToDouble(strmarketValue) ?? 0;
+                                double.TryParse(strmarketValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double marketValue);
                                 // The multiplier scales the per-unit average price up to a
                                 // position cost, and it divides market value back down in
                                 // tdPosition.price. Asset types not listed here keep 1.
@@ -372,7 +373,8 @@ namespace Caldelix {
                                 // example, 2 option contracts at an average of 1.25 with
                                 // multiplier 100 cost 250. An unparsable average price counts as
                                 // 0, which makes the cost 0.
-                                double cost = (global.anyToDouble(strAveragePrice) ?? 0) * multiplier * quantity;
+                                double.TryParse(strAveragePrice, NumberStyles.Float, CultureInfo.InvariantCulture, out double averagePrice);
+                                double cost = averagePrice * multiplier * quantity;
                                 m_aryPosition.Add(new tdPosition() { positionDate = global.DateToDBDate(DateTime.Today), CUSIP = strCUSIP, accountID = accountNumber, quantity = quantity, multiplier = multiplier, cost = cost, value = marketValue });
                             }
                         }
@@ -416,34 +418,36 @@ namespace Caldelix {
                     rest.AddHeader("Authorization", "Bearer " + m_accessToken);
                     DateTime currentDate = DateTime.Today;
                     // startDate and endDate are query parameters, sent on every per-account request
-                    // made with this Rest object.
+                    // made with this Rest object; startDate is replaced for each account.
                     rest.AddQueryParam("endDate", global.DateToDBDate(currentDate));
                     // Going back 364 days keeps the window under the 365-day maximum. For example,
                     // if today is a given date, the start is the same day one year earlier plus
                     // one day.
                     DateTime startDate = currentDate.AddDays(-364);//max is 365 days
                     string strStartDate = global.DateToDBDate(startDate);
-                    //look for the last imported activity
-                    strSQL = "Select max(Date(tradeDate)) as lastDate \r\n" +
+                    //look for the last imported activity of each account
+                    strSQL = "Select account.accountNumber ,max(Date(tradeDate)) as lastDate \r\n" +
                                    "from activity \r\n" +
                                    "  join account on activity.accountID = account.ID\r\n" +
-                                   "where account.brokerID = @brokerID";
+                                   "where account.brokerID = @brokerID \r\n" +
+                                   "group by account.accountNumber";
                     sqlArg.Clear();
                     sqlArg.Add("@brokerID", (int)databaseInvestment.brokerEnum.TdAmeritrade);
 
                     using (System.Data.DataTable tblTD = globalHelper.getData(theDB, strSQL, sqlArg)) {
-                        if (globalHelper.tableHasData(tblTD)) {
-                            string lastDate = globalHelper.getDBStringValue(tblTD.Rows[0]["lastDate"]);
-                            if (lastDate != "") {
-                                strStartDate = lastDate;
-                            }
-                        }
-                        // The parameter is added once, before the loop, so every account uses the
-                        // same start date. That date comes from the newest activity across all of
-                        // this broker's accounts.
-                        rest.AddQueryParam("startDate", strStartDate);
-
                         foreach (string accountnumber in m_colAccount.Keys) {
+                            // Each account starts at its own newest activity, and a new account
+                            // without any goes back the full window.
+                            string accountStartDate = strStartDate;
+                            if (globalHelper.tableHasData(tblTD)) {
+                                foreach (System.Data.DataRow r in tblTD.Rows) {
+                                    string lastDate = globalHelper.getDBStringValue(r["lastDate"]);
+                                    if (globalHelper.getDBStringValue(r["accountNumber"]) == accountnumber && lastDate != "") {
+                                        accountStartDate = lastDate;
+                                    }
+                                }
+                            }
+                            rest.AddQueryParam("startDate", accountStartDate);
                             string strJSON = rest.FullRequestNoBody("GET", "/v1/accounts/" + accountnumber + "/transactions");
                             if (rest.LastMethodSuccess != true) {
                                 throw new Exception("error while trying to obtain trades for account " + accountnumber + " from TD Ameritrade:" + rest.LastErrorText);
@@ -480,7 +484,7 @@ namespace Caldelix {
                                         global.logError("trades:unable to find field netAmount:loop count" + i, false);
                                         continue;
                                     }
-                                    double cash = global.anyToDouble(netAmount) ?? 0;
+                                    double.TryParse(netAmount, NumberStyles.Float, CultureInfo.InvariantCulture, out double cash);
                                     string description = json.StringOf("description") ?? "";
                                     string referenceNumber = json.StringOf("transactionId") ?? "";
                                     string transSubType = "";
@@ -489,9 +493,10 @@ namespace Caldelix {
                                     double price = 0;
 
                                     if (type == "TRADE") {
-                                        // Only TRADE rows carry an instrument. All other types
-                                        // keep an empty CUSIP and zero quantity and price, so
-                                        // saveTransactions treats them as cash with assetID -1.
+                                        // Only TRADE rows carry a quantity and price. Other types
+                                        // keep zero for both, and all but dividends keep an empty
+                                        // CUSIP, so saveTransactions treats them as cash with
+                                        // assetID -1.
                                         transSubType = json.StringOf("transactionItem.instruction");
                                         if (transSubType == null) {
                                             global.logError("trades:unable to find field transactionSubType for a TRADE transaction:loop count" + i, false);
@@ -507,13 +512,13 @@ namespace Caldelix {
                                             global.logError("trades:unable to find field transactionItem.amount for a TRADE transaction:loop count" + i, false);
                                             continue;
                                         }
-                                        quantity = global.anyToDouble(strAmount) ?? 0;
+                                        double.TryParse(strAmount, NumberStyles.Float, CultureInfo.InvariantCulture, out quantity);
                                         string strPrice = json.StringOf("transactionItem.price");
                                         if (strPrice == null) {
                                             global.logError("trades:unable to find field transactionItem.price for a TRADE transaction:loop count" + i, false);
                                             continue;
                                         }
-                                        price = global.anyToDouble(strPrice) ?? 0;
+                                        double.TryParse(strPrice, NumberStyles.Float, CultureInfo.InvariantCulture, out price);
                                         string assetType = json.StringOf("transactionItem.instrument.assetType");
                                         if (assetType == null) {
                                             global.logError("trades:unable to find field transactionItem.instrument.assetType for a TRADE transaction:loop count" + i, false);
@@ -526,6 +531,11 @@ namespace Caldelix {
                                         // positions get asset rows too, and the description from
                                         // the trade becomes the name.
                                         m_colAsset[strCusip] = new tdAsset() { secType = assetType, strCUSIP = strCusip, strName = desc, strTicker = symbol };    
+                                    }
+                                    else if (type == "DIVIDEND_OR_INTEREST") {
+                                        // A dividend names the instrument that paid it; interest
+                                        // has none and keeps an empty CUSIP.
+                                        strCusip = json.StringOf("transactionItem.instrument.cusip") ?? "";
                                     }
                                     m_aryActivity.Add(new tdActivity() { tradeDate = tradeDate, settlementDate = settlementDate, accountNumber = accountnumber, cusip = strCusip, transactionType = type, typeDescription = transSubType, transactionDescription = description, quantity = quantity, price = price, cash = cash, referenceNumber = referenceNumber });
                                 }
@@ -632,8 +642,9 @@ namespace Caldelix {
                         }
                         foreach (tdAccount a in m_colAccount.Values) {
                             // Accounts with a zero balance get no cash position row. Their earlier
-                            // row for today, if any, is not deleted either.
-                            if (a.cashBalance == 0) continue;
+                            // rows for today are still deleted when they hold positions now, as
+                            // savePositions inserts those again.
+                            if (a.cashBalance == 0 && !m_aryPosition.Exists(p => p.accountID == a.accountNumber)) continue;
                             if (a.databaseID == -1) {
                                 throw new Exception("saveAcounts:The account " + a.accountNumber + " has a cash balance of " + a.cashBalance + " but no databaseID could be found.");
                             }
@@ -649,6 +660,7 @@ namespace Caldelix {
                                 global.logError("saveAcounts:Unable to delete existing positions for account:" + a.accountNumber + " for today.", false);
                                 return (false);
                             }
+                            if (a.cashBalance == 0) continue;
                             strSQL = "insert into position(positionDate ,assetID ,accountID ,quantity ,price ,cost ,value ,unrealized ,accruedInterest) values(@positionDate ,@assetID ,@accountID ,@cashBalance ,1 ,@cashBalance ,@cashBalance ,0 ,0)";
                             sqlArg.Clear();
                             sqlArg.Add("@positionDate", global.DateToDBDate(DateTime.Today));
@@ -855,8 +867,8 @@ namespace Caldelix {
                             secType = theAsset.secType;
                         }
                         else {
-                            // Activity without a known CUSIP, including every non-trade row whose
-                            // CUSIP is empty, is saved with assetID -1 and treated as cash for the
+                            // Activity without a known CUSIP, including every row whose CUSIP is
+                            // empty, is saved with assetID -1 and treated as cash for the
                             // dividend-or-interest choice.
                             assetID = -1;
                             secType = "CASH";
@@ -876,9 +888,9 @@ namespace Caldelix {
                                 break;
                             case "DIVIDEND_OR_INTEREST":
                                 activityType = "DividendAndInterest";
-                                // Dividends are recognised only for equity assets. Because
-                                // non-trade rows carry no CUSIP and fall back to CASH, every
-                                // DIVIDEND_OR_INTEREST row is recorded as Interest here.
+                                // Dividends are recognised only for equity assets. A row whose
+                                // instrument is not among the imported assets, or that has none,
+                                // falls back to CASH and is recorded as Interest.
                                 if (secType == "EQUITY") {
                                     typeDesc = "Dividend";
                                 }
@@ -1045,7 +1057,7 @@ namespace Caldelix {
                         return (false);
                     }
                     // An empty holdings list is not treated as a failure, so the stages continue.
-                    // Stage 15 then reads element 0 and fails there.
+                    // Stage 15 then processes today's date.
                     if (m_aryPosition.Count < 1) {
                         global.logError("savePositions:no positions found in the TD Ameritrade position array", false);
                         return (true);

@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
 using Xunit;
 
 namespace Caldelix.Tests
@@ -65,6 +70,51 @@ namespace Caldelix.Tests
       return name;
     }
 
+    static string Day(int days) => DateTime.Today.AddDays(days).ToString("yyyy-MM-dd");
+
+    /// <summary>
+    /// A service stand-in with the given broker accounts and a close of 100 for every security on
+    /// each of the last seven days, answering both services; the refresh token "T" is good there.
+    /// </summary>
+    static WebApplication Broker(string name, string accounts)
+    {
+      JsonObject data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "standin-data.json"))).AsObject();
+      foreach (var security in data["securities"].AsObject())
+      {
+        for (int d = 0; d < 7; d++) security.Value["closes"][Day(-d)] = 100;
+      }
+      data["broker"] = JsonNode.Parse("{\"accounts\": [" + accounts + "]}");
+      string file = Path.Combine(TestHome.Home, name + ".json");
+      File.WriteAllText(file, data.ToJsonString());
+      File.WriteAllText(Path.Combine(TestHome.Home, "standin-refresh-tokens.txt"), "T\n");
+      WebApplication server = ServiceStandIn.StandInServer.Create(new[] { "--urls", "http://127.0.0.1:0", "--data", file });
+      server.StartAsync().GetAwaiter().GetResult();
+      foreach (string service in new[] { "securityData", "brokerApi" })
+      {
+        globalHelper.AddUpdateAppSettings(service + "Port", new Uri(server.Urls.First()).Port.ToString());
+        globalHelper.AddUpdateAppSettings(service + "Host", "127.0.0.1");
+        globalHelper.AddUpdateAppSettings(service + "Tls", "false");
+      }
+      return server;
+    }
+
+    /// <summary>
+    /// Runs a broker import from its second stage on, up to the given one: the first stage signs in
+    /// through a window that the test host cannot make, so the access token for the refresh token
+    /// "T" is asked for here.
+    /// </summary>
+    static dataImporter ImportFromBroker(WebApplication server, int lastStage = 18)
+    {
+      using var http = new HttpClient();
+      var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = "refresh_token", ["refresh_token"] = "T" });
+      string answer = http.PostAsync(server.Urls.First() + "/v1/oauth2/token", form).Result.Content.ReadAsStringAsync().Result;
+      var importer = Importer<tdAmeritradeImporter>();
+      typeof(tdAmeritradeImporter).GetField("m_accessToken", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(importer, (string)JsonNode.Parse(answer)["access_token"]);
+      importer.intStage = 2;
+      RunStages(importer, lastStage);
+      return importer;
+    }
+
     /// <summary>The activity summaries' text, newest first.</summary>
     static string SummaryText() => ReportScreenTests.Text(string.Join(" ", global.appDB.getSummaryActivity(AllDays).Select(x => x.theText)));
 
@@ -119,6 +169,56 @@ VERSION:102
 
       Assert.Equal(("1", "MSFT"), global.appDB.getInvestmentSelection(true).Select(x => (x.intID, x.strSymbolCusip)).Single());
       Assert.StartsWith(" Mar 13, 2024 Cash # Trades Trading &#9679; Purchase -1,660 1 New Positions &#9679; 594918104 : MICROSOFT CORP", SummaryText());
+    }
+
+    [Fact]
+    public void BrokerImport()
+    {
+      string securityPort = globalHelper.ReadAppSetting("securityDataPort");
+      string db = global.appDB.getDatabaseNameAndPath(true);
+      string deposit = $$"""{ "type": "ACH_RECEIPT", "transactionDate": "{{Day(-2)}}T00:00:00+0000", "settlementDate": "{{Day(-2)}}", "netAmount": 1000.5, "description": "DEPOSIT", "transactionId": 1 }""";
+      string cashOnly = $$"""{ "accountId": "111", "type": "CASH", "cashBalance": 1000.5, "positions": [], "transactions": [{{deposit}}] }""";
+      string aapl = """{ "assetType": "EQUITY", "cusip": "037833100", "symbol": "AAPL" }""";
+      string newAccount = $$"""
+        { "accountId": "222", "type": "MARGIN", "cashBalance": 0,
+          "positions": [{ "symbol": "AAPL", "cusip": "037833100", "assetType": "EQUITY", "quantity": 10, "averagePrice": 90, "marketValue": 1000 }],
+          "transactions": [
+            { "type": "TRADE", "transactionDate": "{{Day(-20)}}T14:00:00+0000", "settlementDate": "{{Day(-18)}}", "netAmount": -900, "description": "BUY TRADE", "transactionId": 2,
+              "transactionItem": { "instruction": "BUY", "amount": 10, "price": 90, "instrument": {{aapl}} } },
+            { "type": "DIVIDEND_OR_INTEREST", "transactionDate": "{{Day(-10)}}T00:00:00+0000", "settlementDate": "{{Day(-10)}}", "netAmount": 2.5, "description": "ORDINARY DIVIDEND", "transactionId": 3,
+              "transactionItem": { "instrument": {{aapl}} } }] }
+        """;
+      CultureInfo culture = CultureInfo.CurrentCulture;
+      try
+      {
+        // an account with cash and no holdings, under a culture with a decimal comma
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        using (WebApplication server = Broker("cash-only", cashOnly))
+        {
+          dataImporter importer = ImportFromBroker(server, 13);
+          // saving no holdings shows an error window, and the app goes on after it
+          Assert.Throws<TypeInitializationException>(() => importer.processNextImportStage());
+          importer.intStage = 14;
+          RunStages(importer, 18);
+        }
+        CultureInfo.CurrentCulture = culture;
+        Assert.Equal(1000.5, AppStart.Scalar(db, "select sum(cash) from activity where accountNumber = '111'"));
+        Assert.Equal(1000.5, AppStart.Scalar(db, $"select value from position where accountNumber = '111' and positionDate = '{Day(0)}'"));
+
+        // a new account with a zero cash balance, older trades and a dividend; imported twice today
+        using (WebApplication server = Broker("new-account", cashOnly + "," + newAccount))
+        {
+          ImportFromBroker(server);
+          ImportFromBroker(server);
+        }
+        Assert.Equal("Purchase Dividend", AppStart.Scalar(db, "select group_concat(typeDescription, ' ') from (select typeDescription from activity where accountNumber = '222' order by tradeDate)"));
+        Assert.Equal(1L, AppStart.Scalar(db, $"select count(*) from position where accountNumber = '222' and positionDate = '{Day(0)}'"));
+      }
+      finally
+      {
+        CultureInfo.CurrentCulture = culture;
+        globalHelper.AddUpdateAppSettings("securityDataPort", securityPort);
+      }
     }
   }
 }
