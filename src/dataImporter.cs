@@ -448,9 +448,10 @@ namespace Caldelix
               Int64 theBenchmarkId = globalHelper.getDBIntValue(row["benchmarkID"]);
 
               strSQL = "insert into benchmarkPrice(benchmarkID ,positionDate ,price) " +
-                       String.Format("values({0}, @positionDate ,{1})", theBenchmarkId, theClosingPrice);
+                       String.Format("values({0}, @positionDate ,@price)", theBenchmarkId);
               sqlArg.Clear();
               sqlArg.Add("@positionDate", thePositionDate);
+              sqlArg.Add("@price", theClosingPrice);
               sqlResultBool = globalHelper.executeUpdate(theDB, strSQL, sqlArg);
               if (!sqlResultBool)
               {
@@ -711,10 +712,13 @@ namespace Caldelix
 
               //'Set prior quantity
               strSQL = "update activity " +
-                         String.Format("set anaPriorQuantity = {0} - quantity ", quantityMasterNum) +
-                         String.Format("   ,anaPRiorQuantityPort = {0} - quantity ", quantityPortfolioNum) +
+                         "set anaPriorQuantity = @quantity - quantity " +
+                         "   ,anaPRiorQuantityPort = @quantityPortfolio - quantity " +
                          String.Format(" where ID = {0}", actID);
-              sqlResultBool = globalHelper.executeUpdate(theDB, strSQL);
+              sqlArg.Clear();
+              sqlArg.Add("@quantity", quantityMasterNum);
+              sqlArg.Add("@quantityPortfolio", quantityPortfolioNum);
+              sqlResultBool = globalHelper.executeUpdate(theDB, strSQL, sqlArg);
               if (!sqlResultBool)
               {
                 global.logError(String.Format("{0}:Unable to update prior quantity to transaction,id#{1}: {2}", nameof(analyzeActivity), actID, strSQL), true);

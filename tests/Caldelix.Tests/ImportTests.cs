@@ -73,7 +73,7 @@ namespace Caldelix.Tests
     static string Day(int days) => DateTime.Today.AddDays(days).ToString("yyyy-MM-dd");
 
     /// <summary>
-    /// A service stand-in with the given broker accounts and a close of 100 for every security on
+    /// A service stand-in with the given broker accounts and a close of 100.5 for every security on
     /// each of the last seven days, answering both services; the refresh token "T" is good there.
     /// </summary>
     static WebApplication Broker(string name, string accounts)
@@ -81,7 +81,7 @@ namespace Caldelix.Tests
       JsonObject data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "standin-data.json"))).AsObject();
       foreach (var security in data["securities"].AsObject())
       {
-        for (int d = 0; d < 7; d++) security.Value["closes"][Day(-d)] = 100;
+        for (int d = 0; d < 7; d++) security.Value["closes"][Day(-d)] = 100.5;
       }
       data["broker"] = JsonNode.Parse("{\"accounts\": [" + accounts + "]}");
       string file = Path.Combine(TestHome.Home, name + ".json");
