@@ -14,9 +14,9 @@ namespace Caldelix
         {
             // If the value cannot be read as a number the result is null, the comparison below is
             // false, and the cell turns green.
-            double? intValue = @global.anyToDouble(value);
+            double? dblValue = @global.anyToDouble(value);
 
-            if (intValue > .5) return new SolidColorBrush(System.Windows.Media.Color.FromArgb(@global.g_color_red.A,
+            if (dblValue > .5) return new SolidColorBrush(System.Windows.Media.Color.FromArgb(@global.g_color_red.A,
                 @global.g_color_red.R,
                 @global.g_color_red.G,
                 @global.g_color_red.B));
