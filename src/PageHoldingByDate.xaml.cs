@@ -157,15 +157,15 @@ namespace Caldelix {
                     txtCompareYTD.Inlines.Add(new Run() { Text = "        " });
 
                     // YTD range bar
-                    double unbanarrowPct = (pos.Value.valueReported - global.g_YTDWatermark.ytdLowWatermark) / (global.g_YTDWatermark.ytdHighWatermark - global.g_YTDWatermark.ytdLowWatermark);
+                    double ytdRangePct = (pos.Value.valueReported - global.g_YTDWatermark.ytdLowWatermark) / (global.g_YTDWatermark.ytdHighWatermark - global.g_YTDWatermark.ytdLowWatermark);
                     // If the low equals the high and the value equals both, the result is 0/0 =
                     // NaN, so the bar is drawn fully green. A value that differs from a flat range
                     // gives an infinity, which this check does not catch.
-                    if (Double.IsNaN(unbanarrowPct)) {
-                        unbanarrowPct = 1.0;
+                    if (Double.IsNaN(ytdRangePct)) {
+                        ytdRangePct = 1.0;
                     }
-                    lineHigh.X2 = 150 * unbanarrowPct;
-                    lineRemaining.X2 = 150 * (1.0 - unbanarrowPct);
+                    lineHigh.X2 = 150 * ytdRangePct;
+                    lineRemaining.X2 = 150 * (1.0 - ytdRangePct);
 
                 }
 
