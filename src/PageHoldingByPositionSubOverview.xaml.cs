@@ -16,10 +16,10 @@ namespace Caldelix {
         /// </summary>
         public void positionChanged(string newAssetID) {
             assetID = newAssetID;
-            var aht = @global.appDB.retrievePositionOverview(assetID);
-            string htmlIncome = aht.positionOverview;
-            string htmlPerformance = aht.performance;
-            string htmlBehavior = aht.behavior;
+            var overviewHtml = @global.appDB.retrievePositionOverview(assetID);
+            string htmlIncome = overviewHtml.positionOverview;
+            string htmlPerformance = overviewHtml.performance;
+            string htmlBehavior = overviewHtml.behavior;
 
             WebViewIncome.NavigateToString(htmlIncome);
             WebViewPerformance.NavigateToString(htmlPerformance);
