@@ -301,7 +301,6 @@ namespace Caldelix {
                 if (intTabBottomSelection == tabControlBottom.SelectedIndex)
                     return;
 
-                var liscsd = new System.Collections.Generic.List<databaseInvestment.chartSeriesData>();
                 bool pageBottomInitialized = false;
                 switch (tabControlBottom.SelectedIndex) {
                     case 0:
