@@ -274,19 +274,19 @@ namespace Caldelix {
                 if (intTabGraphSelection == tabControlGraph.SelectedIndex)
                     return;
 
-                var liscsd = new System.Collections.Generic.List<databaseInvestment.chartSeriesData>();
+                var aryPriceData = new System.Collections.Generic.List<databaseInvestment.chartSeriesData>();
                 switch (tabControlGraph.SelectedIndex) {
                     case 0:
                         // Index 0 is "Current Year" and passes false. Any other index uses the
                         // method's default, for "Full Period".
-                        liscsd = @global.appDB.getPositionInfoHeadingGraph(assetID, false);
+                        aryPriceData = @global.appDB.getPositionInfoHeadingGraph(assetID, false);
                         break;
                     default:
-                        liscsd = @global.appDB.getPositionInfoHeadingGraph(assetID);
+                        aryPriceData = @global.appDB.getPositionInfoHeadingGraph(assetID);
                         break;
                 }
 
-                globalHelper.chartPriceRefresh(chartPrice, liscsd);
+                globalHelper.chartPriceRefresh(chartPrice, aryPriceData);
 
                 intTabGraphSelection = tabControlGraph.SelectedIndex;
             } catch (Exception eMain) {
