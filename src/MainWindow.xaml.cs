@@ -342,10 +342,10 @@ namespace Caldelix
 
 							break;
 						case "setting_valueatcost":
-							WindowSettingValueAtCost theWidow_setting_valueatcost = new WindowSettingValueAtCost();
-							@global.theWindowMenuManager.addWindow(theWidow_setting_valueatcost);
+							WindowSettingValueAtCost theWindow_setting_valueatcost = new WindowSettingValueAtCost();
+							@global.theWindowMenuManager.addWindow(theWindow_setting_valueatcost);
 
-							theWidow_setting_valueatcost.Show();
+							theWindow_setting_valueatcost.Show();
 
 							break;
 
