@@ -263,9 +263,9 @@ namespace Caldelix
 						case "exportpdf":
 							UIElement theCurrentPage = mainFrame.Content as UIElement;
 							// The capture is written as a PNG named screenshot.png on the user's
-							// desktop, even though the variable name refers to PDF.
-							Uri thePdfFileName = new System.Uri(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), "screenshot.png"));
-							@global.CaptureScreen(theCurrentPage, thePdfFileName);
+							// desktop.
+							Uri theScreenshotFileName = new System.Uri(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), "screenshot.png"));
+							@global.CaptureScreen(theCurrentPage, theScreenshotFileName);
 
 							break;
 
