@@ -77,13 +77,13 @@ namespace Caldelix
             // The wait cursor covers the database query in refreshPositionInfo and is reset before
             // the window is shown.
             Mouse.OverrideCursor = Cursors.Wait;
-            var tm = new UserControlActivityDetail();
-            tm.refreshPositionInfo(theTradeDate);
+            var theActivityDetail = new UserControlActivityDetail();
+            theActivityDetail.refreshPositionInfo(theTradeDate);
 
             RadWindow window = new RadWindow();
             window.Width = 1200;
             window.Height = 700;
-            window.Content = tm;
+            window.Content = theActivityDetail;
             window.Header = global.dbDateToPresentation(theTradeDate) + " Activity Details";
             window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             Mouse.OverrideCursor = null;
