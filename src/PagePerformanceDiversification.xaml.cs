@@ -255,8 +255,8 @@ namespace Caldelix
                     {
                         // The asset ID is wrapped in an about: URI so it can go through the same
                         // handler used for asset links, for example "about:42".
-                        Uri uriX = new Uri(String.Format("about:{0}", item.assetID));
-                        global.handleAssetReferenceClick(uriX);
+                        Uri assetUri = new Uri(String.Format("about:{0}", item.assetID));
+                        global.handleAssetReferenceClick(assetUri);
 
                         intLastAssetID = item.assetID;
                     }

@@ -92,8 +92,8 @@ namespace Caldelix
                     // change of selection.
                     if (item.assetID != strLastAssetID)
                     {
-                        Uri uriX = new Uri("about:"+item.assetID);
-                        global.handleAssetReferenceClick(uriX);
+                        Uri assetUri = new Uri("about:"+item.assetID);
+                        global.handleAssetReferenceClick(assetUri);
 
                         strLastAssetID = item.assetID;
                     }
