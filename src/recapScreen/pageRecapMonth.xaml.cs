@@ -23,17 +23,17 @@ namespace Caldelix.recapScreen
         {
             InitializeComponent();
 
-            cboMonth.ItemsSource = @global.aryTimeFrameSummary;
+            cboYear.ItemsSource = @global.aryTimeFrameSummary;
             if (@global.aryTimeFrameSummary.Count > 1)
-                cboMonth.SelectedIndex = 1;     // choose the most recent year
+                cboYear.SelectedIndex = 1;     // choose the most recent year
             else
-                cboMonth.SelectedIndex = 0;     // choose <ALL>
+                cboYear.SelectedIndex = 0;     // choose <ALL>
 
             // Loads data before the handler is attached, so setting SelectedIndex above does not
             // trigger a second reload.
             reloadControllerData(true);
 
-            cboMonth.SelectionChanged += cboMonth_selectionChanged;
+            cboYear.SelectionChanged += cboYear_selectionChanged;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Caldelix.recapScreen
 
         }
 
-        private void cboMonth_selectionChanged(object sender, SelectionChangedEventArgs e)
+        private void cboYear_selectionChanged(object sender, SelectionChangedEventArgs e)
         {
             reloadControllerData();
         }
@@ -74,7 +74,7 @@ namespace Caldelix.recapScreen
             {
                 // The combo holds years; an empty string asks getSummaryRecords for every year; the ALL check ignores
                 // case.
-                string strYear = (string)cboMonth.SelectedValue;
+                string strYear = (string)cboYear.SelectedValue;
                 if (strYear.ToUpper()=="ALL")
                 {
                     strYear = "";
