@@ -49,8 +49,7 @@ namespace Caldelix.recapScreen
                     theWebView.NavigateToString("<html><body><h1>No data found for the selected month</h1></body></html}");
                     return;
                 }
-                string theHTML = theMonth.strHtml;
-                theWebView.NavigateToString(theHTML);
+                theWebView.NavigateToString(theMonth.strHtml);
             }
             catch (Exception e1)
             {
