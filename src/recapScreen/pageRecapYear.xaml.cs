@@ -85,17 +85,14 @@ namespace Caldelix.recapScreen
                 {
                     theCategories.Add(period);
 
-                    double doubleValue = value;
-
-                    theMarketValues.Add(doubleValue);
+                    theMarketValues.Add(value);
                     //cash flow for the bar graph
-                    double cashDoubleValue = cashflow;
-                    cashFlowData.Add(cashDoubleValue);
+                    cashFlowData.Add(cashflow);
                     
                     // A zero cash flow marks neither deposits nor withdrawals.
-                    if (cashDoubleValue > 0.0)
+                    if (cashflow > 0.0)
                         DoAnyCashDeposits = true;
-                    if (cashDoubleValue < 0.0) 
+                    if (cashflow < 0.0) 
                         DoAnyCashWithdrawals = true;
    
                 }
