@@ -31,24 +31,24 @@ namespace Caldelix
         theViewModel.ColActivityDetail.Clear();
         List<activityGridColumnClass> detailList = global.appDB.getTradeDateActivity(theTradeDate);
 
-        foreach (var prd in detailList)
+        foreach (var row in detailList)
           theViewModel.ColActivityDetail.Add(
             new activityGridColumnClass
             {
-              assetName = prd.assetName,
-              quantity = prd.quantity,
-              cash = prd.cash,
-              transactionType = prd.transactionType,
-              positionEffect = prd.positionEffect,
-              account = prd.account,
-              pctPortfolio = prd.pctPortfolio,
-              pctAccount = prd.pctAccount,
-              settlementDate = prd.settlementDate,
-              transactionDescription = prd.transactionDescription,
-              anaIsTrade = prd.anaIsTrade,
-              anaEntirePortfolio = prd.anaEntirePortfolio,
-              price = prd.price,
-              assetID = prd.assetID
+              assetName = row.assetName,
+              quantity = row.quantity,
+              cash = row.cash,
+              transactionType = row.transactionType,
+              positionEffect = row.positionEffect,
+              account = row.account,
+              pctPortfolio = row.pctPortfolio,
+              pctAccount = row.pctAccount,
+              settlementDate = row.settlementDate,
+              transactionDescription = row.transactionDescription,
+              anaIsTrade = row.anaIsTrade,
+              anaEntirePortfolio = row.anaEntirePortfolio,
+              price = row.price,
+              assetID = row.assetID
             });
       }
       catch (Exception ex)
