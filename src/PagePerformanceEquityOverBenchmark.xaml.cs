@@ -99,7 +99,7 @@ namespace Caldelix
                 {
                     // The portfolio rows use theDate as the series name, so the class name is
                     // matched there without regard to case.
-                    if (item.theDate.ToLower() == ((string)cboAssetClass.SelectedValue).ToString().ToLower())
+                    if (item.theDate.ToLower() == ((string)cboAssetClass.SelectedValue).ToLower())
                     {
                         aryChartData.Add(item);
                         break;
@@ -117,7 +117,7 @@ namespace Caldelix
                     throw new Exception("no data for the benchmarks for the selected time frame could be found");
                 }
 
-                string strChartData = global.appDB.buildPerformanceBenchmarkClassCompare(aryChartData[0], ((string)cboAssetClass.SelectedValue).ToString(), aryDataBenchmark);
+                string strChartData = global.appDB.buildPerformanceBenchmarkClassCompare(aryChartData[0], (string)cboAssetClass.SelectedValue, aryDataBenchmark);
                 if (strChartData != "")
                 {
                     theWebView.NavigateToString(strChartData);

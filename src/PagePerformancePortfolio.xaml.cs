@@ -129,7 +129,7 @@ namespace Caldelix
                 // find the benchmark
                 foreach (chartSeriesData item in theDataBenchmark)
                 {
-                    if (item.theDate.ToLower() == ((string)cboBenchmark.SelectedValue).ToString().ToLower())
+                    if (item.theDate.ToLower() == ((string)cboBenchmark.SelectedValue).ToLower())
                     {
                         aryChartData.Add(item);
                         break;
