@@ -290,9 +290,9 @@ namespace Caldelix
                 importableFileTypeEnum foundType = importableFileTypeEnum.none;
                 // Only the first holdings file in the list is imported, because the loop breaks
                 // after it. Other files are skipped.
-                foreach (string strLine in aryFileName)
+                foreach (string strFileName in aryFileName)
                 {
-                    var typeBroker = isImportableFile(strLine);
+                    var typeBroker = isImportableFile(strFileName);
                     foundType = typeBroker.fileType;
                     broker = typeBroker.broker;
 
@@ -301,7 +301,7 @@ namespace Caldelix
                         continue;
                     }
 
-                    string[] allLines = File.ReadAllLines(strLine);
+                    string[] allLines = File.ReadAllLines(strFileName);
 
                     //Parse the file
                     int lineCounter = 1;
@@ -369,7 +369,7 @@ namespace Caldelix
 
                     }
 
-                    foundFileName = strLine;
+                    foundFileName = strFileName;
 
                     // lineCounter starts at 1 and is incremented after each non-empty line, so the
                     // logged count is one more than the number of non-empty lines read.
@@ -701,9 +701,9 @@ namespace Caldelix
             try
             {
                 importableFileTypeEnum foundType = importableFileTypeEnum.none;
-                foreach (string strLine in aryFileName)
+                foreach (string strFileName in aryFileName)
                 {
-                    var typeBroker = isImportableFile(strLine);
+                    var typeBroker = isImportableFile(strFileName);
                     foundType = typeBroker.fileType;
                     broker = typeBroker.broker;
 
@@ -712,7 +712,7 @@ namespace Caldelix
                         continue;
                     }
 
-                    string[] allLines = File.ReadAllLines(strLine);
+                    string[] allLines = File.ReadAllLines(strFileName);
 
                     //Parse the file
                     int lineCounter = 1;
@@ -793,7 +793,7 @@ namespace Caldelix
 
                     }
 
-                    foundFileName = strLine;
+                    foundFileName = strFileName;
                     global.logActivity(string.Format("activity file found with {0} lines.", lineCounter));
 
                     break;
