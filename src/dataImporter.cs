@@ -2303,9 +2303,9 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
 
       // The YTD baseline is the last snapshot of the prior year. Without one, the first snapshot
       // of this year is used and the wording says partial.
-      long fiscalYear = long.Parse(strYear) - 1;
+      long priorYear = long.Parse(strYear) - 1;
       strSQL = @"select sum(valueReported + accruedInterest) theValue,positionDate from position where positionDate = (select max(pos.positionDate) " +
-      String.Format(@"                      from position pos where strftime('%Y',pos.positionDate) = '{0}')", fiscalYear);
+      String.Format(@"                      from position pos where strftime('%Y',pos.positionDate) = '{0}')", priorYear);
       DataTable dtblYmtd1 = globalHelper.getData(theDB, strSQL);
       if (globalHelper.tableHasData(dtblYmtd1))
       {
