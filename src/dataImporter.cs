@@ -1708,10 +1708,10 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
               string priorPosition = "";
               string currentPosition = "";
               StringBuilder valueChangeText = new StringBuilder("<br/>" + "\n");
-              string dtInJulian = year + "-" + month + "-01";
+              string strMonthStart = year + "-" + month + "-01";
               // Baseline is the last snapshot before the first of the month. It is empty when none
               // exists, and then only current amounts are non-zero.
-              strSQL = "select max(positionDate) as priorPosition from position where Date(positionDate) < '" + dtInJulian + "' ";
+              strSQL = "select max(positionDate) as priorPosition from position where Date(positionDate) < '" + strMonthStart + "' ";
               DataTable resultSetDates = globalHelper.getData(theDB, strSQL);
               if (globalHelper.tableHasData(resultSetDates))
               {
