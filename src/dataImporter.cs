@@ -1859,15 +1859,15 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
                   strEndDate = string.Format("{0}-{1:00}-01", year, long.Parse(month) + 1);
                 }
 
-                List<databaseInvestment.chartSeriesData> portliosPerformance = theAppDB.getPortfolioPerformance("", strStartDate, strEndDate);
+                List<databaseInvestment.chartSeriesData> portfolioPerformance = theAppDB.getPortfolioPerformance("", strStartDate, strEndDate);
                 List<databaseInvestment.chartSeriesData> benchmarkPerformance = theAppDB.getBenchmarkPerformance("", strStartDate, strEndDate);
 
                 List<databaseInvestment.chartSeriesData> portfolioByAccount = new List<databaseInvestment.chartSeriesData>();
-                if (portliosPerformance.Count > 0)
+                if (portfolioPerformance.Count > 0)
                 {
                   // Portfolio rows are selected by theDate equal to "portfolio". Without a
                   // configured benchmark, the first benchmark series is used.
-                  portfolioByAccount = portliosPerformance.Where(x => x.theDate == "portfolio").ToList();
+                  portfolioByAccount = portfolioPerformance.Where(x => x.theDate == "portfolio").ToList();
                 }
                 List<databaseInvestment.chartSeriesData> benchmarkByAccount = new List<databaseInvestment.chartSeriesData>();
                 if (benchmarkPerformance.Count > 0)
