@@ -577,7 +577,6 @@ namespace Caldelix
       }
 
       //update position to indicate change in cash flow
-      //DS-315
       if (!updatePositionPL())
       {
         return false;
@@ -1940,7 +1939,7 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
                   if (globalHelper.tableHasData(resultSetValue3))
                   {
                     numGainLossPosition = globalHelper.getDBDoubleValue(resultSetValue3.Rows[0]["numPosition"]);
-                    //'DS-305: posit if no positions gaining during the month 
+                    //'posit if no positions gaining during the month 
                     if (numGainLossPosition == 0)
                     {
                       valueChangeText.Append($"across the whole portfolio since no position {strGainLossDescription}.");
