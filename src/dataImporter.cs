@@ -577,7 +577,6 @@ namespace Caldelix
       }
 
       //update position to indicate change in cash flow
-      //DS-315
       if (!updatePositionPL())
       {
         return false;
@@ -1708,10 +1707,10 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
               string priorPosition = "";
               string currentPosition = "";
               StringBuilder valueChangeText = new StringBuilder("<br/>" + "\n");
-              string dtInJulian = year + "-" + month + "-01";
+              string strMonthStart = year + "-" + month + "-01";
               // Baseline is the last snapshot before the first of the month. It is empty when none
               // exists, and then only current amounts are non-zero.
-              strSQL = "select max(positionDate) as priorPosition from position where Date(positionDate) < '" + dtInJulian + "' ";
+              strSQL = "select max(positionDate) as priorPosition from position where Date(positionDate) < '" + strMonthStart + "' ";
               DataTable resultSetDates = globalHelper.getData(theDB, strSQL);
               if (globalHelper.tableHasData(resultSetDates))
               {
@@ -1859,15 +1858,15 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
                   strEndDate = string.Format("{0}-{1:00}-01", year, long.Parse(month) + 1);
                 }
 
-                List<databaseInvestment.chartSeriesData> portliosPerformance = theAppDB.getPortfolioPerformance("", strStartDate, strEndDate);
+                List<databaseInvestment.chartSeriesData> portfolioPerformance = theAppDB.getPortfolioPerformance("", strStartDate, strEndDate);
                 List<databaseInvestment.chartSeriesData> benchmarkPerformance = theAppDB.getBenchmarkPerformance("", strStartDate, strEndDate);
 
                 List<databaseInvestment.chartSeriesData> portfolioByAccount = new List<databaseInvestment.chartSeriesData>();
-                if (portliosPerformance.Count > 0)
+                if (portfolioPerformance.Count > 0)
                 {
                   // Portfolio rows are selected by theDate equal to "portfolio". Without a
                   // configured benchmark, the first benchmark series is used.
-                  portfolioByAccount = portliosPerformance.Where(x => x.theDate == "portfolio").ToList();
+                  portfolioByAccount = portfolioPerformance.Where(x => x.theDate == "portfolio").ToList();
                 }
                 List<databaseInvestment.chartSeriesData> benchmarkByAccount = new List<databaseInvestment.chartSeriesData>();
                 if (benchmarkPerformance.Count > 0)
@@ -1940,7 +1939,7 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
                   if (globalHelper.tableHasData(resultSetValue3))
                   {
                     numGainLossPosition = globalHelper.getDBDoubleValue(resultSetValue3.Rows[0]["numPosition"]);
-                    //'DS-305: posit if no positions gaining during the month 
+                    //'posit if no positions gaining during the month 
                     if (numGainLossPosition == 0)
                     {
                       valueChangeText.Append($"across the whole portfolio since no position {strGainLossDescription}.");
@@ -2303,9 +2302,9 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
 
       // The YTD baseline is the last snapshot of the prior year. Without one, the first snapshot
       // of this year is used and the wording says partial.
-      long fiscalYear = long.Parse(strYear) - 1;
+      long priorYear = long.Parse(strYear) - 1;
       strSQL = @"select sum(valueReported + accruedInterest) theValue,positionDate from position where positionDate = (select max(pos.positionDate) " +
-      String.Format(@"                      from position pos where strftime('%Y',pos.positionDate) = '{0}')", fiscalYear);
+      String.Format(@"                      from position pos where strftime('%Y',pos.positionDate) = '{0}')", priorYear);
       DataTable dtblYmtd1 = globalHelper.getData(theDB, strSQL);
       if (globalHelper.tableHasData(dtblYmtd1))
       {
