@@ -666,7 +666,7 @@ namespace Caldelix {
                             sqlArg.Add("@positionDate", global.DateToDBDate(DateTime.Today));
                             // Cash is stored as a position with quantity equal to the balance,
                             // price 1, and assetID -2.
-                            sqlArg.Add("@assetID", -2L);//magic number for the cash balance asset
+                            sqlArg.Add("@assetID", ASSETID_CASH);//magic number for the cash balance asset
                             sqlArg.Add("@accountID", a.databaseID);
                             sqlArg.Add("@cashBalance", a.cashBalance);
                             sqlResultBool = globalHelper.executeUpdate(theDB, strSQL, sqlArg);
