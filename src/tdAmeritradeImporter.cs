@@ -375,7 +375,7 @@ namespace Caldelix {
                                 // 0, which makes the cost 0.
                                 double.TryParse(strAveragePrice, NumberStyles.Float, CultureInfo.InvariantCulture, out double averagePrice);
                                 double cost = averagePrice * multiplier * quantity;
-                                m_aryPosition.Add(new tdPosition() { positionDate = global.DateToDBDate(DateTime.Today), CUSIP = strCUSIP, accountID = accountNumber, quantity = quantity, multiplier = multiplier, cost = cost, value = marketValue });
+                                m_aryPosition.Add(new tdPosition() { positionDate = global.DateToDBDate(DateTime.Today), CUSIP = strCUSIP, accountNumber = accountNumber, quantity = quantity, multiplier = multiplier, cost = cost, value = marketValue });
                             }
                         }
                     }
@@ -644,7 +644,7 @@ namespace Caldelix {
                             // Accounts with a zero balance get no cash position row. Their earlier
                             // rows for today are still deleted when they hold positions now, as
                             // savePositions inserts those again.
-                            if (a.cashBalance == 0 && !m_aryPosition.Exists(p => p.accountID == a.accountNumber)) continue;
+                            if (a.cashBalance == 0 && !m_aryPosition.Exists(p => p.accountNumber == a.accountNumber)) continue;
                             if (a.databaseID == -1) {
                                 throw new Exception("saveAcounts:The account " + a.accountNumber + " has a cash balance of " + a.cashBalance + " but no databaseID could be found.");
                             }
@@ -1083,7 +1083,7 @@ namespace Caldelix {
                         sqlArg.Clear();
                         sqlArg.Add("@positionDate", aPosition.positionDate);
                         sqlArg.Add("@cusip", aPosition.CUSIP);
-                        sqlArg.Add("@accountNumber", aPosition.accountID);
+                        sqlArg.Add("@accountNumber", aPosition.accountNumber);
                         sqlArg.Add("@quantity", aPosition.quantity);
                         sqlArg.Add("@price", aPosition.price);
                         sqlArg.Add("@cost", aPosition.cost);
@@ -1219,7 +1219,7 @@ namespace Caldelix {
         class tdPosition {
             string _positionDate = "";      //date
             string _CUSIP = "";
-            string _accountID = "";
+            string _accountNumber = "";
             double _quantity = 0;
             double _cost = 0;       //cost
             double _value = 0;              //endValue
@@ -1227,7 +1227,7 @@ namespace Caldelix {
 
             public string positionDate { get => _positionDate; set => _positionDate = value; }
             public string CUSIP { get => _CUSIP; set => _CUSIP = value; }
-            public string accountID { get => _accountID; set => _accountID = value; }
+            public string accountNumber { get => _accountNumber; set => _accountNumber = value; }
             public double quantity { get => _quantity; set => _quantity = value; }
             public double multiplier { get => _multiplier; set => _multiplier = value; }
 
