@@ -1726,7 +1726,7 @@ namespace Caldelix
                         // e.g. value 1000 and unrealized 150 give cost 850. If unrealized is also
                         // null, cost stays null. getXmlPositions always sets unrealized to null,
                         // so for this importer cost is only what AVGCOSTBASIS supplied.
-                        return _unrealized == null ? (double?)null : _value - (double?)_unrealized;
+                        return _unrealized == null ? (double?)null : _value - _unrealized;
                     }
                     return  _cost; }
                 set { _cost = value; }
