@@ -1552,10 +1552,10 @@ namespace Caldelix
                 //look up the security type for the new securities
                 if (newAsset.Count > 0)
                 {
-                    securityDataRetrieval gotAssetClass = new securityDataRetrieval();
+                    securityDataRetrieval securityData = new securityDataRetrieval();
                     // The list is passed by ref, so the lookup may change entries before they are
                     // inserted.
-                    gotAssetClass.getSecurityType(ref newAsset);
+                    securityData.getSecurityType(ref newAsset);
 
                     strSQL = @"
             insert into asset(symbol, cusip, name, sector, assetTypeID)
