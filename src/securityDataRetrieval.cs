@@ -157,11 +157,11 @@ namespace Caldelix {
                 else {
                     // if the date is over 30 days, then get all dates (changes the parameters returned)
                     if ((DateTime.Today - nDate.Value).TotalDays > 30) {
-                        (DateTime isAvailableDate, bool isValid) = dateAdjustForHoliday(nDate.Value);
+                        (DateTime availableDate, bool isValid) = dateAdjustForHoliday(nDate.Value);
                         if (!isValid) { throw new Exception("error during holiday check"); }
                         // The custom "yyyMMdd" format pads the year to at least three digits, so a
                         // four-digit year prints in full and the date segment reads like 20240105.
-                        targetDate = "date/" + isAvailableDate.ToString("yyyMMdd");
+                        targetDate = "date/" + availableDate.ToString("yyyMMdd");
                         bGetAll = true;
                     }
                 }
@@ -245,7 +245,7 @@ namespace Caldelix {
         /// Moves Saturday back one day and Sunday back two, landing on Friday; weekdays pass
         /// through unchanged and holidays are not adjusted.
         /// </summary>
-        private (DateTime isAvailableDate, bool isValid) dateAdjustForHoliday(DateTime requestedDate) {
+        private (DateTime availableDate, bool isValid) dateAdjustForHoliday(DateTime requestedDate) {
             DateTime returnDate = requestedDate;
             try {
                 switch (returnDate.DayOfWeek) {
