@@ -151,7 +151,7 @@ namespace Caldelix {
                 }
                 // Default range asks the service for roughly the last month of closes, searched
                 // for the requested date.
-                string targetDate = "1m";
+                string timeFrame = "1m";
                 var nDate = global.DBDateToDate(dbDate);
                 if (nDate == null) { throw new Exception("unable to convert dbDate to DateTime value"); }
                 else {
@@ -161,7 +161,7 @@ namespace Caldelix {
                         if (!isValid) { throw new Exception("error during holiday check"); }
                         // The custom "yyyMMdd" format pads the year to at least three digits, so a
                         // four-digit year prints in full and the date segment reads like 20240105.
-                        targetDate = "date/" + availableDate.ToString("yyyMMdd");
+                        timeFrame = "date/" + availableDate.ToString("yyyMMdd");
                         bGetAll = true;
                     }
                 }
@@ -181,7 +181,7 @@ namespace Caldelix {
                 theRest.AddQueryParam("token", m_iexAPIS_TOKEN);
                 theRest.AddQueryParam("chartCloseOnly", "true");
                 if (bGetAll) { theRest.AddQueryParam("chartByDay", "true"); }
-                var sResponse = theRest.FullRequestNoBody("GET", "/stable/stock/" + theTicker + "/chart/" + targetDate);
+                var sResponse = theRest.FullRequestNoBody("GET", "/stable/stock/" + theTicker + "/chart/" + timeFrame);
                 if (theRest.LastMethodSuccess != true) {
                     throw new Exception("get command:" + theRest.LastErrorText);
                 }
@@ -218,7 +218,7 @@ namespace Caldelix {
                     }
                 }
                 else {
-                    global.logError("getSecurityClosingPrice: no data for date " + dbDate + " returned for security " + theTicker + " using time frame " + targetDate, false);
+                    global.logError("getSecurityClosingPrice: no data for date " + dbDate + " returned for security " + theTicker + " using time frame " + timeFrame, false);
                     return null;
                 }
                 if (bestAssetDate != "") {
@@ -230,12 +230,12 @@ namespace Caldelix {
                         return bestDateClose;
                     }
                     else {
-                        global.logError("getSecurityClosingPrice-dayDiff: no data for date " + dbDate + " returned for security " + theTicker + " using time frame " + targetDate, false);
+                        global.logError("getSecurityClosingPrice-dayDiff: no data for date " + dbDate + " returned for security " + theTicker + " using time frame " + timeFrame, false);
                         return null;
                     }
                 }
                 else {
-                    global.logError("getSecurityClosingPrice-lastDay: no data for date " + dbDate + " returned for security " + theTicker + " using time frame " + targetDate, false);
+                    global.logError("getSecurityClosingPrice-lastDay: no data for date " + dbDate + " returned for security " + theTicker + " using time frame " + timeFrame, false);
                     return null;
                 }
             }
