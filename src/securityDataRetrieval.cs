@@ -31,9 +31,7 @@ namespace Caldelix {
             try {
                 Chilkat.Rest theRest = new Chilkat.Rest();
                 bool bAutoReconnect = true;
-                int port = m_port;
-                bool ssl = m_tls;
-                bool bSuccess = theRest.Connect(m_host, port, ssl, bAutoReconnect);
+                bool bSuccess = theRest.Connect(m_host, m_port, m_tls, bAutoReconnect);
                 if (bSuccess != true) {
                     throw new Exception("trying to connect:" + theRest.LastErrorText);
                 }
@@ -171,9 +169,7 @@ namespace Caldelix {
                 string bestAssetDate = "";
                 Chilkat.Rest theRest = new Chilkat.Rest();
                 bool bAutoReconnect = true;
-                int port = m_port;
-                bool ssl = m_tls;
-                bool bSuccess = theRest.Connect(m_host, port, ssl, bAutoReconnect);
+                bool bSuccess = theRest.Connect(m_host, m_port, m_tls, bAutoReconnect);
                 if (bSuccess != true) {
                     throw new Exception("trying to connect:" + theRest.LastErrorText);
                 }

@@ -155,10 +155,8 @@ namespace Caldelix {
                 Chilkat.Rest rest = new Chilkat.Rest();
 
                 // Connect to the REST server.
-                bool bTls = m_apiTls;
-                int port = m_apiPort;
                 bool bAutoReconnect = false;
-                bool success = rest.Connect(m_apiHost, port, bTls, bAutoReconnect);
+                bool success = rest.Connect(m_apiHost, m_apiPort, m_apiTls, bAutoReconnect);
                 if (success != true) {
                     throw new Exception("ConnectFailReason: " + Convert.ToString(rest.ConnectFailReason) + ":" + rest.LastErrorText);
                 }
@@ -266,10 +264,8 @@ namespace Caldelix {
                 Chilkat.Rest rest = new Chilkat.Rest();
 
                 // Connect to the REST server.
-                bool bTls = m_apiTls;
-                int port = m_apiPort;
                 bool bAutoReconnect = true;
-                bool success = rest.Connect(m_apiHost, port, bTls, bAutoReconnect);
+                bool success = rest.Connect(m_apiHost, m_apiPort, m_apiTls, bAutoReconnect);
                 if (success != true) {
                     throw new Exception("ConnectFailReason: " + Convert.ToString(rest.ConnectFailReason) + ":" + rest.LastErrorText);
                 }
@@ -406,10 +402,8 @@ namespace Caldelix {
                     Chilkat.Rest rest = new Chilkat.Rest();
 
                     // Connect to the REST server.
-                    bool bTls = m_apiTls;
-                    int port = m_apiPort;
                     bool bAutoReconnect = true;
-                    bool success = rest.Connect(m_apiHost, port, bTls, bAutoReconnect);
+                    bool success = rest.Connect(m_apiHost, m_apiPort, m_apiTls, bAutoReconnect);
                     if (success != true) {
                         throw new Exception("ConnectFailReason: " + Convert.ToString(rest.ConnectFailReason) + ":" + rest.LastErrorText);
                     }
