@@ -206,8 +206,7 @@ namespace Caldelix
                         popLastTag();
                     }
                 }
-                var theIsParent = aryParent.Contains(theTag);
-                aryTag.Add(new xmlTag { tag = theTag, isParent = theIsParent });
+                aryTag.Add(new xmlTag { tag = theTag, isParent = aryParent.Contains(theTag) });
             }
             strTag.Clear();
             isProcessingElement = false;
