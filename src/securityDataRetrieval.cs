@@ -31,9 +31,7 @@ namespace Caldelix {
             try {
                 Chilkat.Rest theRest = new Chilkat.Rest();
                 bool bAutoReconnect = true;
-                int port = m_port;
-                bool ssl = m_tls;
-                bool bSuccess = theRest.Connect(m_host, port, ssl, bAutoReconnect);
+                bool bSuccess = theRest.Connect(m_host, m_port, m_tls, bAutoReconnect);
                 if (bSuccess != true) {
                     throw new Exception("trying to connect:" + theRest.LastErrorText);
                 }
@@ -151,17 +149,17 @@ namespace Caldelix {
                 }
                 // Default range asks the service for roughly the last month of closes, searched
                 // for the requested date.
-                string targetDate = "1m";
+                string timeFrame = "1m";
                 var nDate = global.DBDateToDate(dbDate);
                 if (nDate == null) { throw new Exception("unable to convert dbDate to DateTime value"); }
                 else {
                     // if the date is over 30 days, then get all dates (changes the parameters returned)
                     if ((DateTime.Today - nDate.Value).TotalDays > 30) {
-                        (DateTime isAvailableDate, bool isValid) = dateAdjustForHoliday(nDate.Value);
+                        (DateTime availableDate, bool isValid) = dateAdjustForHoliday(nDate.Value);
                         if (!isValid) { throw new Exception("error during holiday check"); }
                         // The custom "yyyMMdd" format pads the year to at least three digits, so a
                         // four-digit year prints in full and the date segment reads like 20240105.
-                        targetDate = "date/" + isAvailableDate.ToString("yyyMMdd");
+                        timeFrame = "date/" + availableDate.ToString("yyyMMdd");
                         bGetAll = true;
                     }
                 }
@@ -171,9 +169,7 @@ namespace Caldelix {
                 string bestAssetDate = "";
                 Chilkat.Rest theRest = new Chilkat.Rest();
                 bool bAutoReconnect = true;
-                int port = m_port;
-                bool ssl = m_tls;
-                bool bSuccess = theRest.Connect(m_host, port, ssl, bAutoReconnect);
+                bool bSuccess = theRest.Connect(m_host, m_port, m_tls, bAutoReconnect);
                 if (bSuccess != true) {
                     throw new Exception("trying to connect:" + theRest.LastErrorText);
                 }
@@ -181,7 +177,7 @@ namespace Caldelix {
                 theRest.AddQueryParam("token", m_iexAPIS_TOKEN);
                 theRest.AddQueryParam("chartCloseOnly", "true");
                 if (bGetAll) { theRest.AddQueryParam("chartByDay", "true"); }
-                var sResponse = theRest.FullRequestNoBody("GET", "/stable/stock/" + theTicker + "/chart/" + targetDate);
+                var sResponse = theRest.FullRequestNoBody("GET", "/stable/stock/" + theTicker + "/chart/" + timeFrame);
                 if (theRest.LastMethodSuccess != true) {
                     throw new Exception("get command:" + theRest.LastErrorText);
                 }
@@ -218,7 +214,7 @@ namespace Caldelix {
                     }
                 }
                 else {
-                    global.logError("getSecurityClosingPrice: no data for date " + dbDate + " returned for security " + theTicker + " using time frame " + targetDate, false);
+                    global.logError("getSecurityClosingPrice: no data for date " + dbDate + " returned for security " + theTicker + " using time frame " + timeFrame, false);
                     return null;
                 }
                 if (bestAssetDate != "") {
@@ -230,12 +226,12 @@ namespace Caldelix {
                         return bestDateClose;
                     }
                     else {
-                        global.logError("getSecurityClosingPrice-dayDiff: no data for date " + dbDate + " returned for security " + theTicker + " using time frame " + targetDate, false);
+                        global.logError("getSecurityClosingPrice-dayDiff: no data for date " + dbDate + " returned for security " + theTicker + " using time frame " + timeFrame, false);
                         return null;
                     }
                 }
                 else {
-                    global.logError("getSecurityClosingPrice-lastDay: no data for date " + dbDate + " returned for security " + theTicker + " using time frame " + targetDate, false);
+                    global.logError("getSecurityClosingPrice-lastDay: no data for date " + dbDate + " returned for security " + theTicker + " using time frame " + timeFrame, false);
                     return null;
                 }
             }
@@ -245,7 +241,7 @@ namespace Caldelix {
         /// Moves Saturday back one day and Sunday back two, landing on Friday; weekdays pass
         /// through unchanged and holidays are not adjusted.
         /// </summary>
-        private (DateTime isAvailableDate, bool isValid) dateAdjustForHoliday(DateTime requestedDate) {
+        private (DateTime availableDate, bool isValid) dateAdjustForHoliday(DateTime requestedDate) {
             DateTime returnDate = requestedDate;
             try {
                 switch (returnDate.DayOfWeek) {
