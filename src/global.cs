@@ -705,8 +705,8 @@ namespace Caldelix
                     theColor = Color.FromArgb(g_color_red.A, g_color_red.R, g_color_red.G, g_color_red.B);
                 }
 
-                SolidColorBrush greenBrush = new SolidColorBrush(theColor);
-                txtCtrl.Inlines.Add(new Run() { Foreground = greenBrush, Text = theString });
+                SolidColorBrush theBrush = new SolidColorBrush(theColor);
+                txtCtrl.Inlines.Add(new Run() { Foreground = theBrush, Text = theString });
             } catch (Exception ex)
             {
                 logError("amountToAttribString", ex);
