@@ -792,13 +792,13 @@ namespace Caldelix
 
 
 
-                double? testInt = anyToDouble(amount);
-                if (testInt != null)
+                double? dblAmount = anyToDouble(amount);
+                if (dblAmount != null)
                 {
-                    if (testInt <= 0 || !addSuffix)
-                        return testInt.ToString();
+                    if (dblAmount <= 0 || !addSuffix)
+                        return dblAmount.ToString();
 
-                    double resultMod100 = (double)(testInt % 100);
+                    double resultMod100 = (double)(dblAmount % 100);
 
                     switch (resultMod100)
                     {
@@ -806,28 +806,28 @@ namespace Caldelix
                         case 12:
                         case 13:
 
-                            return testInt.ToString() + "th";
+                            return dblAmount.ToString() + "th";
                     }
 
-                    double resultMod10 = (double)(testInt % 10);
+                    double resultMod10 = (double)(dblAmount % 10);
 
                     switch (resultMod10)
                     {
                         case 1:
 
-                            return testInt.ToString() + "st";
+                            return dblAmount.ToString() + "st";
 
                         case 2:
 
-                            return testInt.ToString() + "nd";
+                            return dblAmount.ToString() + "nd";
 
                         case 3:
 
-                            return testInt.ToString() + "rd";
+                            return dblAmount.ToString() + "rd";
 
                         default:
 
-                            return testInt.ToString() + "th";
+                            return dblAmount.ToString() + "th";
                     }
 
                 }
