@@ -62,16 +62,16 @@ namespace Caldelix
                 aryAssetType.Add(new assetTypeInfoSettingClass() { ID = row.ValueMember, code = row.Code, name = row.DisplayMember, assetClass = row.assetClass });
             }
             cboType.ItemsSource = aryAssetType;
-            var aryData2 = @global.appDB.getSector();
-            foreach (var row2 in aryData2)
+            var arySectorData = @global.appDB.getSector();
+            foreach (var sectorRow in arySectorData)
             {
-                arySector.Add(new sectorInfoSettingClass() { ID = row2.ValueMember, name = row2.DisplayMember });
+                arySector.Add(new sectorInfoSettingClass() { ID = sectorRow.ValueMember, name = sectorRow.DisplayMember });
             }
             cboSector.ItemsSource = arySector;
-            var aryData3 = @global.appDB.getCountry();
-            foreach (var row3 in aryData3)
+            var aryCountryData = @global.appDB.getCountry();
+            foreach (var countryRow in aryCountryData)
             {
-                aryCountry.Add(new countryInfoSettingClass() { ID = row3.ValueMember, code = row3.Code, name = row3.DisplayMember });
+                aryCountry.Add(new countryInfoSettingClass() { ID = countryRow.ValueMember, code = countryRow.Code, name = countryRow.DisplayMember });
             }
             cboCountry.ItemsSource = aryCountry;
         }
