@@ -185,19 +185,19 @@ namespace Caldelix
                 investmentInfoSettingClass? theCurrentInvestment = cboInvestment.SelectedItem as investmentInfoSettingClass;
                 if (theCurrentInvestment is null) return;
 
-                databaseInvestment.thePriceRuleStruc stru = global.appDB.retrieveLinkedPrice(theCurrentInvestment.ID);
-                if (stru.isRecordFound)
+                databaseInvestment.thePriceRuleStruc thePriceRule = global.appDB.retrieveLinkedPrice(theCurrentInvestment.ID);
+                if (thePriceRule.isRecordFound)
                 {
-                    txtSymbol.Text = stru.strPriceSymbol;
+                    txtSymbol.Text = thePriceRule.strPriceSymbol;
                     // Cost and base are shown in full, so a later save stores them unchanged.
-                    txtCost.Text = stru.dblCost.ToString();
-                    txtBaseValue.Text = stru.dblBase.ToString();
+                    txtCost.Text = thePriceRule.dblCost.ToString();
+                    txtBaseValue.Text = thePriceRule.dblBase.ToString();
 
                     // Profit factor and loss limit are optional and stay blank when null.
-                    if (stru.dblProfitFactor is not null)
-                        txtProfitFactor.Text = stru.dblProfitFactor.ToString();
-                    if (stru.dblLossLimit is not null)
-                        txtLossLimit.Text = stru.dblLossLimit.ToString();
+                    if (thePriceRule.dblProfitFactor is not null)
+                        txtProfitFactor.Text = thePriceRule.dblProfitFactor.ToString();
+                    if (thePriceRule.dblLossLimit is not null)
+                        txtLossLimit.Text = thePriceRule.dblLossLimit.ToString();
 
                     btnClear.IsEnabled = true;
                 }
