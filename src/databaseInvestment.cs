@@ -415,7 +415,7 @@ namespace Caldelix
 
       var lstChartSeriesData = new List<chartSeriesData>();
 
-      bool weOpenedTheDb = true;
+      bool isConnectionPassedIn = true;
       SQLiteConnection theDB = null;
 
       try
@@ -424,7 +424,7 @@ namespace Caldelix
         {
           // The flag is false when this method opens the connection itself, and the finally block
           // closes only in that case.
-          weOpenedTheDb = false;
+          isConnectionPassedIn = false;
           theDB = globalHelper.getConnection(getDatabaseNameAndPath(false));
           if (theDB == null)
           {
@@ -561,7 +561,7 @@ namespace Caldelix
       }
       finally
       {
-        if (!weOpenedTheDb && theDB != null)
+        if (!isConnectionPassedIn && theDB != null)
         {
           theDB.Close();
 
