@@ -350,8 +350,8 @@ namespace Caldelix
             // the row count plus one.
             foreach (DataRow dtRankRow in dtRank.Rows)
             {
-              string assetTypeId = globalHelper.getDBStringValue(dtRankRow["assetID"]);
-              if (assetTypeId == strAssetID)
+              string assetIdInRow = globalHelper.getDBStringValue(dtRankRow["assetID"]);
+              if (assetIdInRow == strAssetID)
               {
                 break;
               }
