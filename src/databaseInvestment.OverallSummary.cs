@@ -434,9 +434,7 @@ namespace Caldelix
                                                             {
                                                                 portfolioLongReturn = calcLinkedRateOfReturn(usePortfolioSeries[0]);
                                                                 benchmarkLongReturn = calcLinkedRateOfReturn(useBenchmarkSeries[0]);
-                                                                riskResultEnum diffType = calcRiskAgainstBenchmark(usePortfolioSeries[0], useBenchmarkSeries[0]).Item1;
-
-                                                                riskDiff = diffType;
+                                                                riskDiff = calcRiskAgainstBenchmark(usePortfolioSeries[0], useBenchmarkSeries[0]).Item1;
 
 
                                                             }

@@ -154,9 +154,7 @@ namespace Caldelix
 
       }
 
-      (string,string) result = (pltop.ToString(), bottom.ToString());
-
-      return result;
+      return (pltop.ToString(), bottom.ToString());
 
     }
 
