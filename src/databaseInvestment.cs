@@ -603,12 +603,12 @@ namespace Caldelix
         var activityParams = globalHelper.newDBParameter();
         activityParams.Add("@assetID", strAssetID);
 
-        using DataTable dtPrice = globalHelper.getData(theDB, strSQL, activityParams);
+        using DataTable dtActivity = globalHelper.getData(theDB, strSQL, activityParams);
 
-        if (globalHelper.tableHasData(dtPrice))
+        if (globalHelper.tableHasData(dtActivity))
         {
 
-          foreach (DataRow row in dtPrice.Rows)
+          foreach (DataRow row in dtActivity.Rows)
           {
 
             var tradeDate = globalHelper.getDBStringValue(row["tradeDate"]);
