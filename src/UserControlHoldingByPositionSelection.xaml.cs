@@ -18,7 +18,7 @@ namespace Caldelix {
             var query = @global.appDB.getInvestmentSelection(true);
             foreach (var q in query) {
                 securityList.ColSecurityComplete.Add(new HoldingUserSelectSecurityClass
-                    { ID = q.intID, name = q.strName, symbolCusip = q.strSymbolCusip});
+                    { ID = q.strID, name = q.strName, symbolCusip = q.strSymbolCusip});
             }
 
             listboxSecurity.DataContext = securityList;
@@ -35,7 +35,7 @@ namespace Caldelix {
             securityList.ColSecurityComplete.Clear();
             foreach (var q in query) {
                 securityList.ColSecurityComplete.Add(new HoldingUserSelectSecurityClass {
-                    ID = q.intID,
+                    ID = q.strID,
                     name = q.strName,
                     symbolCusip = q.strSymbolCusip
                 });

@@ -162,10 +162,10 @@ namespace Caldelix
     /// Builds the pick list of assets ordered by name. It returns null when the database cannot be
     /// opened, so callers must check for null as well as for an empty list.
     /// </summary>
-    public  List<(string intID, string strSymbolCusip, string strName)> getInvestmentSelection(bool onlyCurrentPosition = false)
+    public  List<(string strID, string strSymbolCusip, string strName)> getInvestmentSelection(bool onlyCurrentPosition = false)
     {
 
-      List<(string intID, string strSymbolCusip, string strName)> lstInvestSelection = new List<(string intID, string strSymbolCusip, string strName)>();
+      List<(string strID, string strSymbolCusip, string strName)> lstInvestSelection = new List<(string strID, string strSymbolCusip, string strName)>();
 
       using (SQLiteConnection theDB = globalHelper.getConnection(getDatabaseNameAndPath(false)))
       {

@@ -136,7 +136,7 @@ namespace Caldelix.Tests
       RunStages(importer, (int)fileImporter.importStageEnum.completed);
 
       // the file's first security is numbered 1 and listed; both buys of Mar 14 are new positions
-      Assert.Equal(("1", "AAPL"), global.appDB.getInvestmentSelection(true).Select(x => (x.intID, x.strSymbolCusip)).First());
+      Assert.Equal(("1", "AAPL"), global.appDB.getInvestmentSelection(true).Select(x => (x.strID, x.strSymbolCusip)).First());
       Assert.StartsWith(" Mar 15, 2024 Cash # Trades Trading &#9679; Purchase -860 1 Positions Significantly Changed &#9679; AAPL : APPLE INC (Information Technology) 50% View individual transactions >" +
         " Mar 14, 2024 Cash # Trades Trading &#9679; Purchase -3,600 2 New Positions &#9679; AAPL : APPLE INC (Information Technology) &#9679; MSFT : MICROSOFT CORP", SummaryText());
     }
@@ -193,7 +193,7 @@ VERSION:102
       typeof(xmlImporter).GetField("m_strOrig", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(importer, File.ReadAllText(importer.aryFileName[0]));
       RunStages(importer, 24);
 
-      Assert.Equal(("1", "MSFT"), global.appDB.getInvestmentSelection(true).Select(x => (x.intID, x.strSymbolCusip)).Single());
+      Assert.Equal(("1", "MSFT"), global.appDB.getInvestmentSelection(true).Select(x => (x.strID, x.strSymbolCusip)).Single());
       Assert.StartsWith(" Mar 13, 2024 Cash # Trades Trading &#9679; Purchase -1,660 1 New Positions &#9679; 594918104 : MICROSOFT CORP", SummaryText());
       // a bank debit is money out and a bank dividend a dividend
       Assert.Equal("FundTransfers:Withdrawal,DividendAndInterest:Dividend", AppStart.Scalar(global.appDB.getDatabaseNameAndPath(true),

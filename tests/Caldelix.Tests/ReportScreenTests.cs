@@ -27,9 +27,9 @@ namespace Caldelix.Tests
     public void HoldingsByPosition()
     {
       // held on 2025-03-31, by name; SMEN (sold out) only in the full list
-      Assert.Equal(new[] { "1", "5", "3", "2", "6" }, global.appDB.getInvestmentSelection(true).Select(x => x.intID));
+      Assert.Equal(new[] { "1", "5", "3", "2", "6" }, global.appDB.getInvestmentSelection(true).Select(x => x.strID));
       var note = global.appDB.getInvestmentSelection(true)[4];
-      Assert.Equal(("6", "912828DM0"), (note.intID, note.strSymbolCusip));
+      Assert.Equal(("6", "912828DM0"), (note.strID, note.strSymbolCusip));
       Assert.Equal(6, global.appDB.getInvestmentSelection(false).Count);
 
       // APXT: 40 at 145; behind BMIX 15925, the note 9900 and cash 8660; lifetime pl = unrealized 2300 + dividend 30
