@@ -500,13 +500,13 @@ namespace Caldelix
     /// Lists only user-added position rows, newest first. The date is converted to presentation
     /// format and the value to an amount string for display; the dbID is kept for deletion.
     /// </summary>
-    public List<(string dbID, string positionDate, string accountNumber, string dblValue)> getSettingCashAdjustment()
+    public List<(string dbID, string positionDate, string accountNumber, string amount)> getSettingCashAdjustment()
     {
       //
       // return a list of tupples (account number, date, value) used for the setting to show the list of cash adjustments that have been made by the user
 
       // list to return, contains a tupple (dbID, positionDate, accoutnNumber, value)
-      List<(string dbID, string positionDate, string accountNumber, string dblValue)> aryReturn = new List<(string dbID, string positionDate, string accoutnNumber, string dblValue)>();
+      List<(string dbID, string positionDate, string accountNumber, string amount)> aryReturn = new List<(string dbID, string positionDate, string accoutnNumber, string amount)>();
 
       using (SQLiteConnection myDB = globalHelper.getConnection((@global.appDB.getDatabaseNameAndPath(false))))
       {

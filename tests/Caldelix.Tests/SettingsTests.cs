@@ -87,7 +87,7 @@ namespace Caldelix.Tests
         CultureInfo.CurrentCulture = culture;
       }
       var adj = global.appDB.getSettingCashAdjustment().Single();
-      Assert.Equal((global.dbDateToPresentation("2024-09-30"), "DEMO-1001", global.amountToString(100.25)), (adj.positionDate, adj.accountNumber, adj.dblValue));
+      Assert.Equal((global.dbDateToPresentation("2024-09-30"), "DEMO-1001", global.amountToString(100.25)), (adj.positionDate, adj.accountNumber, adj.amount));
       Assert.Equal(100.25, AppStart.Scalar(Demo, $"select valueReported from position where ID = {adj.dbID} and assetID = -1"));
 
       global.appDB.deleteSettingCashAdj(adj.dbID);
