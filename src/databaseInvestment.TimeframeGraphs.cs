@@ -27,8 +27,8 @@ namespace Caldelix
 
             var portfolioPerformanceData = new List<chartSeriesData>();
             // push the day after the ending date because of the way performace is calculated
-            DateTime? startDateTime = @global.DBDateToDate(strDBEnd);
-            if (startDateTime is null)
+            DateTime? endDateTime = @global.DBDateToDate(strDBEnd);
+            if (endDateTime is null)
             {
 
                 @global.logError("retrievePositionOverviewCalc:Unable to calculate the day after the ending date");
@@ -43,9 +43,9 @@ namespace Caldelix
             // strDBEnd2 is used for portfolio performance and correlation. buildDBPerformancePL
             // still gets the original strDBEnd. For example, an end of March 31 becomes April 1
             // for those two calls only.
-            DateTime startDate = (DateTime)startDateTime;
-            startDate = startDate.AddDays(1);
-            string strDBEnd2 = @global.DateToDBDate(startDate);
+            DateTime endDatePlusOne = (DateTime)endDateTime;
+            endDatePlusOne = endDatePlusOne.AddDays(1);
+            string strDBEnd2 = @global.DateToDBDate(endDatePlusOne);
 
             portfolioPerformanceData = getPortfolioPerformance("", strDBStart, strDBEnd2);
             // get the performance of the entire portofolio
