@@ -160,7 +160,7 @@ namespace Caldelix
 
             // This holds one (holding return, benchmark return) pair per position date, in date
             // order, for the linked-return calculation.
-            var printData = new List<(double perf,double benchMark)>();
+            var perfData = new List<(double perf,double benchMark)>();
 
             strSQL = @"
       select * from equitySector
@@ -174,11 +174,11 @@ namespace Caldelix
                     {
                         var thePct = globalHelper.getDBDoubleValue(theRow["pct"]);
                         var thePctBenchmark = globalHelper.getDBDoubleValue(theRow["pctBenchmark"]);
-                        printData.Add((thePct, thePctBenchmark));
+                        perfData.Add((thePct, thePctBenchmark));
                        
                         var thePositionDate = globalHelper.getDBStringValue(theRow["positionDate"]);
                         // The holding's per-date return is scaled by 100 into percent units for
-                        // the series used by the risk calculation. The value given to printData
+                        // the series used by the risk calculation. The value given to perfData
                         // stays a fraction.
                         assetSeriesData.values.Add(thePct * 100);
                         assetSeriesData.labels.Add(thePositionDate);
@@ -189,7 +189,7 @@ namespace Caldelix
                 }
                 // Linking means each period's return is compounded with the next, not summed. For
                 // example, 10% followed by -10% gives 1.1 × 0.9 − 1, which is −1%.
-                var performanceResults = calcLinkedRateOfReturnInvestmentAndBenchmark(printData);
+                var performanceResults = calcLinkedRateOfReturnInvestmentAndBenchmark(perfData);
                 resultPerformance = performanceResults.inv;
                 resultPerformanceAsset = performanceResults.benchmark;
                 // With no sector, the benchmark becomes the performance of the holding's asset
