@@ -180,7 +180,7 @@ namespace Caldelix.Global
             theUpdate.version = 10;
 
 
-            @global.logActivity($"updating database to version {10}");
+            @global.logActivity($"updating database to version {theUpdate.version}");
 
             //--------------------------------------------------------------------------------
             strSQL = @"
@@ -233,7 +233,7 @@ namespace Caldelix.Global
             theUpdate.version = 11;
 
 
-            @global.logActivity($"updating database to version {11}");
+            @global.logActivity($"updating database to version {theUpdate.version}");
 
             //--------------------------------------------------------------------------------
             string stmt = "";		//temp while we prepare the stmt
