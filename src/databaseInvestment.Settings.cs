@@ -1172,13 +1172,13 @@ namespace Caldelix
 
         // make it a unique name that's user friendly
         int i = 1;
-        var dbFileNameIterator = "investmentAppDB";
-        var dbFileNameOnly = String.Format("{0}{1}.sqlite", dbFileNameIterator, i);
+        var dbFileNamePrefix = "investmentAppDB";
+        var dbFileNameOnly = String.Format("{0}{1}.sqlite", dbFileNamePrefix, i);
         var dbFileNameAndPath = Path.Combine(dbDirectoryPath, dbFileNameOnly);
         while (File.Exists(dbFileNameAndPath))
         {
           i += 1;
-          dbFileNameOnly = String.Format("{0}{1}.sqlite", dbFileNameIterator, i);
+          dbFileNameOnly = String.Format("{0}{1}.sqlite", dbFileNamePrefix, i);
           dbFileNameAndPath = Path.Combine(dbDirectoryPath, dbFileNameOnly);
         }
         // File.Copy without overwrite throws if the target appeared between the existence check
