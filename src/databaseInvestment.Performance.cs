@@ -834,7 +834,7 @@ namespace Caldelix
         foreach (chartSeriesData benchmarkData in arybenchmarkData)
         {
           //benchmark name
-          string strClassName = dicTheBench[benchmarkData.theDate];
+          string strBenchmarkDescription = dicTheBench[benchmarkData.theDate];
 
           //benchmark return
           double dblBenchmarkReturn = calcLinkedRateOfReturn(benchmarkData);
@@ -870,7 +870,7 @@ namespace Caldelix
           }
 
           //store in the array to sort then output as html table
-          aryColumns.Add((strInvestment: benchmarkData.theDate, dblPct: dblBenchmarkReturn, strAnalysis: (strAnalaysis.ToString()), strBenchmark: strClassName));
+          aryColumns.Add((strInvestment: benchmarkData.theDate, dblPct: dblBenchmarkReturn, strAnalysis: (strAnalaysis.ToString()), strBenchmark: strBenchmarkDescription));
         }
 
         strResult.Append(h.tableHeader("Name"));
