@@ -17,13 +17,13 @@ namespace Caldelix
     /// Returns the best and worst six holdings over the date range as HTML fragments. The first
     /// item ranks by percentage return and the second ranks by absolute profit.
     /// </summary>
-    public (string top,string bottom) getTopBottomPositions(SQLiteConnection theDB, string dbDateStart
+    public (string byPercent,string byProfit) getTopBottomPositions(SQLiteConnection theDB, string dbDateStart
       , string dbDateEnd)
     {
 
       htmlBuilder hb = new htmlBuilder();
-      StringBuilder pltop = new StringBuilder("");
-      StringBuilder bottom = new StringBuilder("");
+      StringBuilder byPercent = new StringBuilder("");
+      StringBuilder byProfit = new StringBuilder("");
 
       Dictionary<long, cumulativePositionPLStruct> dictCumulativePL = getCumulativePositionPL(theDB,  dbDateStart
       , dbDateEnd, null);
@@ -38,23 +38,23 @@ namespace Caldelix
         // yields no heading and no lines.
         if (counter == 0)
         {
-          pltop.Append($"The best positions are:<br/>\n");
+          byPercent.Append($"The best positions are:<br/>\n");
         }
 
-        pltop.Append("&nbsp;&nbsp;<span style=\"font-size:12px\">&#9679;</span>&nbsp");  // significantly small bullet 
+        byPercent.Append("&nbsp;&nbsp;<span style=\"font-size:12px\">&#9679;</span>&nbsp");  // significantly small bullet 
         // pct is a fraction, so it is scaled to a percent before formatting: 0.125 becomes 12.5.
         // The anchor href is the asset id, which lets a click on the link identify the holding.
-        pltop.Append($"{global.percentToString(keyValuePair.Value.pct * 100)} " +
+        byPercent.Append($"{global.percentToString(keyValuePair.Value.pct * 100)} " +
           $"<a href='{keyValuePair.Value.assetID}'>{keyValuePair.Value.symbolCusip}:{keyValuePair.Value.name}&nbsp;");
         // When the sector is empty, only the asset class goes in the parentheses, which avoids a
         // dangling colon.
         if (keyValuePair.Value.sector != "")
         {
-          pltop.Append(" (" + keyValuePair.Value.assetClass + ":" + keyValuePair.Value.sector + ")</a><br/>\n");
+          byPercent.Append(" (" + keyValuePair.Value.assetClass + ":" + keyValuePair.Value.sector + ")</a><br/>\n");
         }
         else
         {
-          pltop.Append(" (" + keyValuePair.Value.assetClass + ")</a><br/>\n");
+          byPercent.Append(" (" + keyValuePair.Value.assetClass + ")</a><br/>\n");
         }
 
         // Caps each list at six entries. The pre-increment means the break happens right after the
@@ -73,21 +73,21 @@ namespace Caldelix
       {
         if (counter == 0)
         {
-          // Starts the worst section on the same builder as the best one, so "top" holds both
-          // rankings by percentage return and "bottom" holds both rankings by profit.
-          pltop.Append("<br/>\nThe worst positions are:<br/>\n");
+          // Starts the worst section on the same builder as the best one, so "byPercent" holds both
+          // rankings by percentage return and "byProfit" holds both rankings by profit.
+          byPercent.Append("<br/>\nThe worst positions are:<br/>\n");
         }
 
-        pltop.Append("&nbsp;&nbsp;<span style=\"font-size:12px\">&#9679;</span>&nbsp");
-        pltop.Append($"{global.percentToString(keyValuePair.Value.pct * 100)} " +
+        byPercent.Append("&nbsp;&nbsp;<span style=\"font-size:12px\">&#9679;</span>&nbsp");
+        byPercent.Append($"{global.percentToString(keyValuePair.Value.pct * 100)} " +
           $"<a href='{keyValuePair.Value.assetID}'>{keyValuePair.Value.symbolCusip}:{keyValuePair.Value.name}");
         if (keyValuePair.Value.sector != "")
         {
-          pltop.Append(" (" + keyValuePair.Value.assetClass + ":" + keyValuePair.Value.sector + ")</a><br/>\n");
+          byPercent.Append(" (" + keyValuePair.Value.assetClass + ":" + keyValuePair.Value.sector + ")</a><br/>\n");
         }
         else
         {
-          pltop.Append(" (" + keyValuePair.Value.assetClass + ")</a><br/>\n");
+          byPercent.Append(" (" + keyValuePair.Value.assetClass + ")</a><br/>\n");
         }
 
         if (++counter == 6) break;
@@ -105,21 +105,21 @@ namespace Caldelix
       {
         if (counter == 0)
         {
-          bottom.Append("The best positions are:<br/>\n");
+          byProfit.Append("The best positions are:<br/>\n");
         }
 
-        bottom.Append("&nbsp;&nbsp;<span style=\"font-size:12px\">&#9679;</span>&nbsp");
+        byProfit.Append("&nbsp;&nbsp;<span style=\"font-size:12px\">&#9679;</span>&nbsp");
         // Profit is rounded to whole currency units before formatting, e.g. 1234.56 becomes 1235.
         pl = Math.Round(keyValuePair.Value.pl, 0);
-        bottom.Append($"${global.amountToString(pl)} " +
+        byProfit.Append($"${global.amountToString(pl)} " +
           $"<a href='{keyValuePair.Value.assetID}'>{keyValuePair.Value.symbolCusip}:{keyValuePair.Value.name}");
         if (keyValuePair.Value.sector != "")
         {
-          bottom.Append(" (" + keyValuePair.Value.assetClass + ":" + keyValuePair.Value.sector + ")</a><br/>\n");
+          byProfit.Append(" (" + keyValuePair.Value.assetClass + ":" + keyValuePair.Value.sector + ")</a><br/>\n");
         }
         else
         {
-          bottom.Append(" (" + keyValuePair.Value.assetClass + ")</a><br/>\n");
+          byProfit.Append(" (" + keyValuePair.Value.assetClass + ")</a><br/>\n");
         }
 
         if (++counter == 6) break;
@@ -134,27 +134,27 @@ namespace Caldelix
       {
         if (counter == 0)
         {
-          bottom.Append("<br/>\nThe worst positions are:<br/>\n");
+          byProfit.Append("<br/>\nThe worst positions are:<br/>\n");
         }
 
-        bottom.Append("&nbsp;&nbsp;<span style=\"font-size:12px\">&#9679;</span>&nbsp");
+        byProfit.Append("&nbsp;&nbsp;<span style=\"font-size:12px\">&#9679;</span>&nbsp");
         pl = Math.Round(keyValuePair.Value.pl, 0);
-        bottom.Append($"${global.amountToString(pl)} " +
+        byProfit.Append($"${global.amountToString(pl)} " +
           $"<a href='{keyValuePair.Value.assetID}'>{keyValuePair.Value.symbolCusip}:{keyValuePair.Value.name}");
         if (keyValuePair.Value.sector != "")
         {
-          bottom.Append(" (" + keyValuePair.Value.assetClass + ":" + keyValuePair.Value.sector + ")</a><br/>\n");
+          byProfit.Append(" (" + keyValuePair.Value.assetClass + ":" + keyValuePair.Value.sector + ")</a><br/>\n");
         }
         else
         {
-          bottom.Append(" (" + keyValuePair.Value.assetClass + ")</a><br/>\n");
+          byProfit.Append(" (" + keyValuePair.Value.assetClass + ")</a><br/>\n");
         }
 
         if (++counter == 6) break;
 
       }
 
-      return (pltop.ToString(), bottom.ToString());
+      return (byPercent.ToString(), byProfit.ToString());
 
     }
 
