@@ -31,8 +31,8 @@ namespace Caldelix
         {
             nlGenerator nl = new nlGenerator();
             StringBuilder theResults = new StringBuilder("");
-            string bottomUpSummary = "";
-            string topDownSummary = "";
+            string profitSummary = "";
+            string percentSummary = "";
             List<(double, string, double)> summaryData = new List<(double, string, double)>();
             try
             {
@@ -611,7 +611,7 @@ namespace Caldelix
 
                                                             theResults.Append(h.tableClose());
 
-                                                            (topDownSummary, bottomUpSummary) = getTopBottomPositions(con, beginDate, endDate);
+                                                            (percentSummary, profitSummary) = getTopBottomPositions(con, beginDate, endDate);
 
                                                             theResults.Append("<br/>\n");
                                                             var controls = new List<htmlBuilder.segmentLabel>();
@@ -622,15 +622,15 @@ namespace Caldelix
                                                             controls.Add(new htmlBuilder.segmentLabel("By Percent", "showHide('pct',true);showHide('amt',false);"));
                                                             theResults.Append(h.segmentControl(null, "Below are the top and bottom performers:&nbsp;&nbsp;", controls));
                                                             theResults.Append("<br/>\n");
-                                                            // The "amt" div receives bottomUpSummary and the
-                                                            // "pct" div receives topDownSummary, matching the
+                                                            // The "amt" div receives profitSummary and the
+                                                            // "pct" div receives percentSummary, matching the
                                                             // labels above.
                                                             theResults.Append(h.div("amt"));
-                                                            theResults.Append("<br/>\n" + bottomUpSummary);
+                                                            theResults.Append("<br/>\n" + profitSummary);
                                                             // The percent view starts hidden, so "By Amount" is
                                                             // the initial view.
                                                             theResults.Append(h.div("pct",style:"display:none"));
-                                                            theResults.Append("<br/>\n" + topDownSummary);
+                                                            theResults.Append("<br/>\n" + percentSummary);
                                                             theResults.Append(h.endText());
                                                         }
                                                     }
