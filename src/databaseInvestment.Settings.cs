@@ -500,13 +500,13 @@ namespace Caldelix
     /// Lists only user-added position rows, newest first. The date is converted to presentation
     /// format and the value to an amount string for display; the dbID is kept for deletion.
     /// </summary>
-    public List<(string dbID, string positionDate, string accountNumber, string dblValue)> getSettingCashAdjustment()
+    public List<(string dbID, string positionDate, string accountNumber, string amount)> getSettingCashAdjustment()
     {
       //
       // return a list of tupples (account number, date, value) used for the setting to show the list of cash adjustments that have been made by the user
 
       // list to return, contains a tupple (dbID, positionDate, accoutnNumber, value)
-      List<(string dbID, string positionDate, string accountNumber, string dblValue)> aryReturn = new List<(string dbID, string positionDate, string accoutnNumber, string dblValue)>();
+      List<(string dbID, string positionDate, string accountNumber, string amount)> aryReturn = new List<(string dbID, string positionDate, string accoutnNumber, string amount)>();
 
       using (SQLiteConnection myDB = globalHelper.getConnection((@global.appDB.getDatabaseNameAndPath(false))))
       {
@@ -1172,13 +1172,13 @@ namespace Caldelix
 
         // make it a unique name that's user friendly
         int i = 1;
-        var dbFileNameIterator = "investmentAppDB";
-        var dbFileNameOnly = String.Format("{0}{1}.sqlite", dbFileNameIterator, i);
+        var dbFileNamePrefix = "investmentAppDB";
+        var dbFileNameOnly = String.Format("{0}{1}.sqlite", dbFileNamePrefix, i);
         var dbFileNameAndPath = Path.Combine(dbDirectoryPath, dbFileNameOnly);
         while (File.Exists(dbFileNameAndPath))
         {
           i += 1;
-          dbFileNameOnly = String.Format("{0}{1}.sqlite", dbFileNameIterator, i);
+          dbFileNameOnly = String.Format("{0}{1}.sqlite", dbFileNamePrefix, i);
           dbFileNameAndPath = Path.Combine(dbDirectoryPath, dbFileNameOnly);
         }
         // File.Copy without overwrite throws if the target appeared between the existence check
