@@ -253,30 +253,30 @@ namespace Caldelix {
                                 double dbPosReturn90days = 0;
                                 double dbPosReturnYTD = 0;
                                 double dbPosReturnSinceInception = 0;
-                                double dbPositionPerformance90days = 0;
-                                double dbPositionPerformanceYTD = 0;
-                                double dbPositionPerformanceSinceInception = 0;
+                                double dbPortfolioPerformance90days = 0;
+                                double dbPortfolioPerformanceYTD = 0;
+                                double dbPortfolioPerformanceSinceInception = 0;
 
                                 riskResultEnum riskResult90days = riskResultEnum.notApplicable;
-                                double riskPortfolioPerformance90days = 0;
+                                double dbBenchmarkPerformance90days = 0;
                                 riskResultEnum riskResultYTD = riskResultEnum.notApplicable;
-                                double riskPortfolioPerformanceYTD = 0;
+                                double dbBenchmarkPerformanceYTD = 0;
                                 double riskValue90days = 0, riskValueYTD = 0, diversification90days = 0, diversificationYTD = 0;
                                 riskResultEnum riskResultSinceInception = riskResultEnum.notApplicable;
-                                double riskPortfolioPerformanceInception = 0, riskValueSinceInception = 0, diversificationSinceInception = 0;
+                                double dbBenchmarkPerformanceInception = 0, riskValueSinceInception = 0, diversificationSinceInception = 0;
 
                                 // The calculation runs for a window only when both of its ends are
                                 // set. The inception window always runs, over the asset's full
                                 // date range.
                                 if (strStartDate != null && strEndDate != null) {
-                                    (dbPosReturn90days, dbPositionPerformance90days, riskPortfolioPerformance90days, riskResult90days, riskValue90days, diversification90days) = retrievePositionOverviewCalc(strStartDate, strEndDate, dbConn, strAssetID, strAssetClass, strAssetSector);
+                                    (dbPosReturn90days, dbPortfolioPerformance90days, dbBenchmarkPerformance90days, riskResult90days, riskValue90days, diversification90days) = retrievePositionOverviewCalc(strStartDate, strEndDate, dbConn, strAssetID, strAssetClass, strAssetSector);
                                 }
 
                                 if (ytdStart != null && ytdEnd != null) {
-                                    (dbPosReturnYTD, dbPositionPerformanceYTD, riskPortfolioPerformanceYTD, riskResultYTD, riskValueYTD, diversificationYTD) = retrievePositionOverviewCalc(ytdStart, ytdEnd, dbConn, strAssetID, strAssetClass, strAssetSector);
+                                    (dbPosReturnYTD, dbPortfolioPerformanceYTD, dbBenchmarkPerformanceYTD, riskResultYTD, riskValueYTD, diversificationYTD) = retrievePositionOverviewCalc(ytdStart, ytdEnd, dbConn, strAssetID, strAssetClass, strAssetSector);
                                 }
 
-                                (dbPosReturnSinceInception, dbPositionPerformanceSinceInception, riskPortfolioPerformanceInception, riskResultSinceInception, riskValueSinceInception, diversificationSinceInception) = 
+                                (dbPosReturnSinceInception, dbPortfolioPerformanceSinceInception, dbBenchmarkPerformanceInception, riskResultSinceInception, riskValueSinceInception, diversificationSinceInception) = 
                                     retrievePositionOverviewCalc(strAssetStartDate, strAssetEndDate, dbConn, strAssetID, strAssetClass, strAssetSector);
 
                                 // The performance and behavior tables follow the same three
@@ -309,13 +309,13 @@ namespace Caldelix {
                                     sbPerformance.Append(tText.field(global.percentToString(dbPosReturnSinceInception)));
 
                                     sbPerformance.Append(tText.field("Versus portfolio", true));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = diversificationPerformanceMessage(dbPosReturn90days, dbPositionPerformance90days);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = diversificationPerformanceMessage(dbPosReturn90days, dbPortfolioPerformance90days);
 
                                     sbPerformance.Append(tText.field(tText.textColored(x.textAlignedValue, x.textColor)));
 
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y = diversificationPerformanceMessage(dbPosReturnYTD, dbPositionPerformanceYTD);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y = diversificationPerformanceMessage(dbPosReturnYTD, dbPortfolioPerformanceYTD);
                                     sbPerformance.Append(tText.field(tText.textColored(y.textAlignedValue, y.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = diversificationPerformanceMessage(dbPosReturnSinceInception, dbPositionPerformanceSinceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = diversificationPerformanceMessage(dbPosReturnSinceInception, dbPortfolioPerformanceSinceInception);
                                     sbPerformance.Append(tText.field(tText.textColored(z.textAlignedValue, z.textColor)));
 
                                     if ((strAssetSector != null) && (strAssetSector != "")) {
@@ -329,11 +329,11 @@ namespace Caldelix {
                                     }
 
 
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x2 = diversificationPerformanceMessage(dbPosReturn90days, riskPortfolioPerformance90days);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x2 = diversificationPerformanceMessage(dbPosReturn90days, dbBenchmarkPerformance90days);
                                     sbPerformance.Append(tText.field(tText.textColored(x2.textAlignedValue, x2.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y2 = diversificationPerformanceMessage(dbPosReturnYTD, riskPortfolioPerformanceYTD);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y2 = diversificationPerformanceMessage(dbPosReturnYTD, dbBenchmarkPerformanceYTD);
                                     sbPerformance.Append(tText.field(tText.textColored(y2.textAlignedValue, y2.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z2 = diversificationPerformanceMessage(dbPosReturnSinceInception, riskPortfolioPerformanceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z2 = diversificationPerformanceMessage(dbPosReturnSinceInception, dbBenchmarkPerformanceInception);
 
                                     sbPerformance.Append(tText.field(tText.textColored(z2.textAlignedValue, z2.textColor)));
                                     bPerfRow = false;
@@ -350,9 +350,9 @@ namespace Caldelix {
                                     sbPerformance.Append(tText.field(global.percentToString(dbPosReturnSinceInception)));
 
                                     sbPerformance.Append(tText.field("vs.portfolio", true));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = diversificationPerformanceMessage(dbPosReturnYTD, dbPositionPerformanceYTD);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) x = diversificationPerformanceMessage(dbPosReturnYTD, dbPortfolioPerformanceYTD);
                                     sbPerformance.Append(tText.field(tText.textColored(x.textAlignedValue, x.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = diversificationPerformanceMessage(dbPosReturnSinceInception, dbPositionPerformanceSinceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = diversificationPerformanceMessage(dbPosReturnSinceInception, dbPortfolioPerformanceSinceInception);
                                     sbPerformance.Append(tText.field(tText.textColored(z.textAlignedValue, z.textColor)));
 
                                     if ((strAssetSector != null) && (strAssetSector != "")) {
@@ -363,9 +363,9 @@ namespace Caldelix {
                                         sbPerformance.Append(tText.field(strHeader, true));
                                     }
 
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y2 = diversificationPerformanceMessage(dbPosReturnYTD, riskPortfolioPerformanceYTD);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) y2 = diversificationPerformanceMessage(dbPosReturnYTD, dbBenchmarkPerformanceYTD);
                                     sbPerformance.Append(tText.field(tText.textColored(y2.textAlignedValue, y2.textColor)));
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z2 = diversificationPerformanceMessage(dbPosReturnSinceInception, riskPortfolioPerformanceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z2 = diversificationPerformanceMessage(dbPosReturnSinceInception, dbBenchmarkPerformanceInception);
                                     sbPerformance.Append(tText.field(tText.textColored(z2.textAlignedValue, z2.textColor)));
                                     bPerfRow = false;
                                 }
@@ -378,7 +378,7 @@ namespace Caldelix {
                                     sbPerformance.Append(tText.field(global.percentToString(dbPosReturnSinceInception)));
                                     sbPerformance.Append(tText.field("vs.portfolio", true));
 
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = diversificationPerformanceMessage(dbPosReturnSinceInception, dbPositionPerformanceSinceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z = diversificationPerformanceMessage(dbPosReturnSinceInception, dbPortfolioPerformanceSinceInception);
                                     sbPerformance.Append(tText.field(tText.textColored(z.textAlignedValue, z.textColor)));
 
                                     if ((strAssetSector != null) && (strAssetSector != "")) {
@@ -388,7 +388,7 @@ namespace Caldelix {
                                         string strHeader = "Versus " + strAssetClass.ToLower();
                                         sbPerformance.Append(tText.field(strHeader, true));
                                     }
-                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z2 = diversificationPerformanceMessage(dbPosReturnSinceInception, riskPortfolioPerformanceInception);
+                                    (htmlBuilder.textColorENUM textColor, string textAlignedValue) z2 = diversificationPerformanceMessage(dbPosReturnSinceInception, dbBenchmarkPerformanceInception);
                                     sbPerformance.Append(tText.field(tText.textColored(z2.textAlignedValue, z2.textColor)));
                                 }
 
