@@ -864,7 +864,7 @@ namespace Caldelix {
                             // Activity without a known CUSIP, including every row whose CUSIP is
                             // empty, is saved with assetID -1 and treated as cash for the
                             // dividend-or-interest choice.
-                            assetID = -1;
+                            assetID = ASSETID_CASHADJ;
                             secType = "CASH";
                         }
 

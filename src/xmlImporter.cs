@@ -1058,7 +1058,7 @@ namespace Caldelix
                     // the CASH class.
                     if (activity.transactionType == "INVBANKTRAN" && activity.cusip=="")
                     {
-                        securityID = -1;
+                        securityID = ASSETID_CASHADJ;
                         strAssetClass = "CASH";
                     }
                     else
