@@ -1982,10 +1982,10 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
                           sentenceBuilder.Append(" with downside risk equal to the benchmark.");
                           break;
                         case databaseInvestment.riskResultEnum.higher:
-                          sentenceBuilder.Append(textGenerator.addDependantClause("with higher downside risk than the benchmark", nlGenerator.dependantClauseTypeEum.DETAIL, portfolioVariance, -1));
+                          sentenceBuilder.Append(textGenerator.addDependantClause("with higher downside risk than the benchmark", nlGenerator.dependantClauseTypeEnum.DETAIL, portfolioVariance, -1));
                           break;
                         case databaseInvestment.riskResultEnum.lower:
-                          sentenceBuilder.Append(textGenerator.addDependantClause("with lower downside risk than the benchmark", nlGenerator.dependantClauseTypeEum.DETAIL, portfolioVariance, 1));
+                          sentenceBuilder.Append(textGenerator.addDependantClause("with lower downside risk than the benchmark", nlGenerator.dependantClauseTypeEnum.DETAIL, portfolioVariance, 1));
                           break;
                         default:
                           sentenceBuilder.Append("");
@@ -2216,7 +2216,7 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
               string strFormattedAmt = global.amountToString(valueFee);
 
               //Calculate YTD fees
-              string strEymtd = strFormattedAmt;
+              string strFeeYtd = strFormattedAmt;
 
               // Year to date fees run through this month. strftime pads months to two digits, so
               // the text comparison orders them correctly.
@@ -2230,10 +2230,10 @@ WHERE EXISTS (SELECT * FROM posCashFlow WHERE (position.ID = posCashFlow.positio
               if (globalHelper.tableHasData(resultSetFeeYMTD))
               {
                 Double valueYmtd = globalHelper.getDBDoubleValue(resultSetFeeYMTD.Rows[0]["totalCash"]);
-                strEymtd = global.amountToString(valueYmtd);
+                strFeeYtd = global.amountToString(valueYmtd);
               }
 
-              incomeFeeExtraLine.Append("The advisory fees paid for the month were $" + strFormattedAmt + ".  The year to date fees total $" + strEymtd + "." + "<br/>" + "\n" + "<br/>" + "\n");
+              incomeFeeExtraLine.Append("The advisory fees paid for the month were $" + strFormattedAmt + ".  The year to date fees total $" + strFeeYtd + "." + "<br/>" + "\n" + "<br/>" + "\n");
 
             }
 

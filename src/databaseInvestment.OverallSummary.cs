@@ -474,10 +474,10 @@ namespace Caldelix
                                                                             // higher risk, 1 for lower risk. It is passed with
                                                                             // portfolioPerformanceDiffPct so the generated
                                                                             // connective can fit the comparison.
-                                                                            performanceMessage.Append(nl.addDependantClause("with higher downside risk than the benchmark", nlGenerator.dependantClauseTypeEum.DETAIL, portfolioPerformanceDiffPct, -1 ));
+                                                                            performanceMessage.Append(nl.addDependantClause("with higher downside risk than the benchmark", nlGenerator.dependantClauseTypeEnum.DETAIL, portfolioPerformanceDiffPct, -1 ));
                                                                             break;
                                                                         case riskResultEnum.lower:
-                                                                            performanceMessage.Append(nl.addDependantClause("with less downside risk than the benchmark", nlGenerator.dependantClauseTypeEum.DETAIL, portfolioPerformanceDiffPct, 1));
+                                                                            performanceMessage.Append(nl.addDependantClause("with less downside risk than the benchmark", nlGenerator.dependantClauseTypeEnum.DETAIL, portfolioPerformanceDiffPct, 1));
                                                                             break;
                                                                         default:
                                                                             performanceMessage.Append("");

@@ -506,7 +506,7 @@ namespace Caldelix
     /// Unlike calcLinkedRateOfReturn, these inputs are fractions, with 0.05 meaning 5%. The outputs
     /// are still in percent. Example: 0.1 then 0.1 gives (1.21 - 1) * 100 = 21.
     /// </summary>
-    public (double inv, double benchmark) calcLinkedRateOfReturnInvestmentAndBenchmark(List<(double dblInvestiment, double dblBenchmark)> perfData)
+    public (double inv, double benchmark) calcLinkedRateOfReturnInvestmentAndBenchmark(List<(double dblInvestment, double dblBenchmark)> perfData)
     {
       if (perfData.Count < 1)
       {
@@ -516,7 +516,7 @@ namespace Caldelix
       double dblRateOfReturnBenchmark = 0.0;
       for (int idx = 0; idx < perfData.Count; idx++)
       {
-        dblRateOfReturnInvestment = (1 + dblRateOfReturnInvestment) * (1 + perfData[idx].dblInvestiment) - 1;
+        dblRateOfReturnInvestment = (1 + dblRateOfReturnInvestment) * (1 + perfData[idx].dblInvestment) - 1;
         dblRateOfReturnBenchmark = (1 + dblRateOfReturnBenchmark) * (1 + perfData[idx].dblBenchmark) - 1;
       }
       dblRateOfReturnInvestment = dblRateOfReturnInvestment * 100;
@@ -830,7 +830,7 @@ namespace Caldelix
           }
         }
 
-        StringBuilder strAnalaysis = new StringBuilder("");
+        StringBuilder strAnalysis = new StringBuilder("");
         foreach (chartSeriesData benchmarkData in arybenchmarkData)
         {
           //benchmark name
@@ -840,7 +840,7 @@ namespace Caldelix
           double dblBenchmarkReturn = calcLinkedRateOfReturn(benchmarkData);
 
           //benchmark risk
-          strAnalaysis.Clear();
+          strAnalysis.Clear();
           // The investment metrics are precomputed once above and passed in, so only the benchmark
           // series is recalculated for each pass.
           var (drawdownLevelResult, drawdownLevelRiskLevelMultiple, downsideRisk) =
@@ -849,28 +849,28 @@ namespace Caldelix
           {
             case riskResultEnum.equal:
             {
-              strAnalaysis.Append(h.textColored("equal", htmlBuilder.textColorENUM.neutral));
+              strAnalysis.Append(h.textColored("equal", htmlBuilder.textColorENUM.neutral));
             }
             break;
             case riskResultEnum.higher:
             {
-              strAnalaysis.Append(h.textColored("lower", htmlBuilder.textColorENUM.green));
+              strAnalysis.Append(h.textColored("lower", htmlBuilder.textColorENUM.green));
             }
             break;
             case riskResultEnum.lower:
             {
-              strAnalaysis.Append(h.textColored("higher", htmlBuilder.textColorENUM.red));
+              strAnalysis.Append(h.textColored("higher", htmlBuilder.textColorENUM.red));
             }
             break;
             default:
             {
-              strAnalaysis.Append(h.textColored("n/a", htmlBuilder.textColorENUM.neutral));
+              strAnalysis.Append(h.textColored("n/a", htmlBuilder.textColorENUM.neutral));
             }
             break;
           }
 
           //store in the array to sort then output as html table
-          aryColumns.Add((strInvestment: benchmarkData.theDate, dblPct: dblBenchmarkReturn, strAnalysis: (strAnalaysis.ToString()), strBenchmark: strBenchmarkDescription));
+          aryColumns.Add((strInvestment: benchmarkData.theDate, dblPct: dblBenchmarkReturn, strAnalysis: (strAnalysis.ToString()), strBenchmark: strBenchmarkDescription));
         }
 
         strResult.Append(h.tableHeader("Name"));

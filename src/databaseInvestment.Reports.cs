@@ -201,7 +201,7 @@ namespace Caldelix
         /// <summary>
         /// "ALL" first, then every year of the month recaps or of the positions, newest first.
         /// </summary>
-        public List<string> getSummarYears()
+        public List<string> getSummaryYears()
         {
             var lstYears = new List<string>() { "ALL" };
 
@@ -209,7 +209,7 @@ namespace Caldelix
             {
                 if (theDB == null)
                 {
-                    @global.logError("getSummarYears:Unable to open db to " + getDatabaseNameAndPath(false), true);
+                    @global.logError("getSummaryYears:Unable to open db to " + getDatabaseNameAndPath(false), true);
                     return lstYears;
                 }
 

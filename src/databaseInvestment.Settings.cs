@@ -505,8 +505,8 @@ namespace Caldelix
       //
       // return a list of tupples (account number, date, value) used for the setting to show the list of cash adjustments that have been made by the user
 
-      // list to return, contains a tupple (dbID, positionDate, accoutnNumber, value)
-      List<(string dbID, string positionDate, string accountNumber, string amount)> aryReturn = new List<(string dbID, string positionDate, string accoutnNumber, string amount)>();
+      // list to return, contains a tupple (dbID, positionDate, accountNumber, value)
+      List<(string dbID, string positionDate, string accountNumber, string amount)> aryReturn = new List<(string dbID, string positionDate, string accountNumber, string amount)>();
 
       using (SQLiteConnection myDB = globalHelper.getConnection((@global.appDB.getDatabaseNameAndPath(false))))
       {

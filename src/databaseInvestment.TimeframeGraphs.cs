@@ -49,10 +49,10 @@ namespace Caldelix
 
             portfolioPerformanceData = getPortfolioPerformance("", strDBStart, strDBEnd2);
             // get the performance of the entire portofolio
-            var portoflioRow = portfolioPerformanceData.FindIndex(x => x.theDate == "portfolio");
-            if (portoflioRow >= 0)
+            var portfolioRow = portfolioPerformanceData.FindIndex(x => x.theDate == "portfolio");
+            if (portfolioRow >= 0)
             {
-                portfolioSeriesData = portfolioPerformanceData[portoflioRow];
+                portfolioSeriesData = portfolioPerformanceData[portfolioRow];
                 // If no portfolio row exists, the portfolio performance stays 0 and
                 // portfolioSeriesData stays null. That null later skips the risk calculation.
                 resultPerformancePortfolio = calcLinkedRateOfReturn(portfolioSeriesData);

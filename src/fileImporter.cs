@@ -771,7 +771,7 @@ namespace Caldelix
                             double price = getDoubleFromFileData(fileFields[priceCol]);
                             double cash = getDoubleFromFileData(fileFields[cashCol]);
 
-                            activity myActivy = new activity
+                            activity myActivity = new activity
                             {
                                 tradeDate = tradeDate,
                                 settlementDate = settlementDate,
@@ -786,7 +786,7 @@ namespace Caldelix
                                 price = price,
                                 cash = cash
                             };
-                            activityList.Add(myActivy);
+                            activityList.Add(myActivity);
 
                         }
                         lineCounter = lineCounter + 1;

@@ -1208,7 +1208,7 @@ namespace Caldelix
         public static void loadDataFromDatabase()
         {
             g_userSetting = appDB.getUserSetting();
-            aryTimeFrameSummary = appDB.getSummarYears();
+            aryTimeFrameSummary = appDB.getSummaryYears();
             if (appDB.retrievePositionDates() == false)
             {
                 logError("loadDataFromDatabase:unable to retrieve position dates", false);

@@ -14,7 +14,7 @@ using Caldelix;
 /// </summary>
 class nlGenerator
 {
-    public enum dependantClauseTypeEum
+    public enum dependantClauseTypeEnum
     {
         DETAIL,
     };
@@ -53,7 +53,7 @@ class nlGenerator
     /// Picks a contrasting or agreeing connector from the signs of the two values. A zero earlier
     /// value counts as positive; a zero clause value counts as favorable.
     /// </summary>
-    public string addDependantClause(string thePhrase, dependantClauseTypeEum clauseType, double formerValue, double clauseValue)
+    public string addDependantClause(string thePhrase, dependantClauseTypeEnum clauseType, double formerValue, double clauseValue)
     {
         string strResult = "";
         if (thePhrase.Length < 1)
@@ -62,7 +62,7 @@ class nlGenerator
         }
         switch (clauseType)
         {
-            case dependantClauseTypeEum.DETAIL:
+            case dependantClauseTypeEnum.DETAIL:
                 // Math.Sign throws on NaN, so formerValue must be a number.
                 switch (Math.Sign(formerValue))
                 {

@@ -69,7 +69,7 @@ namespace Caldelix.Tests
     [Fact]
     public void RecapYearsAndMonths()
     {
-      Assert.Equal(new[] { "ALL", "2025", "2024", "2023" }, global.appDB.getSummarYears());
+      Assert.Equal(new[] { "ALL", "2025", "2024", "2023" }, global.appDB.getSummaryYears());
       var months = global.appDB.getSummaryRecords("2024");
       Assert.Equal(new[] { "12", "09", "06", "03" }, months.Select(x => x.theMonth));
       Assert.Equal(-600, months[0].dbChange);
