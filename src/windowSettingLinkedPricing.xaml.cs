@@ -70,8 +70,8 @@ namespace Caldelix
                 // does nothing visible.
                 investmentInfoSettingClass? theCurrentInvestment = cboInvestment.SelectedItem as investmentInfoSettingClass ?? throw new Exception("unable to retrieve underlying investmentInfoSettingClass for selected investment");
 
-                saveInvestmentInfoData(theCurrentInvestment);
-                // Clear is enabled even if saveInvestmentInfoData stopped at a validation alert
+                saveLinkedPriceData(theCurrentInvestment);
+                // Clear is enabled even if saveLinkedPriceData stopped at a validation alert
                 // and wrote nothing.
                 btnClear.IsEnabled = true;
             }
@@ -98,7 +98,7 @@ namespace Caldelix
         /// edits without prompting, so pending edits are offered for saving first and the refresh
         /// then runs from the callback.
         /// </summary>
-        private void btnOnlyIssue_Click(object sender, RoutedEventArgs e)
+        private void btnOnlyLinked_Click(object sender, RoutedEventArgs e)
         {
             if (theInvestment_old is object && isDataChanged)
             {
@@ -106,7 +106,7 @@ namespace Caldelix
 
                 parms.Content = "The settings for " + theInvestment_old.symbolCusip + ":" + theInvestment_old.name + " have changed.\n\rDo you want to save these changes?";
                 parms.DefaultFocusedButton = Telerik.Windows.Controls.ResponseButton.Save;
-                parms.Closed += OnWarningDialogOnlyIssue;
+                parms.Closed += OnWarningDialogOnlyLinked;
 
                 Telerik.Windows.Controls.RadWindow.Confirm(parms);
                 return;
@@ -116,15 +116,15 @@ namespace Caldelix
         /// <summary>
         /// The flag is cleared whatever the answer, so the refresh does not prompt again.
         /// </summary>
-        private void OnWarningDialogOnlyIssue(object sender, Telerik.Windows.Controls.WindowClosedEventArgs e)
+        private void OnWarningDialogOnlyLinked(object sender, Telerik.Windows.Controls.WindowClosedEventArgs e)
         {
             if (e.DialogResult == true)
             {
-                saveInvestmentInfoData(theInvestment_old);
+                saveLinkedPriceData(theInvestment_old);
             }
 
             isDataChanged = false;
-            btnOnlyIssue_Click(sender, null);
+            btnOnlyLinked_Click(sender, null);
         }
 
         private void cbo_InvestmentSelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -160,7 +160,7 @@ namespace Caldelix
         {
             if (e.DialogResult == true)
             {
-                saveInvestmentInfoData(theInvestment_old);
+                saveLinkedPriceData(theInvestment_old);
             }
 
             updateAttributeTextBoxesForNewInvestmentSelection();
@@ -216,7 +216,7 @@ namespace Caldelix
         /// Symbol, cost and base are required. Each failure shows an alert and returns false
         /// without saving, leaving the dirty flag set; so does a failed database save.
         /// </summary>
-        private bool saveInvestmentInfoData(investmentInfoSettingClass? theInvestment)
+        private bool saveLinkedPriceData(investmentInfoSettingClass? theInvestment)
         {
             try
             {
@@ -267,7 +267,7 @@ namespace Caldelix
                 isDataChanged = false;
                 return true;
             }
-            catch (Exception error) { global.logError("saveInvestmentInfoData", error); }
+            catch (Exception error) { global.logError("saveLinkedPriceData", error); }
             return false;
         }
 
@@ -282,7 +282,7 @@ namespace Caldelix
                 cboInvestmentViewModel.ColInvestmentInfo.Clear();
 
                 string? strFilter = null;
-                if (btnOnlyIssue.IsChecked == true)
+                if (btnOnlyLinked.IsChecked == true)
                     strFilter = m_strFilter;
 
                 List<(string ID, string symbolCusip, string name, string sector, string assetTypeID, string assetType, string assetClass, string countryID)> records = global.appDB.getSettingInvestment(strFilter);
@@ -346,7 +346,7 @@ namespace Caldelix
             {
                investmentInfoSettingClass? theCurrentInvestment = cboInvestment.SelectedItem as investmentInfoSettingClass;
 
-                if (theCurrentInvestment is not null && !saveInvestmentInfoData(theCurrentInvestment))
+                if (theCurrentInvestment is not null && !saveLinkedPriceData(theCurrentInvestment))
                     return;
             }
 
